@@ -1,0 +1,422 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Office.Interop.Excel;
+using Utility;
+using System.IO;
+using System.Windows.Threading;
+using System.Windows;
+using OfficeConnectUI.MSOffice;
+namespace OfficeConnectUI.MSOffice
+{
+    public partial class ExcelDocument : OfficeDocument
+    {
+        private Microsoft.Office.Interop.Excel.Workbook mobjDocument;
+        private object mobjMissing = System.Reflection.Missing.Value;
+        private string mstrTempPathSaveLocalCopy = string.Empty;
+
+        public ExcelDocument(Microsoft.Office.Interop.Excel.Workbook pobjDocument, bool pblnIsServerDocument,
+             bool pblnIsFileFromRecentList, string pstrFilePath, DocumentProperties pobjProperties,
+             OfficeApplication pobjApplication)
+        {
+            this.mobjApplication = pobjApplication;
+            this.mobjDocument = pobjDocument;
+            this.mblnIsServerDocument = pblnIsServerDocument;
+            this.mstrFilePath = pstrFilePath;
+            this.mobjProperties = pobjProperties;
+            this.CurrentDocumentName = pobjDocument.Name;
+            mblnIsFileFromRecentList = pblnIsFileFromRecentList;
+            InitializeDocument();
+        }
+
+        public void InitializeDocument()
+        {
+            mobjCustomTaskPane = mobjApplication.mobjCTPFactory;
+            mobjOfficeTaskPaneControl = mobjApplication.mobjOfficeTaskPane;
+            InitializeCustomTaskPane();
+
+
+        }
+
+        public override bool Preview(Object pobjFileToOpen, string pstrTempXPS)
+        {
+            object Nothing = System.Reflection.Missing.Value;
+            object oFalse = false;
+
+            Microsoft.Office.Interop.Excel.Application myExcelApplication = null;
+            try
+            {
+                myExcelApplication =
+                    new Microsoft.Office.Interop.Excel.Application();
+
+                myExcelApplication.Visible = false;
+                string OnlyForPreview = string.Empty;
+                OnlyForPreview = mobjProperties.LocalFileURL.ToString().Trim().Remove(mobjProperties.LocalFileURL.ToString().Trim().LastIndexOf('\\') + 1);
+                OnlyForPreview = OnlyForPreview + Path.GetFileNameWithoutExtension(mobjProperties.FileName) + "_OnlyPreviewFile" + Path.GetExtension(mobjProperties.FileName);
+
+                File.Copy(mobjProperties.LocalFileURL, OnlyForPreview, true);
+
+                Microsoft.Office.Interop.Excel.Workbook objSectorDocument =
+                    myExcelApplication.Workbooks.Open(OnlyForPreview.ToString(), Nothing, oFalse, Nothing, Nothing, Nothing, true, Nothing, Nothing, true,
+                    Nothing, Nothing, Nothing, Nothing, Nothing);
+
+                objSectorDocument.MergeWorkbook(pobjFileToOpen);           
+
+                objSectorDocument.ExportAsFixedFormat(Microsoft.Office.Interop.Excel.XlFixedFormatType.xlTypeXPS,
+                                              pstrTempXPS, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                              System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                              System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+
+                objSectorDocument.Close(System.Reflection.Missing.Value,
+                                                  System.Reflection.Missing.Value,
+                                                  System.Reflection.Missing.Value);
+                File.Delete(pobjFileToOpen.ToString());
+                if (File.Exists(OnlyForPreview.Trim()))
+                {
+                    File.Delete(OnlyForPreview.Trim());
+                }
+
+
+                myExcelApplication.Quit();
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("ExcelDocument.cs -  Preview " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.DEBUG);
+                return false;
+            }
+        }
+
+        public override bool Save(string pstrFolderID, string pstrFileName, Site pobjSite,
+                                                               ref System.ComponentModel.BackgroundWorker pobjBackgroundWorker)
+        {
+            mblnIsSaveRibbonClicked = true;
+            object nullObject = System.Reflection.Missing.Value;
+            object falseObject = false;
+            string strPathName = string.Empty;
+            string strFolderID = string.Empty;
+            try
+            {
+                if (pstrFileName == string.Empty)
+                {
+                    pstrFileName = mobjProperties.FileName;
+                }
+
+                if (pstrFolderID.Trim() != string.Empty)
+                {
+                    strFolderID = pstrFolderID;
+                }
+                else
+                {
+                    strFolderID = mobjProperties.LastFolderID;
+                }
+
+                mstrLastFolderID = strFolderID;
+
+                mobjDocument.CheckCompatibility = false;
+
+
+                string filename = Helper.GetDirectoryPath(pobjSite.Name, strFolderID) + "\\" + pstrFileName;
+
+
+
+                strPathName = Helper.GetDirectoryPath(pobjSite.Name, strFolderID) + "\\_" + DateTime.Now.ToString("dd-MMM-yyyy") + "_" + pstrFileName;
+
+
+                if (mblnIsServerDocument)
+                {
+
+                    if (File.Exists(strPathName))
+                    {
+                        File.Delete(strPathName);
+                    }
+
+                    mobjDocument.SaveAs(strPathName, nullObject, nullObject, nullObject, falseObject,
+                                                         nullObject, XlSaveAsAccessMode.xlExclusive,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+
+                    if (File.Exists(filename))
+                    {
+                        File.Delete(filename);
+                    }
+                    mobjDocument.SaveAs(filename, nullObject, nullObject, nullObject, falseObject,
+                                                         nullObject, XlSaveAsAccessMode.xlShared,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                }
+                else
+                {
+
+                    if (File.Exists(strPathName))
+                    {
+                        File.Delete(strPathName);
+                    }
+
+                    mobjDocument.SaveAs(strPathName, nullObject, nullObject, nullObject, falseObject,
+                                                         nullObject, XlSaveAsAccessMode.xlShared,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+
+                    if (File.Exists(filename))
+                    {
+                        File.Delete(filename);
+                    }
+
+                    mobjDocument.SaveAs(filename, nullObject, nullObject, nullObject, falseObject,
+                                                         nullObject, XlSaveAsAccessMode.xlShared,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                }
+
+                UploadFile(pstrFolderID, strPathName, filename, pstrFileName, pobjSite, ref pobjBackgroundWorker);
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("ExcelDocument.cs -  Save() - " + ex.Message, LoggingLevel.DEBUG);
+            }
+            finally
+            {
+                mblnIsSaveRibbonClicked = false;
+                try
+                {
+                    if (File.Exists(strPathName.Trim()))
+                    {
+                        File.Delete(strPathName.Trim());
+                    }
+                }
+                catch (Exception)
+                { }
+            }
+
+            return true;
+
+        }
+
+        public bool SaveLocalCopy(string pstrFolderID, string pstrFileName, Site pobjSite)
+        {
+            mblnIsSaveRibbonClicked = true;
+            bool blnLocalCopySaved = false;
+            object nullObject = System.Reflection.Missing.Value;
+            object falseObject = false;
+            string strPathName = string.Empty;
+            string strFolderID = string.Empty;
+            try
+            {
+
+                if (pstrFileName == string.Empty)
+                {
+                    pstrFileName = mobjProperties.FileName;
+                }
+
+                if (pstrFolderID.Trim() != string.Empty)
+                {
+                    strFolderID = pstrFolderID;
+                }
+                else
+                {
+                    strFolderID = mobjProperties.LastFolderID;
+                }
+
+                mstrLastFolderID = strFolderID;
+
+                string oldPath = pstrFolderID.Trim().Remove(pstrFolderID.Trim().LastIndexOf('\\') + 1);
+                strPathName = oldPath + Path.GetFileNameWithoutExtension(pstrFileName) + "_" + DateTime.Now.ToString("dd-MMM-yyyy") + Path.GetExtension(pstrFileName);
+                mstrTempPathSaveLocalCopy = strPathName;
+
+                if (mblnIsServerDocument)
+                {
+                    if (File.Exists(strPathName))
+                    {
+                        File.Delete(strPathName);
+                    }
+                    mobjDocument.SaveAs(strPathName, nullObject, nullObject, nullObject, falseObject,
+                                                         nullObject, XlSaveAsAccessMode.xlNoChange,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                    AddTextWithoutOpen();
+                    if (File.Exists(pstrFolderID))
+                    {
+                        File.Delete(pstrFolderID);
+                    }
+
+                    mobjDocument.SaveAs(pstrFolderID, nullObject, nullObject, nullObject, falseObject,
+                                                         nullObject, XlSaveAsAccessMode.xlNoChange,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
+                                                       System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                }
+
+                blnLocalCopySaved = true;
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("ExcelDocument - SaveLocalCopy - " + ex.Message, LoggingLevel.DEBUG);
+                blnLocalCopySaved = false;
+            }
+            finally
+            {
+                mblnIsSaveRibbonClicked = false;
+            }
+            return blnLocalCopySaved;
+        }
+
+        private void FindLastRowColumn(Microsoft.Office.Interop.Excel.Worksheet myExcelWorksheet)
+        {
+            int lastUsedRow1 = myExcelWorksheet.Cells.Find("*", System.Reflection.Missing.Value,
+               System.Reflection.Missing.Value, System.Reflection.Missing.Value, Microsoft.Office.Interop.Excel.XlSearchOrder.xlByRows,
+               Microsoft.Office.Interop.Excel.XlSearchDirection.xlPrevious, false, System.Reflection.Missing.Value,
+               System.Reflection.Missing.Value).Row;
+
+
+            int lastUsedColumn = myExcelWorksheet.Cells.Find("*", System.Reflection.Missing.Value,
+                            System.Reflection.Missing.Value, System.Reflection.Missing.Value, Microsoft.Office.Interop.Excel.XlSearchOrder.xlByColumns,
+                            Microsoft.Office.Interop.Excel.XlSearchDirection.xlPrevious, false, System.Reflection.Missing.Value,
+                            System.Reflection.Missing.Value).Column;
+        }
+
+        private bool MergeLocalFile(string pobjFileToOpen)
+        {
+            string strPath = string.Empty;
+            bool retval = false;
+            try
+            {
+                object nullObject = System.Reflection.Missing.Value;
+                object falseObject = false;
+                Microsoft.Office.Interop.Excel.Application myExcelApplication = null;
+                Microsoft.Office.Interop.Excel.Workbook myExcelWorkbook = null;
+                myExcelApplication =
+                    new Microsoft.Office.Interop.Excel.Application();
+                myExcelApplication.Visible = false;
+
+                strPath = mstrTempPathSaveLocalCopy;
+                myExcelWorkbook = myExcelApplication.Workbooks.Open(
+                    pobjFileToOpen,
+                    nullObject, falseObject,
+                    nullObject, nullObject, nullObject,
+                    true, nullObject, nullObject,
+                    true, nullObject, nullObject,
+                    nullObject, nullObject, nullObject);
+
+                myExcelWorkbook.MergeWorkbook(strPath);
+                if (File.Exists(mobjProperties.LocalFileURL))
+                {
+                    System.IO.File.Delete(mobjProperties.LocalFileURL);
+                }
+
+                System.IO.File.Copy(pobjFileToOpen, mobjProperties.LocalFileURL);
+                mobjDocument = myExcelWorkbook;
+
+                myExcelWorkbook.Close(System.Reflection.Missing.Value,
+                                                  System.Reflection.Missing.Value,
+                                                  System.Reflection.Missing.Value);
+
+                myExcelApplication.Quit();
+
+                retval = true;
+            }
+            catch (Exception)
+            {
+                retval = false;
+            }
+            finally
+            {
+                if (File.Exists(strPath))
+                {
+                    File.Delete(strPath);
+                }
+            }
+            return retval;
+        }
+
+        private void OpenMergedAndlocalSavedFile(string pstrFilePath, DocumentProperties pobjOfficeDocument, System.Windows.Threading.Dispatcher pobjDispatcher)
+        {
+            OpenNewFileDelegate d = new OpenNewFileDelegate(OpenLocalCopy);
+            d.BeginInvoke(pstrFilePath, pobjOfficeDocument, null, null);
+        }
+       
+        private void OpenLocalCopy(string pstrPath, DocumentProperties pobjOfficeDocument)
+        {
+            mblnIsServerDocument = true;
+            mblnExcelOpenMerge = true;
+            mobjApplication.Open(pstrPath, pobjOfficeDocument);
+            mblnExcelOpenMerge = false;
+        }
+
+        public override bool Merge(string pstrFileToMerge, bool pblnIsReview, int pintVersionNo)
+        {
+            object nullObject = System.Reflection.Missing.Value;
+
+            mblnIsServerDocument = true;
+            if (mobjCustomTaskPane.Visible == true)
+            {
+                mblnTaskPaneOpenOnMerge = true;
+            }
+            try
+            {
+                if (SaveLocalCopy(mobjProperties.LocalFileURL, mobjProperties.FileName, mobjProperties.objSite))
+                {
+                    mblnIsMerged = true;
+                    if (MergeLocalFile(pstrFileToMerge))
+                    {
+                        OpenLocalCopy(mobjProperties.LocalFileURL, mobjProperties);
+               
+                        mobjProperties.VersionNo = pintVersionNo.ToString();
+
+                        mblnIsMerged = false;
+
+
+                        if (pblnIsReview)
+                        {
+                            mobjDocument.HighlightChangesOptions(XlHighlightChangesTime.xlNotYetReviewed, nullObject, nullObject);
+                            mobjDocument.HighlightChangesOnScreen = true;
+                        }
+
+                        UC_ExpanderControl.RefreshDocumentInformation();
+
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("ExcelDocument.cs -  Merge() - " + ex.Message, LoggingLevel.DEBUG);
+                return false;
+
+            }
+
+
+
+        }
+
+        public override void Close()
+        {
+            object saveChanges = true;
+            try
+            {
+                mobjDocument.Close(saveChanges, mobjMissing, mobjMissing);
+            }
+            catch (Exception ex)
+            {
+                Helper.WriteToLogFile("ExcelDocument.cs- Close() - " + ex.Message, LoggingLevel.DEBUG);
+            }
+        }
+
+        public override void Reload(int pintVersionNo)
+        {
+        }
+
+        private delegate void OpenMergedFilekDelegate(string pstrFileLocPath,
+                       DocumentProperties pobjOfficeDocument, Dispatcher pobjDispatcher);
+
+        private delegate void OpenNewFileDelegate(string pstrPath,
+                        DocumentProperties pobjOfficeDocument);
+    }
+}

@@ -1,0 +1,264 @@
+using System;
+using System.Xml.Serialization;
+using System.Windows.Forms;
+using System.Windows;
+using WelleRen;
+using Microsoft.Win32;
+using Microsoft.Office.Core;
+using Microsoft.Office.Tools;
+using Utility;
+using OfficeConnectUI.MSOffice;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace OfficeConnectUI.MSOffice
+{
+    public abstract class OfficeApplication
+    {
+        #region DataMembers
+        private delegate void FillTaskPaneDataDelegate();
+        public ApplicationType mobjApplicationType;
+        protected bool mblnIsServerDocument;
+        private delegate void GetNewCookiesDelegate();
+        public IRibbonUI CurrentRibbon = null;
+        
+        #endregion DataMembers
+
+        #region Public Routines
+        public Microsoft.Office.Tools.CustomTaskPane mobjCTPFactory;
+        public bool mblnISAlldocClose = false;
+        public abstract OfficeApplication Application
+        {
+            get;
+        }
+        public abstract OfficeDocument CurrentDocument
+        {
+            get;
+        }
+        public OfficeTaskPane mobjOfficeTaskPane = null;
+        public bool mblnIsOpenCalled = false;
+        public bool mblnIsSaveClick = false;
+        public bool mblnIsSaveLocalClicked = false;
+        public bool mblnIsFileFromRecentList = false;
+        public static bool mblnIsNetworkAvailable;
+        public static bool mblnIsOnlineMode;
+        private Serializer lobjSerializer;
+        private SettingsConfig lobjSettingsConfig;
+        public IAccessible mobjDocumentTab = null;
+
+        public OfficeApplication()
+        {
+            System.Net.NetworkInformation.NetworkChange.NetworkAvailabilityChanged += new System.Net.NetworkInformation.NetworkAvailabilityChangedEventHandler(NetworkChange_NetworkAvailabilityChanged);
+            //checking and assigning network status.
+            WelleRen.Connector.mblnIsNetWorkConnected = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+            WelleRen.MangoRequestWrapper.mblnIsNetWorkConnected = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+            WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
+            mblnIsNetworkAvailable = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+        }
+
+        void NetworkChange_NetworkAvailabilityChanged(object sender, System.Net.NetworkInformation.NetworkAvailabilityEventArgs e)
+        {
+            OfficeApplication.mblnIsNetworkAvailable = e.IsAvailable;
+            WelleRen.Connector.mblnIsNetWorkConnected = e.IsAvailable;
+            WelleRen.MangoRequestWrapper.mblnIsNetWorkConnected = e.IsAvailable;
+
+            lobjSerializer = new Utility.Serializer();
+            lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Utility.Helper.GetSettingsConfigFile());
+            if (this.mobjApplicationType == ApplicationType.Excel)
+            {
+                if (lobjSettingsConfig.MOCSettings.ExcelNoNetWorkState == "OnLine")
+                {
+                    OfficeApplication.mblnIsOnlineMode = true;
+                    WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
+                }
+                lobjSettingsConfig.MOCSettings.ExcelNoNetWorkState = string.Empty;
+            }
+            else if (this.mobjApplicationType == ApplicationType.Word)
+            {
+                if (lobjSettingsConfig.MOCSettings.WordNoNetWorkState == "OnLine")
+                {
+                    OfficeApplication.mblnIsOnlineMode = true;
+                    WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
+                }
+                lobjSettingsConfig.MOCSettings.WordNoNetWorkState = string.Empty;
+            }
+            else
+            {
+                if (lobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState == "OnLine")
+                {
+                    OfficeApplication.mblnIsOnlineMode = true;
+                    WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
+                }
+                lobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState = string.Empty;
+            }
+            lobjSerializer.SaveSettingsConfig(lobjSettingsConfig, Utility.Helper.GetSettingsConfigFile());
+
+            //set network image in all ribbons application
+            UpdateOnNetworkAvailability(e.IsAvailable);
+        }
+        public void UpdateOnNetworkAvailability(bool pblnNetWorkAvailable)
+        {
+            UpdateTimerStatus();
+            CurrentRibbon.InvalidateControl("tglbtnSocial");
+            CurrentRibbon.InvalidateControl("btnCoAuther");
+            CurrentRibbon.InvalidateControl("menuUpdate");
+            CurrentRibbon.InvalidateControl("btnSaveandPublish");
+            CurrentRibbon.InvalidateControl("btnSaveAs");
+            CurrentRibbon.InvalidateControl("btnOpen");
+
+            //enable menuOnlineOffline in ribbon.
+            CurrentRibbon.InvalidateControl("menuOnLineOffLine");
+
+            CurrentRibbon.InvalidateControl("btnOnLineOffLine");
+            CurrentRibbon.InvalidateControl("btnSettings");
+        }
+        public abstract void Open(string pstrFileURL, DocumentProperties pobjProperties);
+        public abstract void AddFirstDocument();
+        public abstract void UpdateTimerStatus();
+
+        public void FillTaskPaneData(OfficeDocument pobjOfficeDocument)
+        {
+            pobjOfficeDocument.FillTaskpaneData();
+        }
+
+        public void SetCustomTaskPaneVisibility(Microsoft.Office.Tools.CustomTaskPane pobjCustomTaskPane, bool pblIsVisible)
+        {
+            pobjCustomTaskPane.Width = 300;
+            pobjCustomTaskPane.Visible = pblIsVisible;
+        }
+
+        public void GetNewCookies()
+        {
+            FenroDorSites lobjFenroDorSites = null;
+            List<Site> llstSites = new List<Site>();
+            Connector lobjConnector;
+            string lintResponseCode = string.Empty;
+            try
+            {
+                lobjFenroDorSites = new FenroDorSites();
+                llstSites = lobjFenroDorSites.FillSiteCombo();
+                if (llstSites.Count > 0)
+                {
+                    lobjConnector = new Connector(llstSites[0].URL.Trim());
+                    DateTime StartDt1 = DateTime.Now;
+                    lobjConnector.Authenticate(llstSites[0].URL.Trim() + "/api/login.json", llstSites[0].UserID, llstSites[0].Password, out lintResponseCode);
+                    DateTime EndDt1 = DateTime.Now;
+                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (EndDt1 - StartDt1).ToString(), LoggingLevel.Debug);
+                    if (lintResponseCode != string.Empty)
+                    {
+                        lobjFenroDorSites.AddCookies(llstSites[0], lintResponseCode);
+                    }
+                }
+            }
+            catch (Exception lobjException)
+            {
+                Helper.WriteToLogFile("PPTRibbon.cs-  DisableRibbon " + lobjException.Message + ": :" + lobjException.StackTrace, LoggingLevel.Error);
+            }
+        }
+
+        public static void SetProgressBarStatus(string pstrUploadOrDownload, ProgressBarWindow pobjProgressBarWindow, int pintProgressPercentage, long[] plngarrProgressdata)
+        {
+            double ldbDecimalValue1 = 0;
+            double ldbDecimalValue2 = 0;
+            double ldbValue;
+            double ldbTotalBytes;
+            string lstrValue;
+            string lstrTotalBytes;
+            string lstrDecimalValue1 = string.Empty;
+            string lstrDecimalValue2 = string.Empty;
+
+            pobjProgressBarWindow.ProgressBar.Value = pintProgressPercentage;
+            if (plngarrProgressdata[1] < 1024)
+            {
+                lstrValue = " Bytes of ";
+                ldbValue = plngarrProgressdata[1];
+            }
+            else if (plngarrProgressdata[1] >= 1024 && plngarrProgressdata[1] < 1048576)
+            {
+                lstrValue = " KB of ";
+                ldbValue = plngarrProgressdata[1] / 1024;
+                ldbDecimalValue1 = plngarrProgressdata[1] % 1024;
+            }
+            else if (plngarrProgressdata[1] >= 1048576 && plngarrProgressdata[1] < 1073741824)
+            {
+                lstrValue = " MB of ";
+                ldbValue = plngarrProgressdata[1] / 1048576;
+                ldbDecimalValue1 = plngarrProgressdata[1] % 1048576;
+            }
+            else
+            {
+                lstrValue = " GB of ";
+                ldbValue = plngarrProgressdata[1] / 1073741824;
+                ldbDecimalValue1 = plngarrProgressdata[1] % 1073741824;
+            }
+
+            if (plngarrProgressdata[0] < 1024)
+            {
+                lstrTotalBytes = " Bytes";
+                ldbTotalBytes = plngarrProgressdata[0];
+            }
+            else if (plngarrProgressdata[0] >= 1024 && plngarrProgressdata[0] < 1048576)
+            {
+                lstrTotalBytes = " KB";
+                ldbTotalBytes = plngarrProgressdata[0] / 1024;
+                ldbDecimalValue2 = plngarrProgressdata[0] % 1024;
+            }
+            else if (plngarrProgressdata[0] >= 1048576 && plngarrProgressdata[0] < 1073741824)
+            {
+                lstrTotalBytes = " MB";
+                ldbTotalBytes = plngarrProgressdata[0] / 1048576;
+                ldbDecimalValue2 = plngarrProgressdata[0] % 1048576;
+            }
+            else
+            {
+                lstrTotalBytes = " GB";
+                ldbTotalBytes = plngarrProgressdata[0] / 1073741824;
+                ldbDecimalValue2 = plngarrProgressdata[0] % 1073741824;
+            }
+
+            if (ldbDecimalValue1.ToString().Length >= 2)
+            {
+                lstrDecimalValue1 = ldbDecimalValue1.ToString().Substring(0, 2);
+            }
+            else
+            {
+                lstrDecimalValue1 = ldbDecimalValue1.ToString();
+            }
+            if (ldbDecimalValue2.ToString().Length >= 2)
+            {
+                lstrDecimalValue2 = ldbDecimalValue2.ToString().Substring(0, 2);
+            }
+            else
+            {
+                lstrDecimalValue2 = ldbDecimalValue2.ToString();
+            }
+            pobjProgressBarWindow.ProgressStatus.Text = string.Format("{0} {1}.{2} {3}{4}.{5}{6}", pstrUploadOrDownload, ldbValue, lstrDecimalValue1, lstrValue, ldbTotalBytes, lstrDecimalValue2, lstrTotalBytes);
+        }
+
+        public void InitializeRibbonTab(string pstrRibbonName)
+        {
+            IAccessible lobjDialogBox = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle((IntPtr)RibbonAccessibility.MSAAHelper.GetForegroundWindow());
+            IAccessible lobjPanelDialog = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjDialogBox, new Regex("Ribbon"), "property page", false);
+            IAccessible[] laaoWindow = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjPanelDialog, new Regex("Ribbon Tabs"), "page tab list", true));
+            foreach (IAccessible list in laaoWindow)
+            {
+                if (list.accChildCount > 0)
+                {
+                    IAccessible[] ilst = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(list);
+                    foreach (IAccessible il in ilst)
+                    {
+                        string lstrState = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)il.get_accState(RibbonAccessibility.MSAAHelper.GetCurrentChildID(il)));
+                        if (lstrState.Contains("invisible") == false)
+                        {
+                            if (il.get_accName(0) == pstrRibbonName)
+                            {
+                                mobjDocumentTab = il;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        #endregion public Routines
+    }
+}

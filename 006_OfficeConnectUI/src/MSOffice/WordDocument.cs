@@ -1,0 +1,314 @@
+using System;
+using System.Linq;
+using System.Windows;
+using Microsoft.Office.Interop.Word;
+using System.Windows.Forms;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Utility;
+using System.IO;
+
+namespace OfficeConnectUI.MSOffice 
+{
+        public class WordDocument : OfficeDocument
+        {
+            private Microsoft.Office.Interop.Word.Document mobjDocument;
+            private object mobjMissing = System.Reflection.Missing.Value;
+
+            public void InitializeDocument()
+            {
+                mobjCustomTaskPane = mobjApplication.mobjCTPFactory;
+                mobjOfficeTaskPaneControl = mobjApplication.mobjOfficeTaskPane;
+
+                InitializeCustomTaskPane();
+            }
+
+            private void mobjDocEvents_Close()
+            {
+                try
+                {
+                    if (mblnIsServerDocument && Utility.Helper.mblnIsOverwriteLocalVersionRibbonClick == false)
+                    {
+                        EndCoAuthorSession();
+                    }
+                    else if (Utility.Helper.mblnIsOverwriteLocalVersionRibbonClick == true)
+                    {
+                        if (mobjTimer != null)
+                        { mobjTimer.Stop(); }
+                    }
+
+                    ((WordApplication)this.mobjApplication).CurrentDocument.mobjCustomTaskPane.Visible = false;
+                    ((WordApplication)this.mobjApplication).RemoveDocument(mobjDocument);
+
+                    if (((WordApplication)this.mobjApplication).mobjDocuments.Count <= 1)
+                    {
+                        ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("tglbtnSocial");
+                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnCoAuther");
+                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("menuUpdate");
+                      ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnSaveandPublish");
+                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnSaveAs");
+                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnSaveLocal"); 
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Helper.WriteToLogFile("WordDocument.cs -  mobjDocEvents_Close " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.DEBUG);
+                }
+
+            }
+
+            public override bool Preview(Object pobjFileToOpen, string pstrTempXPS)
+            {
+                object Nothing = System.Reflection.Missing.Value;
+                object oTrue = true, oFalse = false;
+                object objPath = mobjProperties.LocalFileURL;
+
+                try
+                {
+
+                    Microsoft.Office.Interop.Word.Application myWordApplication =
+                        new Microsoft.Office.Interop.Word.Application();
+
+                    myWordApplication.Visible = false;
+
+                    Microsoft.Office.Interop.Word.Document objSectorDocument =
+                        myWordApplication.Documents.Open(ref objPath, ref Nothing, ref oTrue,
+                                                           ref oFalse, ref Nothing, ref Nothing,
+                                                           ref Nothing, ref Nothing, ref Nothing,
+                                                           ref Nothing, ref Nothing, ref oFalse,
+                                                           ref Nothing, ref Nothing, ref Nothing,
+                                                           ref Nothing);
+
+                    Microsoft.Office.Interop.Word.Document objXPSDocument =
+                      myWordApplication.Documents.Open(ref pobjFileToOpen, ref Nothing, ref oFalse,
+                                                         ref oFalse, ref Nothing, ref Nothing,
+                                                         ref Nothing, ref Nothing, ref Nothing,
+                                                         ref Nothing, ref Nothing, ref oFalse,
+                                                         ref Nothing, ref Nothing, ref Nothing,
+                                                         ref Nothing);
+
+                    Microsoft.Office.Interop.Word.Document objMergedDocument =
+                        myWordApplication.MergeDocuments(objSectorDocument, objXPSDocument,
+                        WdCompareDestination.wdCompareDestinationNew,
+                        WdGranularity.wdGranularityWordLevel, true,
+                                           true, true, true,
+                                           true, true,
+                                           true, true,
+                                           true, true,
+                                           string.Empty, string.Empty,
+                                           WdMergeFormatFrom.wdMergeFormatFromRevised);
+
+                    object objTempXPS = pstrTempXPS;
+                    object intformatxps = Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatXPS;
+                    objMergedDocument.SaveAs(ref objTempXPS, ref intformatxps, ref Nothing, ref Nothing, ref Nothing,
+                                               ref Nothing, ref oFalse, ref Nothing, ref Nothing,
+                                               ref Nothing, ref Nothing, ref Nothing, ref Nothing,
+                                               ref Nothing, ref Nothing, ref Nothing);
+
+                    object objSaveChanges = System.Reflection.Missing.Value;
+                    object objOriginalFormat = System.Reflection.Missing.Value;
+                    object objRouteDocument = System.Reflection.Missing.Value;
+                    objXPSDocument.Close(ref objSaveChanges, ref objOriginalFormat, ref objRouteDocument);
+
+
+                    object objSaveChanges1 = System.Reflection.Missing.Value;
+                    object objOriginalFormat1 = System.Reflection.Missing.Value;
+                    object objRouteDocument1 = System.Reflection.Missing.Value;
+                    objSectorDocument.Close(ref objSaveChanges1, ref objOriginalFormat1, ref objRouteDocument1);
+
+                    objMergedDocument.Close(ref oFalse, ref Nothing, ref Nothing);
+
+                    System.IO.File.Delete(pobjFileToOpen.ToString());
+
+                    object objSaveChanges11 = System.Reflection.Missing.Value;
+                    object objOriginalFormat11 = System.Reflection.Missing.Value;
+                    object objRouteDocument11 = System.Reflection.Missing.Value;
+                    myWordApplication.Quit(ref objSaveChanges11, ref objOriginalFormat11, ref objRouteDocument11);
+
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    Helper.WriteToLogFile("XPSDocumentViewer.cs -  Window_Loaded " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.DEBUG);
+                    return false;
+                }
+            }
+
+            public override bool Save(string pstrFolderID, string pstrFileName, Site pobjSite,
+                                                                ref System.ComponentModel.BackgroundWorker pobjBackgroundWorker)
+            {
+                mblnIsSaveRibbonClicked = true;
+                Object pathName = null;
+
+
+                string strFolderID = string.Empty;
+                string strResponse = string.Empty;
+                try
+                {
+                    if (pstrFileName == string.Empty)
+                    {
+                        pstrFileName = mobjProperties.FileName;
+                    }
+
+                    if (pstrFolderID.Trim() != string.Empty)
+                    {
+                        strFolderID = pstrFolderID;
+                    }
+                    else
+                    {
+                        strFolderID = mobjProperties.LastFolderID;
+                    }
+
+                    mstrLastFolderID = strFolderID;
+
+                    object filename = Helper.GetDirectoryPath(pobjSite.Name, strFolderID) + "\\" + pstrFileName;
+                    pathName = Helper.GetDirectoryPath(pobjSite.Name, strFolderID) + "\\_" + DateTime.Now.ToString("dd-MMM-yyyy") + "_" + pstrFileName;
+
+                    object objTargetPath = System.Reflection.Missing.Value;
+                    object str = false;
+
+                    if (File.Exists(pathName.ToString()))
+                    {
+                        File.Delete(pathName.ToString());
+                    }
+
+                    mobjDocument.SaveAs(ref pathName, ref objTargetPath, ref objTargetPath,
+                                                                          ref objTargetPath, ref objTargetPath,
+                                                                          ref objTargetPath, ref str,
+                                                                          ref objTargetPath, ref objTargetPath,
+                                                                          ref objTargetPath, ref objTargetPath,
+                                                                          ref objTargetPath, ref objTargetPath,
+                                                                          ref objTargetPath, ref objTargetPath,
+                                                                          ref objTargetPath);
+
+
+                    if (File.Exists(filename.ToString()))
+                    {
+                        File.Delete(filename.ToString());
+                    }
+
+                    mobjDocument.SaveAs(ref filename, ref objTargetPath, ref objTargetPath,
+                                                            ref objTargetPath, ref objTargetPath,
+                                                            ref objTargetPath, ref str,
+                                                            ref objTargetPath, ref objTargetPath,
+                                                            ref objTargetPath, ref objTargetPath,
+                                                            ref objTargetPath, ref objTargetPath,
+                                                            ref objTargetPath, ref objTargetPath,
+                                                            ref objTargetPath);
+
+                    strResponse = UploadFile(pstrFolderID, pathName.ToString(), filename.ToString(), pstrFileName, pobjSite,
+                                                                                   ref pobjBackgroundWorker);
+
+                    if (strResponse == "200")
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Helper.WriteToLogFile("WordDocument.cs-  Save() -  " + ex.Message, LoggingLevel.DEBUG);
+
+                    return false;
+                }
+                finally
+                {
+                    mblnIsSaveRibbonClicked = false;
+                    try
+                    {
+                        File.Delete(pathName.ToString().Trim());
+                    }
+                    catch (Exception)
+                    { }
+                }
+
+            }
+
+            public override bool Merge(string pstrFileToMerge, bool pblnIsReview, int pintVersionNo)
+            {
+                object nullObject = System.Reflection.Missing.Value;
+
+                object pathToOpen = true, readOnly = false;
+                object pathToMergewith = pstrFileToMerge;
+                try
+                {
+                    Microsoft.Office.Interop.Word.Application sourceDoc = mobjDocument.Application;
+
+
+                    Microsoft.Office.Interop.Word.Document targetDoc =
+                        sourceDoc.Documents.Open(ref pathToMergewith, ref nullObject, ref pathToOpen,
+                                                  ref readOnly, ref nullObject, ref nullObject,
+                                                   ref nullObject, ref nullObject, ref nullObject,
+                                                   ref nullObject, ref nullObject, ref readOnly,
+                                                   ref nullObject, ref nullObject, ref nullObject,
+                                                   ref nullObject);
+                    if (pblnIsReview)
+                    {
+                        mobjDocument.TrackRevisions = true;
+                    }
+
+                    Microsoft.Office.Interop.Word.Document mergedDoc =
+                        sourceDoc.MergeDocuments(mobjDocument, targetDoc, Microsoft.Office.Interop.Word.WdCompareDestination.wdCompareDestinationOriginal,
+                                                 WdGranularity.wdGranularityWordLevel, true, true,
+                                                 true, true, true, true, true, true,
+                                                 true, true, string.Empty, string.Empty,
+                                                 WdMergeFormatFrom.wdMergeFormatFromRevised);
+                    if (pblnIsReview == false)
+                    {
+                        mobjDocument.AcceptAllRevisions();
+                        mobjDocument.ShowRevisions = false;
+                    }
+
+                    object saveChanges = System.Reflection.Missing.Value;
+                    object originalFormat = System.Reflection.Missing.Value;
+                    object routeDocument = System.Reflection.Missing.Value;
+                    targetDoc.Close(ref saveChanges, ref originalFormat,
+                                                ref routeDocument);
+
+
+
+                    mobjProperties.VersionNo = pintVersionNo.ToString();
+
+
+                    UC_ExpanderControl.RefreshDocumentInformation();
+                    mobjDocument.Activate();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    Utility.Helper.WriteToLogFile("WordDocument.cs-  Merge() -  " + ex.Message, LoggingLevel.DEBUG);
+                    return false;
+                }
+            }
+
+
+            public override void Close()
+            {
+                try
+                {
+                    object saveChanges = Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges;
+                    object originalFormat = mobjMissing;
+                    object routeDocument = mobjMissing;
+                    mobjDocument.Close(ref saveChanges, ref originalFormat, ref routeDocument);
+                }
+                catch (Exception ex)
+                {
+                    Utility.Helper.WriteToLogFile("WordDocument.cs- Close() - " + ex.Message, LoggingLevel.DEBUG);
+                }
+            }
+
+            public override void Reload(int pintVersionNo)
+            {
+                try
+                {
+                    mobjDocument.Reload();
+                    mobjProperties.VersionNo = pintVersionNo.ToString();
+                }
+                catch (Exception)
+                { }
+            }
+        }
+    }

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace OfficeConnectUI.UserControls
+{
+    /// <summary>
+    /// Interaction logic for UC_BreadcrumbInActiveLink.xaml
+    /// </summary>
+    public partial class UC_BreadcrumbInActiveLink : UserControl
+    {
+        public UC_BreadcrumbInActiveLink()
+        {
+            InitializeComponent();
+        }
+    }
+}
