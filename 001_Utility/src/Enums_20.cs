@@ -94,6 +94,23 @@ namespace Utility
         /// <summary>
         /// DEBUG - Needed for debugging.
         /// </summary>
-        Debug = 6
+        Debug = 6,
+
+        // Names the callers log with; Helper.WriteToLogFile always writes Fatal, Errors, Warning,
+        // Error, ERROR, Critical, Mandatory and Exception, the rest only with detailed logging on.
+        Error = 7,
+        ERROR = 8,
+        Critical = 9,
+        Mandatory = 10,
+        Exception = 11,
+        Level3 = 12,
+        Level4 = 13,
+        Info = 14,
+        DEBUG = 15,
+        EndUser = 16,
+        Stage = 17,
+        All = 18,
+        Detail = 19,
+        Verbose = 20
     }
 }
