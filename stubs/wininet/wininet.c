@@ -51,7 +51,11 @@ static int wait_for(int fd, short events)
     pfd.fd = fd;
     pfd.events = events;
     pfd.revents = 0;
-    return poll(&pfd, 1, CHECK_TIMEOUT_MS) == 1 && (pfd.revents & events);
+    int ready;
+    /* Mono's runtime signals its threads (EINTR): wait again. */
+    while ((ready = poll(&pfd, 1, CHECK_TIMEOUT_MS)) < 0 && errno == EINTR)
+        ;
+    return ready == 1 && (pfd.revents & events);
 }
 
 /* Connects with a time limit; returns the socket or -1. */
