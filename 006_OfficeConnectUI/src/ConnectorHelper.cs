@@ -6,7 +6,7 @@ namespace OfficeConnectUI
     public class ConnectorHelper
     {
         public static string mstrResult = string.Empty;
-        public static void ShowMessage(string pstrMessage, string pstrWindowTitle, string pstrButtonCaption, string pstrImagePath, Window pobjParentWindow)
+        public static void ShowMessage(string pstrMessage, string pstrWindowTitle, string pstrButtonCaption, string pstrImagePath, Window pobjParentWindow = null)
         {
             try
             {

@@ -15,7 +15,6 @@ using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 using OfficeConnectUI.MSOffice;
 using ExcelInterop  =Microsoft.Office.Interop.Excel;
 using OfficeConnectUI.UserControls;
-using OfficeConnectUI.UtilityClasses;
 using System.ComponentModel;
 
 namespace OfficeConnectUI

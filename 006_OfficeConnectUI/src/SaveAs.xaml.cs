@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using OfficeConnectUI.UserControls;
 using Utility;
-using OfficeConnectUI.LocResources;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
 

@@ -85,18 +85,11 @@ namespace Microsoft.Office.Core
     /// <summary>The host's file dialog (the PowerPoint add-in uses its Save As form).</summary>
     public class FileDialog
     {
-        private readonly MsoFileDialogType mobjType;
         private readonly FileDialogSelectedItems mobjSelectedItems = new FileDialogSelectedItems();
 
         internal FileDialog(MsoFileDialogType pobjType)
         {
-            mobjType = pobjType;
             InitialFileName = string.Empty;
-        }
-
-        public MsoFileDialogType DialogType
-        {
-            get { return mobjType; }
         }
 
         public string InitialFileName { get; set; }
@@ -127,11 +120,6 @@ namespace Microsoft.Office.Core
 
         internal FileDialogSelectedItems()
         {
-        }
-
-        public int Count
-        {
-            get { return mlstItems.Count; }
         }
 
         public string Item(int Index)

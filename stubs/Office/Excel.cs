@@ -183,7 +183,7 @@ namespace Microsoft.Office.Interop.Excel
     }
 
     /// <summary>The open workbooks of an Excel application.</summary>
-    public class Workbooks : IEnumerable
+    public class Workbooks
     {
         private readonly Application mobjApplication;
         private readonly List<Workbook> mlstWorkbooks = new List<Workbook>();
@@ -198,29 +198,10 @@ namespace Microsoft.Office.Interop.Excel
             get { return mlstWorkbooks.Count; }
         }
 
-        /// <summary>1-based, or by the workbook's name.</summary>
+        /// <summary>1-based.</summary>
         public Workbook this[object Index]
         {
-            get
-            {
-                if (Index is string)
-                {
-                    foreach (Workbook lobjWorkbook in mlstWorkbooks)
-                    {
-                        if (string.Equals(lobjWorkbook.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
-                        {
-                            return lobjWorkbook;
-                        }
-                    }
-                    throw new COMException("Subscript out of range");
-                }
-                return mlstWorkbooks[Convert.ToInt32(Index) - 1];
-            }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return mlstWorkbooks.ToArray().GetEnumerator();
+            get { return mlstWorkbooks[Convert.ToInt32(Index) - 1]; }
         }
 
         /// <summary>Opens the file (reading it), or returns the workbook already open for it; raises WorkbookOpen.</summary>
@@ -230,7 +211,7 @@ namespace Microsoft.Office.Interop.Excel
             [Optional] object Editable, [Optional] object Notify, [Optional] object Converter,
             [Optional] object AddToMru, [Optional] object Local, [Optional] object CorruptLoad)
         {
-            string lstrFullName = System.IO.Path.GetFullPath(Filename);
+            string lstrFullName = HostFile.FullPath(Filename);
             foreach (Workbook lobjOpen in mlstWorkbooks)
             {
                 if (string.Equals(lobjOpen.FullName, lstrFullName, StringComparison.OrdinalIgnoreCase))
@@ -406,7 +387,7 @@ namespace Microsoft.Office.Interop.Excel
         public void MergeWorkbook(object Filename)
         {
             CheckOpen();
-            mobjFile.Content = System.IO.File.ReadAllBytes(System.IO.Path.GetFullPath(Convert.ToString(Filename)));
+            mobjFile.Content = System.IO.File.ReadAllBytes(HostFile.FullPath(Convert.ToString(Filename)));
             Saved = false;
         }
 

@@ -15,11 +15,7 @@ namespace Microsoft.Office
         /// <summary>Reads the file at the path; throws FileNotFoundException as the host does for a missing file.</summary>
         internal static HostFile Open(string pstrPath)
         {
-            if (string.IsNullOrEmpty(pstrPath))
-            {
-                throw new ArgumentException("No file name was given.");
-            }
-            string lstrFullName = System.IO.Path.GetFullPath(pstrPath);
+            string lstrFullName = FullPath(pstrPath);
             HostFile lobjFile = new HostFile();
             lobjFile.mbytContent = File.ReadAllBytes(lstrFullName);
             lobjFile.mstrFullName = lstrFullName;
@@ -56,13 +52,13 @@ namespace Microsoft.Office
 
         internal string Name
         {
-            get { return mstrFullName == null ? UntitledName : System.IO.Path.GetFileName(mstrFullName); }
+            get { return mstrFullName == null ? UntitledName : mstrFullName.Substring(LastSeparator(mstrFullName) + 1); }
         }
 
         /// <summary>The folder of the file; empty while the document was never saved, as in the host.</summary>
         internal string Path
         {
-            get { return mstrFullName == null ? string.Empty : System.IO.Path.GetDirectoryName(mstrFullName); }
+            get { return mstrFullName == null ? string.Empty : Folder(mstrFullName); }
         }
 
         /// <summary>Writes the contents back to the document's own file.</summary>
@@ -78,8 +74,8 @@ namespace Microsoft.Office
         /// <summary>Writes the contents to the path; the document then belongs to that file.</summary>
         internal void SaveAs(string pstrPath)
         {
-            string lstrFullName = System.IO.Path.GetFullPath(pstrPath);
-            string lstrFolder = System.IO.Path.GetDirectoryName(lstrFullName);
+            string lstrFullName = FullPath(pstrPath);
+            string lstrFolder = Folder(lstrFullName);
             if (!string.IsNullOrEmpty(lstrFolder) && !Directory.Exists(lstrFolder))
             {
                 throw new DirectoryNotFoundException("The folder '" + lstrFolder + "' does not exist.");
@@ -91,7 +87,41 @@ namespace Microsoft.Office
         /// <summary>Writes a copy of the contents to the path without changing the document's own file.</summary>
         internal void ExportTo(string pstrPath)
         {
-            File.WriteAllBytes(System.IO.Path.GetFullPath(pstrPath), mbytContent);
+            File.WriteAllBytes(FullPath(pstrPath), mbytContent);
+        }
+
+        /// <summary>
+        /// The full name of a file as the host reports it: a rooted path is kept as written (the add-ins
+        /// compare it with their own strings, which may use '\' on any system); a relative one is made full.
+        /// </summary>
+        internal static string FullPath(string pstrPath)
+        {
+            if (string.IsNullOrEmpty(pstrPath))
+            {
+                throw new ArgumentException("No file name was given.");
+            }
+            return System.IO.Path.IsPathRooted(pstrPath) ? pstrPath : System.IO.Path.GetFullPath(pstrPath);
+        }
+
+        /// <summary>The folder part of a full name, splitting at '\' or '/'.</summary>
+        internal static string Folder(string pstrFullName)
+        {
+            int lintIndex = LastSeparator(pstrFullName);
+            if (lintIndex < 0)
+            {
+                return string.Empty;
+            }
+            // A root keeps its separator ("C:\", "/").
+            if (lintIndex == 0 || (lintIndex == 2 && pstrFullName[1] == ':'))
+            {
+                return pstrFullName.Substring(0, lintIndex + 1);
+            }
+            return pstrFullName.Substring(0, lintIndex);
+        }
+
+        private static int LastSeparator(string pstrPath)
+        {
+            return pstrPath.LastIndexOfAny(new char[] { '\\', '/' });
         }
 
         /// <summary>Asks the user for a file name with a Save As dialog; null when cancelled.</summary>
@@ -101,8 +131,8 @@ namespace Microsoft.Office
             {
                 if (!string.IsNullOrEmpty(pstrInitialFileName))
                 {
-                    lobjDialog.FileName = System.IO.Path.GetFileName(pstrInitialFileName);
-                    string lstrFolder = System.IO.Path.GetDirectoryName(pstrInitialFileName);
+                    lobjDialog.FileName = pstrInitialFileName.Substring(LastSeparator(pstrInitialFileName) + 1);
+                    string lstrFolder = Folder(pstrInitialFileName);
                     if (!string.IsNullOrEmpty(lstrFolder))
                     {
                         lobjDialog.InitialDirectory = lstrFolder;

@@ -44,7 +44,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         ppAlertsAll = 2
     }
 
-    /// <summary>PowerPoint: the open presentations and the file dialog.</summary>
+    /// <summary>PowerPoint: the open presentations and the file dialog. PresentationBeforeSave and PresentationSave are both raised before a presentation is written, as in PowerPoint.</summary>
     public class Application : EApplication_Event
     {
         private readonly Presentations mobjPresentations;
@@ -101,15 +101,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
         }
 
-        /// <summary>Closes every presentation without saving and ends the application.</summary>
-        public void Quit()
-        {
-            foreach (Presentation lobjPresentation in mobjPresentations.Snapshot())
-            {
-                lobjPresentation.Close();
-            }
-        }
-
         internal string NextUntitledName()
         {
             mintUntitled++;
@@ -135,12 +126,12 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             bool lblnCancel = false;
             if (PresentationBeforeSave != null) PresentationBeforeSave(pobjPresentation, ref lblnCancel);
-            return !lblnCancel;
-        }
-
-        internal void OnSaved(Presentation pobjPresentation)
-        {
+            if (lblnCancel)
+            {
+                return false;
+            }
             if (PresentationSave != null) PresentationSave(pobjPresentation);
+            return true;
         }
 
         internal void OnClose(Presentation pobjPresentation)
@@ -172,7 +163,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     }
 
     /// <summary>The open presentations of a PowerPoint application.</summary>
-    public class Presentations : IEnumerable
+    public class Presentations
     {
         private readonly Application mobjApplication;
         private readonly List<Presentation> mlstPresentations = new List<Presentation>();
@@ -187,29 +178,10 @@ namespace Microsoft.Office.Interop.PowerPoint
             get { return mlstPresentations.Count; }
         }
 
-        /// <summary>1-based, or by the presentation's name.</summary>
+        /// <summary>1-based.</summary>
         public Presentation this[object Index]
         {
-            get
-            {
-                if (Index is string)
-                {
-                    foreach (Presentation lobjPresentation in mlstPresentations)
-                    {
-                        if (string.Equals(lobjPresentation.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
-                        {
-                            return lobjPresentation;
-                        }
-                    }
-                    throw new COMException("Presentations (unknown member) : Integer out of range.");
-                }
-                return mlstPresentations[Convert.ToInt32(Index) - 1];
-            }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return mlstPresentations.ToArray().GetEnumerator();
+            get { return mlstPresentations[Convert.ToInt32(Index) - 1]; }
         }
 
         /// <summary>Opens the file (reading it); raises PresentationOpen and AfterPresentationOpen.</summary>
@@ -236,11 +208,6 @@ namespace Microsoft.Office.Interop.PowerPoint
             return lobjPresentation;
         }
 
-        internal List<Presentation> Snapshot()
-        {
-            return new List<Presentation>(mlstPresentations);
-        }
-
         internal void Remove(Presentation pobjPresentation)
         {
             mlstPresentations.Remove(pobjPresentation);
@@ -260,7 +227,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         {
             mobjApplication = pobjApplication;
             mobjFile = pobjFile;
-            mobjWindow = new DocumentWindow(this);
+            mobjWindow = new DocumentWindow();
             Saved = MsoTriState.msoTrue;
         }
 
@@ -298,7 +265,7 @@ namespace Microsoft.Office.Interop.PowerPoint
             get { return mobjWindow; }
         }
 
-        /// <summary>Writes the presentation to its file (a never-saved one goes to the Documents folder under its name); raises PresentationBeforeSave and PresentationSave.</summary>
+        /// <summary>Writes the presentation to its file (a never-saved one goes to the Documents folder under its name); raises PresentationBeforeSave and PresentationSave first.</summary>
         public void Save()
         {
             CheckOpen();
@@ -315,10 +282,9 @@ namespace Microsoft.Office.Interop.PowerPoint
                 mobjFile.SaveAs(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), mobjFile.Name + ".pptx"));
             }
             Saved = MsoTriState.msoTrue;
-            mobjApplication.OnSaved(this);
         }
 
-        /// <summary>Writes the presentation to FileName, which it then belongs to; raises PresentationBeforeSave and PresentationSave.</summary>
+        /// <summary>Writes the presentation to FileName, which it then belongs to; raises PresentationBeforeSave and PresentationSave first.</summary>
         public void SaveAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault,
             MsoTriState EmbedTrueTypeFonts = MsoTriState.msoTriStateMixed)
         {
@@ -329,7 +295,6 @@ namespace Microsoft.Office.Interop.PowerPoint
             }
             mobjFile.SaveAs(FileName);
             Saved = MsoTriState.msoTrue;
-            mobjApplication.OnSaved(this);
         }
 
         /// <summary>Closes the presentation without saving; raises PresentationClose.</summary>
@@ -351,7 +316,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         public void Merge(string Path)
         {
             CheckOpen();
-            mbytMergedContent = System.IO.File.ReadAllBytes(System.IO.Path.GetFullPath(Path));
+            mbytMergedContent = System.IO.File.ReadAllBytes(HostFile.FullPath(Path));
         }
 
         public void AcceptAll()
@@ -382,18 +347,15 @@ namespace Microsoft.Office.Interop.PowerPoint
     /// <summary>The window of a presentation.</summary>
     public class DocumentWindow : Microsoft.Office.Tools.IHostWindow
     {
-        private readonly Presentation mobjPresentation;
-
-        internal DocumentWindow(Presentation pobjPresentation)
+        internal DocumentWindow()
         {
-            mobjPresentation = pobjPresentation;
         }
 
-        public Presentation Presentation
+        bool Microsoft.Office.Tools.IHostWindow.IsClosed
         {
-            get { return mobjPresentation; }
+            get { return IsClosed; }
         }
 
-        public bool IsClosed { get; internal set; }
+        internal bool IsClosed { get; set; }
     }
 }

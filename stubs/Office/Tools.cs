@@ -128,7 +128,7 @@ namespace Microsoft.Office.Tools
     }
 
     /// <summary>The add-in's task panes (index 0-based).</summary>
-    public sealed class CustomTaskPaneCollection : IEnumerable<CustomTaskPane>, IDisposable, ISupportInitialize
+    public sealed class CustomTaskPaneCollection : IDisposable, ISupportInitialize
     {
         private readonly List<CustomTaskPane> mlstPanes = new List<CustomTaskPane>();
 
@@ -177,16 +177,6 @@ namespace Microsoft.Office.Tools
             CustomTaskPane lobjPane = mlstPanes[index];
             mlstPanes.RemoveAt(index);
             lobjPane.Dispose();
-        }
-
-        public IEnumerator<CustomTaskPane> GetEnumerator()
-        {
-            return mlstPanes.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return mlstPanes.GetEnumerator();
         }
 
         public void BeginInit()
@@ -262,7 +252,7 @@ namespace Microsoft.Office.Tools
     /// InitializeDataBindings and FinishInitialization when it loads the add-in (FinishInitialization
     /// raises Startup through OnStartup), RequestService for the ribbon, and OnShutdown (raises Shutdown) when it unloads it.
     /// </summary>
-    public abstract class AddInBase : IStartup, ISupportInitialize, IDisposable
+    public abstract class AddInBase : IStartup, ISupportInitialize
     {
         private readonly Factory mobjFactory;
         private readonly IServiceProvider mobjServiceProvider;
@@ -356,10 +346,6 @@ namespace Microsoft.Office.Tools
         }
 
         public void EndInit()
-        {
-        }
-
-        public void Dispose()
         {
         }
 

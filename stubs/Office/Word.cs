@@ -297,25 +297,10 @@ namespace Microsoft.Office.Interop.Word
             get { return mlstDocuments.Count; }
         }
 
-        /// <summary>1-based, or by the document's name or full name.</summary>
+        /// <summary>1-based.</summary>
         public Document this[object Index]
         {
-            get
-            {
-                if (Index is string)
-                {
-                    foreach (Document lobjDocument in mlstDocuments)
-                    {
-                        if (string.Equals(lobjDocument.Name, (string)Index, StringComparison.OrdinalIgnoreCase) ||
-                            string.Equals(lobjDocument.FullName, (string)Index, StringComparison.OrdinalIgnoreCase))
-                        {
-                            return lobjDocument;
-                        }
-                    }
-                    throw new COMException("The requested member of the collection does not exist.");
-                }
-                return mlstDocuments[Convert.ToInt32(Index) - 1];
-            }
+            get { return mlstDocuments[Convert.ToInt32(Index) - 1]; }
         }
 
         public IEnumerator GetEnumerator()
@@ -331,7 +316,7 @@ namespace Microsoft.Office.Interop.Word
             ref object DocumentDirection, ref object NoEncodingDialog, ref object XMLTransform)
         {
             string lstrPath = Convert.ToString(HostFile.Arg(FileName, null));
-            string lstrFullName = System.IO.Path.GetFullPath(lstrPath);
+            string lstrFullName = HostFile.FullPath(lstrPath);
             foreach (Document lobjOpen in mlstDocuments)
             {
                 if (string.Equals(lobjOpen.FullName, lstrFullName, StringComparison.OrdinalIgnoreCase))
@@ -356,7 +341,7 @@ namespace Microsoft.Office.Interop.Word
         internal Document AddNew(byte[] pbytContent, bool pblnRaiseNew)
         {
             Document lobjDocument = new Document(mobjApplication, HostFile.CreateNew(mobjApplication.NextUntitledName(), pbytContent));
-            lobjDocument.Saved = !pblnRaiseNew ? false : true;
+            lobjDocument.Saved = pblnRaiseNew;
             mlstDocuments.Add(lobjDocument);
             mobjApplication.OnOpened(lobjDocument, true);
             return lobjDocument;
@@ -390,7 +375,7 @@ namespace Microsoft.Office.Interop.Word
         {
             mobjApplication = pobjApplication;
             mobjFile = pobjFile;
-            mobjWindow = new Window(this);
+            mobjWindow = new Window();
             Saved = true;
         }
 
@@ -539,19 +524,16 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>The window of a document.</summary>
     public class Window : IHostWindow
     {
-        private readonly Document mobjDocument;
-
-        internal Window(Document pobjDocument)
+        internal Window()
         {
-            mobjDocument = pobjDocument;
         }
 
-        public Document Document
+        bool IHostWindow.IsClosed
         {
-            get { return mobjDocument; }
+            get { return IsClosed; }
         }
 
-        public bool IsClosed { get; internal set; }
+        internal bool IsClosed { get; set; }
     }
 
     /// <summary>Word's built-in dialogs by kind.</summary>

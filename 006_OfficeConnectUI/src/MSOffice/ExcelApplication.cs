@@ -7,12 +7,10 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Threading;
-using OfficeConnectUI.ConnectorUI;
 using OfficeUtility;
 using Microsoft.Office.Core;
 using OfficeConnectUI.MSOffice;
 using Microsoft.Office.Interop.Excel;
-using OfficeConnectUI.MSOfficeExcel;
 using System.ComponentModel;
 using System.Threading;
 
@@ -35,6 +33,19 @@ namespace OfficeConnectUI.MSOffice
         Utility.Site mobjSite;
 
         #endregion
+
+        public ExcelApplication(Microsoft.Office.Interop.Excel.Application pobjExcelApplication)
+        {
+            mobjExcelApplication = pobjExcelApplication;
+            mobjApplicationType = ApplicationType.Excel;
+            mobjDocuments = new Dictionary<Microsoft.Office.Interop.Excel.Workbook, ExcelDocument>();
+            mobjExcelApplication.WorkbookActivate += mobjExcelApplication_WorkbookActivate;
+            mobjExcelApplication.WorkbookDeactivate += mobjExcelApplication_WorkbookDeactivate;
+            mobjExcelApplication.WorkbookBeforeClose += mobjExcelApplication_WorkbookBeforeClose;
+            mobjExcelApplication.WorkbookBeforeSave += mobjExcelApplication_WorkbookBeforeSave;
+            mobjExcelApplication.NewWorkbook += mobjExcelAppEvent_NewWorkbook;
+            mobjExcelApplication.WorkbookOpen += mobjExcelApplication_WorkbookOpen;
+        }
 
         /// <summary>
         /// This function is used to Restart, stop or hibernate timer as per the state of the network.
@@ -258,7 +269,7 @@ namespace OfficeConnectUI.MSOffice
             mobjProgressBarWindow.Title = "Save Online";
             mobjProgressBarWindow.ShowInTaskbar = false;
 
-            mobjProgressBarWindow.ProgressBarFileName.Text = OfficeConnectUI.Utility.Helper.GetSaveOnlineMessage(mstrFilename);
+            mobjProgressBarWindow.ProgressBarFileName.Text = Utility.Helper.GetSaveOnlineMessage(mstrFilename);
             mobjProgressBarWindow.ProgressStatus.Text = "Waiting for server response...";
 
             mobjProgressBarWindow.ShowDialog();
@@ -582,7 +593,7 @@ namespace OfficeConnectUI.MSOffice
                             if (fileName.Trim().ToUpper() == loWorkBook.Name.Trim().ToUpper())
                             {
                                 ErrorMessageWindow objErrorMessageWindow = new ErrorMessageWindow();
-                                OfficeConnectUI.Utility.Helper.CreateModalDialog(objErrorMessageWindow);
+                                Utility.Helper.CreateModalDialog(objErrorMessageWindow);
                                 objErrorMessageWindow.ShowInTaskbar = false;
                                 objErrorMessageWindow.ErrorMessage = "The document with the name '" + loWorkBook.Name + "' is already open. You cannot open two documents with the same name, even if the documents are in different folders. To open the document either close the document that's currently open, or rename one of the documents.";
                                 objErrorMessageWindow.SetImageProperty("ERROR");

@@ -260,6 +260,16 @@ namespace OfficeConnectUI.MSOffice
             return blnLocalCopySaved;
         }
 
+        /// <summary>
+        /// Called between the two SaveAs of SaveLocalCopy, on the dated copy that MergeLocalFile
+        /// merges. Nothing in the code says what it added to that copy, so the copy is merged as
+        /// Excel saved it.
+        /// </summary>
+        protected void AddTextWithoutOpen()
+        {
+            Helper.WriteToLogFile("ExcelDocument.cs - AddTextWithoutOpen : " + mstrTempPathSaveLocalCopy, LoggingLevel.Debug);
+        }
+
         private void FindLastRowColumn(Microsoft.Office.Interop.Excel.Worksheet myExcelWorksheet)
         {
             int lastUsedRow1 = myExcelWorksheet.Cells.Find("*", System.Reflection.Missing.Value,
@@ -411,6 +421,8 @@ namespace OfficeConnectUI.MSOffice
 
         public override void Reload(int pintVersionNo)
         {
+            mobjProperties.VersionNo = pintVersionNo.ToString();
+            OpenLocalCopy(mobjProperties.LocalFileURL, mobjProperties);
         }
 
         private delegate void OpenMergedFilekDelegate(string pstrFileLocPath,

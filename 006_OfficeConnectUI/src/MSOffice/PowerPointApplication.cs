@@ -35,6 +35,19 @@ namespace OfficeConnectUI.MSOffice
         string mstrFilename = string.Empty;
         Site mobjSite = null;
         #endregion
+        public PowerPointApplication(Microsoft.Office.Interop.PowerPoint.Application pobjPowerPointApplication)
+        {
+            mobjPowerPointApplication = pobjPowerPointApplication;
+            mobjApplicationType = ApplicationType.PowerPoint;
+            mobjDocuments = new Dictionary<Presentation, PowerPointDocument>();
+            mobjPowerPointApplication.AfterPresentationOpen += mobjPowerPointApplication_AfterPresentationOpen;
+            mobjPowerPointApplication.PresentationOpen += mobjPowerPointApplication_PresentationOpen;
+            mobjPowerPointApplication.AfterNewPresentation += mobjPowerPointApplication_AfterNewPresentation;
+            mobjPowerPointApplication.PresentationClose += mobjPowerPointApplication_PresentationClose;
+            mobjPowerPointApplication.PresentationSave += mobjPowerPointApplication_PresentationSave;
+            mobjPowerPointApplication.WindowActivate += mobjPowerPointApplication_WindowActivate;
+            mobjPowerPointApplication.WindowDeactivate += mobjPowerPointApplication_WindowDeactivate;
+        }
         #region "Methods "
         private void mobjPowerPointApplication_AfterPresentationOpen(Presentation Pres)
         {

@@ -27,6 +27,18 @@ namespace OfficeConnectUI.MSOffice
         public Dictionary<Document, WordDocument> mobjDocuments;
         ErrorMessageWindow mobjErrorMessageWindow = null;
         #endregion
+        public WordApplication(Microsoft.Office.Interop.Word.Application pobjWordApplication)
+        {
+            mobjWordApplication = pobjWordApplication;
+            mobjApplicationType = ApplicationType.Word;
+            mobjDocuments = new Dictionary<Document, WordDocument>();
+            mobjWordApplication.WindowActivate += mobjWordApplication_WindowActivate;
+            mobjWordApplication.WindowDeactivate += mobjWordApplication_WindowDeactivate;
+            mobjWordApplication.DocumentBeforeClose += mobjWordApplication_DocumentBeforeClose;
+            mobjWordApplication.DocumentBeforeSave += mobjWordApplicationObject_DocumentBeforeSave;
+            mobjWordApplication.NewDocument += mobjAppEvents_NewDocument;
+            mobjWordApplication.DocumentOpen += mobjWordApplication_DocumentOpen;
+        }
         #region ======================= PRIVATE METHODS  =======================
         public override void UpdateTimerStatus()
         {
@@ -519,6 +531,15 @@ namespace OfficeConnectUI.MSOffice
             finally
             {
                 mblnIsOpenCalled = false;
+            }
+        }
+
+        public override void AddFirstDocument()
+        {
+            if (mobjWordApplication.Documents.Count > 0)
+            {
+                AddDocument(mobjWordApplication.ActiveDocument, false, false, mobjWordApplication.ActiveDocument.Path, null);
+                mobjDocuments[mobjWordApplication.ActiveDocument].StartTimerJob();
             }
         }
 

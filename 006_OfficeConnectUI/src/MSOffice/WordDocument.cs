@@ -15,6 +15,21 @@ namespace OfficeConnectUI.MSOffice
             private Microsoft.Office.Interop.Word.Document mobjDocument;
             private object mobjMissing = System.Reflection.Missing.Value;
 
+            public WordDocument(Microsoft.Office.Interop.Word.Document pobjDocument, bool pblnIsServerDocument,
+                 bool pblnIsFileFromRecentList, string pstrFilePath, DocumentProperties pobjProperties,
+                 OfficeApplication pobjApplication)
+            {
+                this.mobjApplication = pobjApplication;
+                this.mobjDocument = pobjDocument;
+                this.mblnIsServerDocument = pblnIsServerDocument;
+                this.mstrFilePath = pstrFilePath;
+                this.mobjProperties = pobjProperties;
+                this.CurrentDocumentName = pobjDocument.Name;
+                this.mblnIsFileFromRecentList = pblnIsFileFromRecentList;
+                ((Microsoft.Office.Interop.Word.DocumentEvents2_Event)pobjDocument).Close += mobjDocEvents_Close;
+                InitializeDocument();
+            }
+
             public void InitializeDocument()
             {
                 mobjCustomTaskPane = mobjApplication.mobjCTPFactory;

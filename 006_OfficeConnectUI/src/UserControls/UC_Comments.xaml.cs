@@ -25,7 +25,24 @@ namespace OfficeConnectUI.UserControls
         private bool mblnIsRefreshClick = false;
         DataTable mdtUsers = null;
         DataTable mdtCommentsDetails = null;
-        public OfficeDocument OfficeDoc { get; set; }
+        private OfficeDocument mobjOfficeDoc = null;
+        public OfficeDocument OfficeDoc
+        {
+            get { return mobjOfficeDoc; }
+            set
+            {
+                // Handed another document, the tab drops the old comments and, when shown, reads the new ones.
+                if (mobjOfficeDoc != value)
+                {
+                    mobjOfficeDoc = value;
+                    RemoveOldCommentsFromList();
+                    if (lstUserComments.IsVisible)
+                    {
+                        CallFillCommentData();
+                    }
+                }
+            }
+        }
 
         public UC_Comments()
         {

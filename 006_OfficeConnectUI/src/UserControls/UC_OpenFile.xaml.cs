@@ -7,7 +7,6 @@ using System.Data;
 using System.IO;
 using WelleRen;
 using Utility;
-using OfficeConnectUI.BaseClass;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using System.Windows.Controls;

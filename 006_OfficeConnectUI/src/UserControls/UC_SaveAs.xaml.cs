@@ -17,7 +17,7 @@ namespace OfficeConnectUI.UserControls
         #region DECLARATION
 
         private System.Windows.Threading.DispatcherTimer mobjProgressBarTimer;
-        private ProgressBar mobjProgressBar;
+        private OfficeConnectUI.ProgressBar mobjProgressBar;
         public string mstrBreadCrumbFolder = string.Empty;
         private OpenFileHelper mobjOpenFileHelper;
         public DataTable mdtListViewItems;

@@ -11,8 +11,6 @@ using WelleRen;
 using Microsoft.Office.Interop.Word;
 using System.Data;
 using Utility;
-using ProgressBarDialog;
-using OfficeConnectUI.LocResources;
 
 namespace OfficeConnectUI.UserControls
 {
