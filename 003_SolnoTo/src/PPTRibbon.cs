@@ -25,6 +25,7 @@ using Microsoft.Office.Core;
 using Microsoft.Office.Interop.PowerPoint;
 using Microsoft.Office.Tools;
 using OfficeConnectUI;
+using ErrorMessageWindow = OfficeConnectUI.ErrorMessageWindow;
 using OfficeConnectUI.MSOffice;
 using Utility;
 using Window = System.Windows.Window;
@@ -218,6 +219,9 @@ namespace SolnoTo
                 this.mobjCurrentRibbon = ribbonUI;
 
                 this.thisAddIn.mobjCurrentRibbon = this.mobjCurrentRibbon;
+                // OfficeApplication invalidates controls through its own CurrentRibbon; ThisAddIn_Startup
+                // hands it over instead when the ribbon loads before the office application exists.
+                if (this.thisAddIn.mobjOfficeApplication != null) this.thisAddIn.mobjOfficeApplication.CurrentRibbon = ribbonUI;
 
                 Helper.WriteToLogFile("PPTRibbon.cs-  ribbonLoaded : End", LoggingLevel.Info);
             }

@@ -11,6 +11,14 @@ namespace MilaLio
         [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
         internal Microsoft.Office.Interop.Word.Application Application;
 
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        public ThisAddIn(global::Microsoft.Office.Tools.Word.ApplicationFactory factory, global::System.IServiceProvider serviceProvider) :
+                base(factory, serviceProvider, "AddIn", "ThisAddIn")
+        {
+            Globals.Factory = factory;
+        }
+
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
@@ -146,6 +154,57 @@ namespace MilaLio
             this.VstoSmartTags.Dispose();
             this.CustomTaskPanes.Dispose();
             base.OnShutdown();
+        }
+    }
+}
+
+namespace MilaLio
+{
+    /// <summary>
+    /// The add-in and its VSTO factory, set once by ThisAddIn's constructor and Initialize (the class
+    /// the VSTO designer generates beside ThisAddIn).
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+    internal sealed partial class Globals
+    {
+        private Globals()
+        {
+        }
+
+        private static ThisAddIn _ThisAddIn;
+
+        private static global::Microsoft.Office.Tools.Word.ApplicationFactory _factory;
+
+        internal static ThisAddIn ThisAddIn
+        {
+            get { return _ThisAddIn; }
+            set
+            {
+                if ((_ThisAddIn == null))
+                {
+                    _ThisAddIn = value;
+                }
+                else
+                {
+                    throw new System.NotSupportedException();
+                }
+            }
+        }
+
+        internal static global::Microsoft.Office.Tools.Word.ApplicationFactory Factory
+        {
+            get { return _factory; }
+            set
+            {
+                if ((_factory == null))
+                {
+                    _factory = value;
+                }
+                else
+                {
+                    throw new System.NotSupportedException();
+                }
+            }
         }
     }
 }

@@ -434,6 +434,41 @@ namespace MilaLio
 
         }
         /// <summary>
+        /// Subscribes the document handlers above, then creates the Word office application for this
+        /// add-in's Word and hands it the ribbon if that loaded first. It then applies the buffer size
+        /// and the online/offline mode that btnOnLineOffLine_Click saved, and reads back the site
+        /// dictionary that ThisAddIn_Shutdown wrote. A failure is logged and startup continues.
+        /// </summary>
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            try
+            {
+                Helper.WriteToLogFile("WordlThisAddin-  ThisAddIn_Startup : Start", LoggingLevel.Debug);
+                // Subscribed before the office application subscribes its own handlers, so a pane
+                // made for a new or opened document exists when it registers that document.
+                ((Word.ApplicationEvents4_Event)this.Application).DocumentChange += new Word.ApplicationEvents4_DocumentChangeEventHandler(Application_DocumentChange);
+                ((Word.ApplicationEvents4_Event)this.Application).NewDocument += new Word.ApplicationEvents4_NewDocumentEventHandler(ThisAddIn_NewDocument);
+                ((Word.ApplicationEvents4_Event)this.Application).DocumentOpen += new Word.ApplicationEvents4_DocumentOpenEventHandler(Application_DocumentOpen);
+                mobjOfficeApplication = new WordApplication(this.Application);
+                mobjOfficeApplication.CurrentRibbon = mobjCurrentRibbon;
+                // SetDownloadUploadBufferSize leaves the settings it read in lobjSettingsConfig.
+                SetDownloadUploadBufferSize();
+                OfficeApplication.mblnIsOnlineMode = lobjSettingsConfig.MOCSettings.WordOnlineOffLine;
+                MangoRequestWrapper.mblnIsOnlineMode = OfficeApplication.mblnIsOnlineMode;
+                string lstrSerFile = Helper.GetWordSitesDictionaryConfigFile();
+                if (File.Exists(lstrSerFile))
+                {
+                    Connector.mSiteDictionary = (Dictionary<string, Dictionary<string, string>>)new SharpSerializer(true).Deserialize(lstrSerFile);
+                }
+                Helper.WriteToLogFile("WordlThisAddin-  ThisAddIn_Startup : End", LoggingLevel.Debug);
+            }
+            catch (Exception loEx)
+            {
+                Helper.WriteToLogFile("WordlThisAddin-  ThisAddIn_Startup " + loEx.Message + ": :" + loEx.StackTrace, LoggingLevel.Error);
+            }
+        }
+
+        /// <summary>
         /// Writes the connector's site dictionary to the Word sites file. A failure is logged and
         /// shutdown continues.
         /// </summary>

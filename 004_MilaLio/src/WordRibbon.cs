@@ -21,6 +21,7 @@ using Microsoft.Office.Tools;
 using WelleRen;
 using MilaLio.Properties;
 using OfficeConnectUI;
+using ErrorMessageWindow = OfficeConnectUI.ErrorMessageWindow;
 using OfficeConnectUI.MSOffice;
 using Utility;
 
@@ -193,6 +194,9 @@ namespace MilaLio
                 // controls and make Office requery their callbacks.
                 this.mobjCurrentRibbon = ribbonUI;
                 this.thisAddIn.mobjCurrentRibbon = this.mobjCurrentRibbon;
+                // OfficeApplication invalidates controls through its own CurrentRibbon; ThisAddIn_Startup
+                // hands it over instead when the ribbon loads before the office application exists.
+                if (this.thisAddIn.mobjOfficeApplication != null) this.thisAddIn.mobjOfficeApplication.CurrentRibbon = ribbonUI;
                 Helper.WriteToLogFile("WordRibbon.cs-  ribbonLoaded : End", LoggingLevel.Info);
             }
             catch (Exception lobjEx)

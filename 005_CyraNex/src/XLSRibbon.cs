@@ -24,6 +24,7 @@ using System.Windows.Threading;
 using System.Windows.Interop;
 using Microsoft.Office.Core;
 using OfficeConnectUI;
+using ErrorMessageWindow = OfficeConnectUI.ErrorMessageWindow;
 using System.Threading;
 using Utility;
 using CyraNex.Properties;
@@ -186,6 +187,9 @@ namespace CyraNex
                 // IRibbonUI that Office passes only to this load callback.
                 mobjCurrentRibbon = ribbonUI;
                 thisAddIn.mobjCurrentRibbon = mobjCurrentRibbon;
+                // OfficeApplication invalidates controls through its own CurrentRibbon; ThisAddIn_Startup
+                // hands it over instead when the ribbon loads before the office application exists.
+                if (thisAddIn.mobjOfficeApplication != null) thisAddIn.mobjOfficeApplication.CurrentRibbon = ribbonUI;
                 Helper.WriteToLogFile("XLSRibbon.cs-  ribbonLoaded : End", LoggingLevel.Stage);
             }
             catch (Exception e)
