@@ -383,8 +383,7 @@ namespace OfficeConnectUI.MSOffice
             CurrentDocumentName = pstrFileName;
             mblnIsServerDocument = true;
 
-            RecentFileList lobjRecentFileList = new RecentFileList(GetDocumentType());
-            lobjRecentFileList.AddRecentFiles(mobjProperties.ID, mobjProperties.FileName, mobjProperties.LocalFileURL, mobjProperties.ShortURL, mobjProperties.VersionNo, mobjProperties.LastFolderID, mobjProperties.objSite.Name, mobjProperties.LastFolderPath, mobjProperties.LastModifiedBy, mobjProperties.LastModifiedOn, mobjProperties.Description, mobjProperties.FileName, mobjProperties.UpdatedAt);
+            AddToRecentList();
 
             mobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate()
             {
@@ -535,8 +534,7 @@ namespace OfficeConnectUI.MSOffice
                 if (Merge(lstrLatestFile, pblnIsReview, lintVersionNo))
                 {
                     mblnIsMergeAvailable = false;
-                    RecentFileList lobjRecentFileList = new RecentFileList(GetDocumentType());
-                    lobjRecentFileList.AddRecentFiles(mobjProperties.ID, mobjProperties.FileName, mobjProperties.LocalFileURL, mobjProperties.ShortURL, mobjProperties.VersionNo, mobjProperties.LastFolderID, mobjProperties.objSite.Name, mobjProperties.LastFolderPath, mobjProperties.LastModifiedBy, mobjProperties.LastModifiedOn, mobjProperties.Description, mobjProperties.FileName, mobjProperties.UpdatedAt);
+                    AddToRecentList();
                 }
                 else
                 {
@@ -592,8 +590,7 @@ namespace OfficeConnectUI.MSOffice
                 Reload(lintVersionNo);
                 mblnIsMergeAvailable = false;
 
-                RecentFileList lobjRecentFileList = new RecentFileList(GetDocumentType());
-                lobjRecentFileList.AddRecentFiles(mobjProperties.ID, mobjProperties.FileName, mobjProperties.LocalFileURL, mobjProperties.ShortURL, mobjProperties.VersionNo, mobjProperties.LastFolderID, mobjProperties.objSite.Name, mobjProperties.LastFolderPath, mobjProperties.LastModifiedBy, mobjProperties.LastModifiedOn, mobjProperties.Description, mobjProperties.FileName, mobjProperties.UpdatedAt);
+                AddToRecentList();
             }
             catch (Exception ex)
             {
@@ -634,6 +631,15 @@ namespace OfficeConnectUI.MSOffice
             lobjConnector.objSite = mobjProperties.objSite;
             lobjConnector.strParentFolderID = mobjProperties.LastFolderID;
             return lobjConnector.DownloadLatestVersion(mobjProperties.ShortURL, mobjProperties.FileName, mobjProperties.objSite.Cookies, out pstrLatestFile);
+        }
+
+        /// <summary>
+        /// Puts this server document at the top of its program's recent list.
+        /// </summary>
+        private void AddToRecentList()
+        {
+            RecentFileList lobjRecentFileList = new RecentFileList(GetDocumentType());
+            lobjRecentFileList.AddRecentFiles(mobjProperties.ID, mobjProperties.FileName, mobjProperties.LocalFileURL, mobjProperties.ShortURL, mobjProperties.VersionNo, mobjProperties.LastFolderID, mobjProperties.objSite.Name, mobjProperties.LastFolderPath, mobjProperties.LastModifiedBy, mobjProperties.LastModifiedOn, mobjProperties.Description, mobjProperties.FileName, mobjProperties.UpdatedAt);
         }
 
         /// <summary>
@@ -893,23 +899,15 @@ namespace OfficeConnectUI.MSOffice
 
         public void ShowErrorMessage(string pstrMessage)
         {
-            try
-            {
-                ErrorMessageWindow lobjErrorMessageWindow = new ErrorMessageWindow();
-                Helper.CreateModalDialog(lobjErrorMessageWindow);
-                lobjErrorMessageWindow.ShowInTaskbar = false;
-                lobjErrorMessageWindow.ErrorMessage = pstrMessage;
-                lobjErrorMessageWindow.SetImageProperty("ERROR");
-                lobjErrorMessageWindow.Title = "Error";
-                lobjErrorMessageWindow.ShowDialog();
-            }
-            catch (Exception ex)
-            {
-                Helper.WriteToLogFile("OfficeDocument.cs - ShowErrorMessage " + ex.Message, LoggingLevel.Error);
-            }
+            ShowMessage(pstrMessage, "Error", "ERROR");
         }
 
         private void ShowInfoMessage(string pstrMessage, string pstrTitle)
+        {
+            ShowMessage(pstrMessage, pstrTitle, "INFO");
+        }
+
+        private void ShowMessage(string pstrMessage, string pstrTitle, string pstrImage)
         {
             try
             {
@@ -917,13 +915,13 @@ namespace OfficeConnectUI.MSOffice
                 Helper.CreateModalDialog(lobjErrorMessageWindow);
                 lobjErrorMessageWindow.ShowInTaskbar = false;
                 lobjErrorMessageWindow.ErrorMessage = pstrMessage;
-                lobjErrorMessageWindow.SetImageProperty("INFO");
+                lobjErrorMessageWindow.SetImageProperty(pstrImage);
                 lobjErrorMessageWindow.Title = pstrTitle;
                 lobjErrorMessageWindow.ShowDialog();
             }
             catch (Exception ex)
             {
-                Helper.WriteToLogFile("OfficeDocument.cs - ShowInfoMessage " + ex.Message, LoggingLevel.Error);
+                Helper.WriteToLogFile("OfficeDocument.cs - ShowMessage " + ex.Message, LoggingLevel.Error);
             }
         }
         #endregion Messages and flags
