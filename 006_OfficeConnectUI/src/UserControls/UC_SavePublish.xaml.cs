@@ -870,6 +870,7 @@ namespace OfficeConnectUI.UserControls
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             Connector.mobjBackgroundManager.RefreshEvent -= new BackgroundManager.NotifyRefreshEvent(mobjBackgroundManager_RefreshEvent);
+            Helper.mintIsOpenDialogCalled = 0;
         }
 
         private void lblHelp_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
