@@ -217,7 +217,7 @@ namespace Tests
             string lstrNextPollTime;
             DataSet ldsStatus = lobjConnector.CoAuthorCheckStatus(lobjAnn.URL, "1001", lstrPollTime, lobjAnn.Cookies, out lstrNextPollTime);
             Assert.Equal("2", ldsStatus.Tables["ms_response"].Rows[0]["version_no"]);
-            Assert.Contains(ldsStatus.Tables["coauthors"].Rows.Cast<DataRow>(), r => r["action"].ToString() == "new_version" && r["name"].ToString() == "Bob Example");
+            Assert.Contains(ldsStatus.Tables["coauthors"].Rows.Cast<DataRow>(), r => r["action"].ToString() == Constants.EDIT_PUBLISH && r["name"].ToString() == "Bob Example");
             Assert.True(long.Parse(lstrNextPollTime) >= long.Parse(lstrPollTime));
 
             Assert.Contains("Cara Sample", lobjConnector.AddCoAuthors("1001", new[] { new CoAuthor(3, "editor") }, lobjAnn.Cookies));

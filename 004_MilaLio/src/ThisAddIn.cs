@@ -451,6 +451,8 @@ namespace MilaLio
                 ((Word.ApplicationEvents4_Event)this.Application).DocumentOpen += new Word.ApplicationEvents4_DocumentOpenEventHandler(Application_DocumentOpen);
                 mobjOfficeApplication = new WordApplication(this.Application);
                 mobjOfficeApplication.CurrentRibbon = mobjCurrentRibbon;
+                // Registers the document Word already holds and opens a handed-over server document.
+                InitializeDocument();
                 // SetDownloadUploadBufferSize leaves the settings it read in lobjSettingsConfig.
                 SetDownloadUploadBufferSize();
                 OfficeApplication.mblnIsOnlineMode = lobjSettingsConfig.MOCSettings.WordOnlineOffLine;

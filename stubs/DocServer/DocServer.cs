@@ -363,7 +363,7 @@ namespace DocServer
 
         /// <summary>
         /// Reports what other users did to the file since last_poll_time: the rows of "coauthors"
-        /// carry user_id, name, action (coauthor_start, new_version, coauthor_end), version_no and
+        /// carry user_id, name, action (EDIT_STARTED, EDIT_PUBLISHED, coauthor_end), version_no and
         /// created_at. version_no and updated_at at the top are the file's current ones.
         /// </summary>
         private void CoAuthorStatus(HttpListenerContext pobjContext, ServerUser pobjUser, int pintFileID, string pstrLastPollTime)

@@ -292,7 +292,7 @@ namespace DocServer
             pobjFile.Versions.Add(parrContent);
             pobjFile.UpdatedAt = Now();
             pobjFile.UploaderID = pobjUser.ID;
-            Events.Add(new ServerFileEvent { FileID = pobjFile.ID, UserID = pobjUser.ID, Action = "new_version", VersionNo = pobjFile.VersionNo, CreatedAt = pobjFile.UpdatedAt });
+            Events.Add(new ServerFileEvent { FileID = pobjFile.ID, UserID = pobjUser.ID, Action = "EDIT_PUBLISHED", VersionNo = pobjFile.VersionNo, CreatedAt = pobjFile.UpdatedAt });
         }
 
         /// <summary>Files the user sees whose name holds the text, of the given type.</summary>
@@ -335,7 +335,7 @@ namespace DocServer
             if (!ActiveEditors.TryGetValue(pobjFile.ID, out lobjEditors))
                 ActiveEditors[pobjFile.ID] = lobjEditors = new HashSet<int>();
             if (lobjEditors.Add(pobjUser.ID))
-                Events.Add(new ServerFileEvent { FileID = pobjFile.ID, UserID = pobjUser.ID, Action = "coauthor_start", VersionNo = pobjFile.VersionNo, CreatedAt = Now() });
+                Events.Add(new ServerFileEvent { FileID = pobjFile.ID, UserID = pobjUser.ID, Action = "EDIT_STARTED", VersionNo = pobjFile.VersionNo, CreatedAt = Now() });
         }
 
         public void EndSession(ServerUser pobjUser, ServerFile pobjFile)

@@ -500,6 +500,11 @@ namespace OfficeConnectUI.MSOffice
 
 
 
+        public override bool ContainsDocument(OfficeDocument pobjDocument)
+        {
+            return mobjDocuments.ContainsValue(pobjDocument as ExcelDocument);
+        }
+
         public override void AddFirstDocument()
         {
             if (mobjExcelApplication.Workbooks.Count > 0)

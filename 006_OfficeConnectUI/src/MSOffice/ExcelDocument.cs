@@ -421,8 +421,7 @@ namespace OfficeConnectUI.MSOffice
 
         public override void Reload(int pintVersionNo)
         {
-            mobjProperties.VersionNo = pintVersionNo.ToString();
-            OpenLocalCopy(mobjProperties.LocalFileURL, mobjProperties);
+            base.Reload(pintVersionNo);
         }
 
         private delegate void OpenMergedFilekDelegate(string pstrFileLocPath,

@@ -114,6 +114,7 @@ namespace OfficeConnectUI.MSOffice
         }
         public abstract void Open(string pstrFileURL, DocumentProperties pobjProperties);
         public abstract void AddFirstDocument();
+        public abstract bool ContainsDocument(OfficeDocument pobjDocument);
         public abstract void UpdateTimerStatus();
 
         public void FillTaskPaneData(OfficeDocument pobjOfficeDocument)

@@ -389,6 +389,11 @@ namespace OfficeConnectUI.MSOffice
             {
                 try
                 {
+                    // A document closed meanwhile (Save from the close prompt) is left alone.
+                    if (!mobjApplication.ContainsDocument(this))
+                    {
+                        return;
+                    }
                     if (pblnIsNewVersion)
                     {
                         StartMergeTimerJob();
@@ -811,7 +816,7 @@ namespace OfficeConnectUI.MSOffice
 
         /// <summary>
         /// Reads the events of a check_coauthor_status reply (rows with the columns action and
-        /// name): coauthor_start (EDIT_STARTED) and new_version (EDIT_PUBLISHED) each give a
+        /// name): EDIT_STARTED and EDIT_PUBLISHED each give a
         /// pop-up, the last one of each kind; a new version also makes a merge available.
         /// </summary>
         private void ShowCoAuthorUpdates(DataSet pobjStatus)
@@ -828,11 +833,11 @@ namespace OfficeConnectUI.MSOffice
                 {
                     string lstrAction = Convert.ToString(lobjRow["action"]).Trim().ToUpper();
                     string lstrName = lobjTable.Columns.Contains("name") ? Convert.ToString(lobjRow["name"]) : string.Empty;
-                    if (lstrAction == Constants.EDIT_STARTED || lstrAction == "COAUTHOR_START")
+                    if (lstrAction == Constants.EDIT_STARTED)
                     {
                         lstrStartedBy = lstrName;
                     }
-                    else if (lstrAction == Constants.EDIT_PUBLISH || lstrAction == "NEW_VERSION")
+                    else if (lstrAction == Constants.EDIT_PUBLISH)
                     {
                         lstrPublishedBy = lstrName;
                     }

@@ -534,6 +534,11 @@ namespace OfficeConnectUI.MSOffice
         }
 
 
+        public override bool ContainsDocument(OfficeDocument pobjDocument)
+        {
+            return mobjDocuments.ContainsValue(pobjDocument as PowerPointDocument);
+        }
+
         public override void AddFirstDocument()
         {
             if (mobjPowerPointApplication.Presentations.Count > 0)

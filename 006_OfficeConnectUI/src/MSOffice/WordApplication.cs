@@ -534,6 +534,11 @@ namespace OfficeConnectUI.MSOffice
             }
         }
 
+        public override bool ContainsDocument(OfficeDocument pobjDocument)
+        {
+            return mobjDocuments.ContainsValue(pobjDocument as WordDocument);
+        }
+
         public override void AddFirstDocument()
         {
             if (mobjWordApplication.Documents.Count > 0)
