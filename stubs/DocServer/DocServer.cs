@@ -35,13 +35,9 @@ namespace DocServer
         private Thread mobjThread;
         private volatile bool mblnRunning;
 
-        public int Port { get; private set; }
-        public ServerState State { get { return mobjState; } }
-
         public DocumentServer(string pstrDataFile, int pintPort)
         {
             mobjState = ServerState.Load(pstrDataFile);
-            Port = pintPort;
             mobjListener.Prefixes.Add("http://127.0.0.1:" + pintPort + "/");
         }
 

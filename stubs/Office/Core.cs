@@ -6,34 +6,25 @@ using System.Runtime.InteropServices;
 namespace Microsoft.Office.Core
 {
     /// <summary>Implemented by an add-in's ribbon: the host asks it for the ribbon XML.</summary>
-    [ComImport, Guid("000C0396-0000-0000-C000-000000000046")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IRibbonExtensibility
     {
-        [DispId(1)]
         string GetCustomUI(string RibbonID);
     }
 
     /// <summary>Given to the ribbon's onLoad callback; the add-in asks through it for controls to be refreshed.</summary>
-    [ComImport, Guid("000C03A7-0000-0000-C000-000000000046")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IRibbonUI
     {
-        [DispId(1)]
         void Invalidate();
 
-        [DispId(2)]
         void InvalidateControl(string ControlID);
     }
 
     /// <summary>The control a ribbon callback is called for.</summary>
-    [ComImport, Guid("000C0395-0000-0000-C000-000000000046")]
-    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IRibbonControl
     {
-        string Id { [DispId(1)] get; }
+        string Id { get; }
 
-        string Tag { [DispId(3)] get; }
+        string Tag { get; }
     }
 
     /// <summary>MSAA accessible object (the ribbon tabs are looked up through it). Called by DISPID, so only the members used are declared.</summary>
@@ -46,10 +37,10 @@ namespace Microsoft.Office.Core
         [DispId(-5003)]
         string get_accName(object varChild);
 
-        [DispId(-5004)]
+        [DispId(-5006)]
         object get_accRole(object varChild);
 
-        [DispId(-5006)]
+        [DispId(-5007)]
         object get_accState(object varChild);
     }
 
@@ -67,19 +58,12 @@ namespace Microsoft.Office.Core
 
     public enum MsoCTPDockPosition
     {
-        msoCTPDockPositionLeft = 0,
-        msoCTPDockPositionTop = 1,
-        msoCTPDockPositionRight = 2,
-        msoCTPDockPositionBottom = 3,
-        msoCTPDockPositionFloating = 4
+        msoCTPDockPositionRight = 2
     }
 
     public enum MsoCTPDockPositionRestrict
     {
-        msoCTPDockPositionRestrictNone = 0,
-        msoCTPDockPositionRestrictNoChange = 1,
-        msoCTPDockPositionRestrictNoHorizontal = 2,
-        msoCTPDockPositionRestrictNoVertical = 3
+        msoCTPDockPositionRestrictNone = 0
     }
 
     /// <summary>The host's file dialog (the PowerPoint add-in uses its Save As form).</summary>

@@ -33,7 +33,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public enum XlFixedFormatType
     {
-        xlTypePDF = 0,
         xlTypeXPS = 1
     }
 
@@ -52,14 +51,11 @@ namespace Microsoft.Office.Interop.Excel
 
     public enum XlSearchDirection
     {
-        xlNext = 1,
         xlPrevious = 2
     }
 
     public enum XlHighlightChangesTime
     {
-        xlSinceMyLastSave = 1,
-        xlAllChanges = 2,
         xlNotYetReviewed = 3
     }
 
@@ -69,7 +65,6 @@ namespace Microsoft.Office.Interop.Excel
         private readonly Workbooks mobjWorkbooks;
         private readonly Dialogs mobjDialogs;
         private Workbook mobjActiveWorkbook;
-        private int mintUntitled;
 
         public Application()
         {
@@ -122,22 +117,9 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        internal string NextUntitledName()
+        internal void OnOpened(Workbook pobjWorkbook)
         {
-            mintUntitled++;
-            return "Book" + mintUntitled;
-        }
-
-        internal void OnOpened(Workbook pobjWorkbook, bool pblnIsNew)
-        {
-            if (pblnIsNew)
-            {
-                if (NewWorkbook != null) NewWorkbook(pobjWorkbook);
-            }
-            else
-            {
-                if (WorkbookOpen != null) WorkbookOpen(pobjWorkbook);
-            }
+            if (WorkbookOpen != null) WorkbookOpen(pobjWorkbook);
             SetActive(pobjWorkbook);
         }
 
@@ -222,16 +204,7 @@ namespace Microsoft.Office.Interop.Excel
             }
             Workbook lobjWorkbook = new Workbook(mobjApplication, HostFile.Open(Filename));
             mlstWorkbooks.Add(lobjWorkbook);
-            mobjApplication.OnOpened(lobjWorkbook, false);
-            return lobjWorkbook;
-        }
-
-        /// <summary>A new empty workbook; raises NewWorkbook.</summary>
-        public Workbook Add([Optional] object Template)
-        {
-            Workbook lobjWorkbook = new Workbook(mobjApplication, HostFile.CreateNew(mobjApplication.NextUntitledName(), null));
-            mlstWorkbooks.Add(lobjWorkbook);
-            mobjApplication.OnOpened(lobjWorkbook, true);
+            mobjApplication.OnOpened(lobjWorkbook);
             return lobjWorkbook;
         }
 
@@ -397,7 +370,7 @@ namespace Microsoft.Office.Interop.Excel
             [Optional] object To, [Optional] object OpenAfterPublish, [Optional] object FixedFormatExtClassPtr)
         {
             CheckOpen();
-            mobjFile.ExportTo(Convert.ToString(HostFile.Arg(Filename, System.IO.Path.ChangeExtension(mobjFile.FullName, Type == XlFixedFormatType.xlTypeXPS ? ".xps" : ".pdf"))));
+            mobjFile.ExportTo(Convert.ToString(HostFile.Arg(Filename, System.IO.Path.ChangeExtension(mobjFile.FullName, ".xps"))));
         }
 
         public void HighlightChangesOptions([Optional] object When, [Optional] object Who, [Optional] object Where)

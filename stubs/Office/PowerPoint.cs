@@ -11,9 +11,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 {
     public delegate void EApplication_PresentationOpenEventHandler(Presentation Pres);
     public delegate void EApplication_AfterPresentationOpenEventHandler(Presentation Pres);
-    public delegate void EApplication_NewPresentationEventHandler(Presentation Pres);
     public delegate void EApplication_AfterNewPresentationEventHandler(Presentation Pres);
-    public delegate void EApplication_PresentationBeforeSaveEventHandler(Presentation Pres, ref bool Cancel);
     public delegate void EApplication_PresentationSaveEventHandler(Presentation Pres);
     public delegate void EApplication_PresentationCloseEventHandler(Presentation Pres);
     public delegate void EApplication_WindowActivateEventHandler(Presentation Pres, DocumentWindow Wn);
@@ -24,9 +22,7 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         event EApplication_PresentationOpenEventHandler PresentationOpen;
         event EApplication_AfterPresentationOpenEventHandler AfterPresentationOpen;
-        event EApplication_NewPresentationEventHandler NewPresentation;
         event EApplication_AfterNewPresentationEventHandler AfterNewPresentation;
-        event EApplication_PresentationBeforeSaveEventHandler PresentationBeforeSave;
         event EApplication_PresentationSaveEventHandler PresentationSave;
         event EApplication_PresentationCloseEventHandler PresentationClose;
         event EApplication_WindowActivateEventHandler WindowActivate;
@@ -44,7 +40,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         ppAlertsAll = 2
     }
 
-    /// <summary>PowerPoint: the open presentations and the file dialog. PresentationBeforeSave and PresentationSave are both raised before a presentation is written, as in PowerPoint.</summary>
+    /// <summary>PowerPoint: the open presentations and the file dialog. PresentationSave is raised before a presentation is written, as in PowerPoint.</summary>
     public class Application : EApplication_Event
     {
         private readonly Presentations mobjPresentations;
@@ -59,9 +55,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         public event EApplication_PresentationOpenEventHandler PresentationOpen;
         public event EApplication_AfterPresentationOpenEventHandler AfterPresentationOpen;
-        public event EApplication_NewPresentationEventHandler NewPresentation;
         public event EApplication_AfterNewPresentationEventHandler AfterNewPresentation;
-        public event EApplication_PresentationBeforeSaveEventHandler PresentationBeforeSave;
         public event EApplication_PresentationSaveEventHandler PresentationSave;
         public event EApplication_PresentationCloseEventHandler PresentationClose;
         public event EApplication_WindowActivateEventHandler WindowActivate;
@@ -107,31 +101,16 @@ namespace Microsoft.Office.Interop.PowerPoint
             return "Presentation" + mintUntitled;
         }
 
-        internal void OnOpened(Presentation pobjPresentation, bool pblnIsNew)
+        internal void OnOpened(Presentation pobjPresentation)
         {
-            if (pblnIsNew)
-            {
-                if (NewPresentation != null) NewPresentation(pobjPresentation);
-                if (AfterNewPresentation != null) AfterNewPresentation(pobjPresentation);
-            }
-            else
-            {
-                if (PresentationOpen != null) PresentationOpen(pobjPresentation);
-                if (AfterPresentationOpen != null) AfterPresentationOpen(pobjPresentation);
-            }
+            if (PresentationOpen != null) PresentationOpen(pobjPresentation);
+            if (AfterPresentationOpen != null) AfterPresentationOpen(pobjPresentation);
             SetActive(pobjPresentation);
         }
 
-        internal bool OnBeforeSave(Presentation pobjPresentation)
+        internal void OnBeforeSave(Presentation pobjPresentation)
         {
-            bool lblnCancel = false;
-            if (PresentationBeforeSave != null) PresentationBeforeSave(pobjPresentation, ref lblnCancel);
-            if (lblnCancel)
-            {
-                return false;
-            }
             if (PresentationSave != null) PresentationSave(pobjPresentation);
-            return true;
         }
 
         internal void OnClose(Presentation pobjPresentation)
@@ -195,16 +174,7 @@ namespace Microsoft.Office.Interop.PowerPoint
             }
             Presentation lobjPresentation = new Presentation(mobjApplication, lobjFile);
             mlstPresentations.Add(lobjPresentation);
-            mobjApplication.OnOpened(lobjPresentation, false);
-            return lobjPresentation;
-        }
-
-        /// <summary>A new empty presentation; raises NewPresentation and AfterNewPresentation.</summary>
-        public Presentation Add(MsoTriState WithWindow = MsoTriState.msoTrue)
-        {
-            Presentation lobjPresentation = new Presentation(mobjApplication, HostFile.CreateNew(mobjApplication.NextUntitledName(), null));
-            mlstPresentations.Add(lobjPresentation);
-            mobjApplication.OnOpened(lobjPresentation, true);
+            mobjApplication.OnOpened(lobjPresentation);
             return lobjPresentation;
         }
 
@@ -265,14 +235,11 @@ namespace Microsoft.Office.Interop.PowerPoint
             get { return mobjWindow; }
         }
 
-        /// <summary>Writes the presentation to its file (a never-saved one goes to the Documents folder under its name); raises PresentationBeforeSave and PresentationSave first.</summary>
+        /// <summary>Writes the presentation to its file (a never-saved one goes to the Documents folder under its name); raises PresentationSave first.</summary>
         public void Save()
         {
             CheckOpen();
-            if (!mobjApplication.OnBeforeSave(this))
-            {
-                return;
-            }
+            mobjApplication.OnBeforeSave(this);
             if (mobjFile.HasPath)
             {
                 mobjFile.Save();
@@ -284,15 +251,12 @@ namespace Microsoft.Office.Interop.PowerPoint
             Saved = MsoTriState.msoTrue;
         }
 
-        /// <summary>Writes the presentation to FileName, which it then belongs to; raises PresentationBeforeSave and PresentationSave first.</summary>
+        /// <summary>Writes the presentation to FileName, which it then belongs to; raises PresentationSave first.</summary>
         public void SaveAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault,
             MsoTriState EmbedTrueTypeFonts = MsoTriState.msoTriStateMixed)
         {
             CheckOpen();
-            if (!mobjApplication.OnBeforeSave(this))
-            {
-                return;
-            }
+            mobjApplication.OnBeforeSave(this);
             mobjFile.SaveAs(FileName);
             Saved = MsoTriState.msoTrue;
         }

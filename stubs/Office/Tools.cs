@@ -248,19 +248,15 @@ namespace Microsoft.Office.Tools
     }
 
     /// <summary>
-    /// Base of an application add-in (ThisAddIn). The host calls, through IStartup, Initialize,
-    /// InitializeDataBindings and FinishInitialization when it loads the add-in (FinishInitialization
-    /// raises Startup through OnStartup), RequestService for the ribbon, and OnShutdown (raises Shutdown) when it unloads it.
+    /// Base of an application add-in (ThisAddIn). The host calls Initialize, InitializeDataBindings and
+    /// FinishInitialization when it loads the add-in (FinishInitialization raises Startup through OnStartup),
+    /// CreateRibbonExtensibilityObject for the ribbon, and OnShutdown (raises Shutdown) when it unloads it.
     /// </summary>
-    public abstract class AddInBase : IStartup, ISupportInitialize
+    public abstract class AddInBase : ISupportInitialize
     {
         private readonly Factory mobjFactory;
         private readonly IServiceProvider mobjServiceProvider;
         private readonly Dictionary<string, object> mobjHostItems = new Dictionary<string, object>();
-
-        protected AddInBase()
-        {
-        }
 
         protected AddInBase(Factory factory, IServiceProvider serviceProvider, string primaryCookie, string identifier)
         {
@@ -314,16 +310,6 @@ namespace Microsoft.Office.Tools
             return null;
         }
 
-        /// <summary>The host asks the add-in for a service; the ribbon (IRibbonExtensibility) is the one it knows.</summary>
-        protected virtual object RequestService(Guid serviceGuid)
-        {
-            if (serviceGuid == typeof(IRibbonExtensibility).GUID)
-            {
-                return CreateRibbonExtensibilityObject();
-            }
-            return null;
-        }
-
         /// <summary>
         /// The host object named by the cookie ("Application"): from the host's IHostItemProvider when the
         /// add-in was given a service provider, else one new instance of the type per add-in.
@@ -349,30 +335,6 @@ namespace Microsoft.Office.Tools
         {
         }
 
-        void IStartup.Initialize()
-        {
-            Initialize();
-        }
-
-        void IStartup.InitializeDataBindings()
-        {
-            InitializeDataBindings();
-        }
-
-        void IStartup.FinishInitialization()
-        {
-            FinishInitialization();
-        }
-
-        object IStartup.RequestService(Guid serviceGuid)
-        {
-            return RequestService(serviceGuid);
-        }
-
-        void IStartup.OnShutdown()
-        {
-            OnShutdown();
-        }
     }
 }
 
@@ -400,29 +362,12 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
     {
         public StartupObjectAttribute(int index)
         {
-            Index = index;
         }
-
-        public int Index { get; private set; }
     }
 
     /// <summary>Gives an add-in the host's objects by type and cookie.</summary>
     public interface IHostItemProvider
     {
         object GetHostObject(Type primaryType, string primaryCookie);
-    }
-
-    /// <summary>How the host drives an add-in's start and end.</summary>
-    public interface IStartup
-    {
-        void Initialize();
-
-        void InitializeDataBindings();
-
-        void FinishInitialization();
-
-        object RequestService(Guid serviceGuid);
-
-        void OnShutdown();
     }
 }

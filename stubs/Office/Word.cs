@@ -82,7 +82,6 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdSaveOptions
     {
-        wdPromptToSaveChanges = -2,
         wdSaveChanges = -1,
         wdDoNotSaveChanges = 0
     }
@@ -90,21 +89,17 @@ namespace Microsoft.Office.Interop.Word
     public enum WdCompareDestination
     {
         wdCompareDestinationOriginal = 0,
-        wdCompareDestinationRevised = 1,
         wdCompareDestinationNew = 2
     }
 
     public enum WdGranularity
     {
-        wdGranularityCharLevel = 0,
         wdGranularityWordLevel = 1
     }
 
     public enum WdMergeFormatFrom
     {
-        wdMergeFormatFromOriginal = 0,
-        wdMergeFormatFromRevised = 1,
-        wdMergeFormatFromPrompt = 2
+        wdMergeFormatFromRevised = 1
     }
 
     /// <summary>Word: the open documents, their windows and the Save As dialog.</summary>
@@ -177,13 +172,12 @@ namespace Microsoft.Office.Interop.Word
         /// the new document takes the revised document's contents.
         /// </summary>
         public Document MergeDocuments(Document OriginalDocument, Document RevisedDocument,
-            WdCompareDestination Destination = WdCompareDestination.wdCompareDestinationNew,
-            WdGranularity Granularity = WdGranularity.wdGranularityWordLevel,
-            bool CompareFormatting = true, bool CompareCaseChanges = true, bool CompareWhitespace = true,
-            bool CompareTables = true, bool CompareHeaders = true, bool CompareFootnotes = true,
-            bool CompareTextboxes = true, bool CompareFields = true, bool CompareComments = true,
-            bool CompareMoves = true, string OriginalAuthor = "", string RevisedAuthor = "",
-            WdMergeFormatFrom FormatFrom = WdMergeFormatFrom.wdMergeFormatFromPrompt)
+            WdCompareDestination Destination, WdGranularity Granularity,
+            bool CompareFormatting, bool CompareCaseChanges, bool CompareWhitespace,
+            bool CompareTables, bool CompareHeaders, bool CompareFootnotes,
+            bool CompareTextboxes, bool CompareFields, bool CompareComments,
+            bool CompareMoves, string OriginalAuthor, string RevisedAuthor,
+            WdMergeFormatFrom FormatFrom)
         {
             if (OriginalDocument == null || RevisedDocument == null)
             {
@@ -195,10 +189,6 @@ namespace Microsoft.Office.Interop.Word
                 OriginalDocument.File.Content = lbytContent;
                 OriginalDocument.Saved = false;
                 return OriginalDocument;
-            }
-            if (Destination == WdCompareDestination.wdCompareDestinationRevised)
-            {
-                return RevisedDocument;
             }
             return mobjDocuments.AddNew(lbytContent, false);
         }

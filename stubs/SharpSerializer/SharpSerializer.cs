@@ -2,8 +2,8 @@
  * Stand-in for Polenter.Serialization.SharpSerializer (the SharpSerializer library), which no package
  * registry here serves. It holds only what the add-ins call: new SharpSerializer(bool binary),
  * Serialize(object, file) and Deserialize(file). It writes a small binary form of its own: null,
- * strings and other IConvertible values, dictionaries and lists (each collection with its type name,
- * so Deserialize gives back the same types, e.g. Connector.mSiteDictionary's
+ * strings and other IConvertible values, and dictionaries (each with its type name, so Deserialize
+ * gives back the same types, e.g. Connector.mSiteDictionary's
  * Dictionary<string, Dictionary<string, string>>). The library's XML mode is not reproduced: either
  * flag writes the binary form.
  */
@@ -16,12 +16,10 @@ namespace Polenter.Serialization
 {
     public class SharpSerializer
     {
-        private const byte NullTag = 0, ValueTag = 1, DictionaryTag = 2, ListTag = 3;
-        private readonly bool mblnBinary;
+        private const byte NullTag = 0, ValueTag = 1, DictionaryTag = 2;
 
         public SharpSerializer(bool pblnBinarySerialization)
         {
-            mblnBinary = pblnBinarySerialization;
         }
 
         public void Serialize(object pobjData, string pstrFileName)
@@ -58,23 +56,11 @@ namespace Polenter.Serialization
                     Write(pobjWriter, lobjEntry.Value);
                 }
             }
-            else if (pobjValue is IList && !(pobjValue is Array))
-            {
-                IList lobjList = (IList)pobjValue;
-                pobjWriter.Write(ListTag);
-                pobjWriter.Write(pobjValue.GetType().AssemblyQualifiedName);
-                pobjWriter.Write(lobjList.Count);
-                foreach (object lobjItem in lobjList)
-                {
-                    Write(pobjWriter, lobjItem);
-                }
-            }
             else if (pobjValue is IConvertible)
             {
                 pobjWriter.Write(ValueTag);
                 pobjWriter.Write(pobjValue.GetType().AssemblyQualifiedName);
-                pobjWriter.Write(pobjValue is DateTime ? ((DateTime)pobjValue).ToString("o", CultureInfo.InvariantCulture)
-                                                       : Convert.ToString(pobjValue, CultureInfo.InvariantCulture));
+                pobjWriter.Write(Convert.ToString(pobjValue, CultureInfo.InvariantCulture));
             }
             else
             {
@@ -92,34 +78,16 @@ namespace Polenter.Serialization
             Type lobjType = Type.GetType(pobjReader.ReadString(), true);
             if (lbytTag == ValueTag)
             {
-                string lstrText = pobjReader.ReadString();
-                if (lobjType.IsEnum)
-                {
-                    return Enum.Parse(lobjType, lstrText);
-                }
-                if (lobjType == typeof(DateTime))
-                {
-                    return DateTime.Parse(lstrText, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-                }
-                return Convert.ChangeType(lstrText, lobjType, CultureInfo.InvariantCulture);
+                return Convert.ChangeType(pobjReader.ReadString(), lobjType, CultureInfo.InvariantCulture);
             }
             int lintCount = pobjReader.ReadInt32();
-            if (lbytTag == DictionaryTag)
-            {
-                IDictionary lobjDictionary = (IDictionary)Activator.CreateInstance(lobjType);
-                for (int lintIndex = 0; lintIndex < lintCount; lintIndex++)
-                {
-                    object lobjKey = Read(pobjReader);
-                    lobjDictionary[lobjKey] = Read(pobjReader);
-                }
-                return lobjDictionary;
-            }
-            IList lobjList = (IList)Activator.CreateInstance(lobjType);
+            IDictionary lobjDictionary = (IDictionary)Activator.CreateInstance(lobjType);
             for (int lintIndex = 0; lintIndex < lintCount; lintIndex++)
             {
-                lobjList.Add(Read(pobjReader));
+                object lobjKey = Read(pobjReader);
+                lobjDictionary[lobjKey] = Read(pobjReader);
             }
-            return lobjList;
+            return lobjDictionary;
         }
     }
 }

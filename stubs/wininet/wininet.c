@@ -16,7 +16,6 @@
 #include <sys/types.h>
 #include <unistd.h>
 
-#define FLAG_ICC_FORCE_CONNECTION 1
 #define CHECK_TIMEOUT_MS 5000
 
 /* Splits "scheme://host[:port]/..." into host and port; 0 on a URL it cannot read. */
@@ -111,9 +110,4 @@ int InternetCheckConnection(const char *url, int flags, int reserved)
     }
     close(fd);
     return answered;
-}
-
-int InternetCheckConnectionA(const char *url, int flags, int reserved)
-{
-    return InternetCheckConnection(url, flags, reserved);
 }
