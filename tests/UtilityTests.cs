@@ -119,5 +119,32 @@ namespace Tests
                 File.Delete(Helper.GetRecentListConfigFile(lstrType));
             }
         }
+
+        [Fact]
+        public void Crypto_AesTextAndFiles_DecryptBackToTheirInput()
+        {
+            const string lstrKey = "A1b2C3d4E5f6G7h8I9j0K1l2M3n4O5p6";
+            const string lstrIV = "Q7r8S9t0U1v2W3x4";
+            // the IV handed to the three-argument form, and the one the two-argument form generates, both decrypt
+            Assert.Equal("secret text", Crypto.Decrypt(Crypto.AESEncrypt("secret text", lstrKey, lstrIV), lstrKey, lstrIV, SymmetricAlgorithmType.AES));
+            Assert.Equal("secret text", Crypto.Decrypt(Crypto.AESEncrypt("secret text", lstrKey), lstrKey, String.Empty, SymmetricAlgorithmType.AES));
+
+            // a file decrypts to its exact bytes, line endings and binary data included
+            byte[] labData = { 0, 13, 10, 255, 10, 65 };
+            string lstrPlain = Path.GetTempFileName(), lstrEncrypted = Path.GetTempFileName(), lstrDecrypted = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(lstrPlain, labData);
+                Assert.True(Crypto.RijndaelEncryptFile(lstrPlain, lstrEncrypted, lstrKey, lstrIV));
+                Assert.True(Crypto.RijndaelDecryptFile(lstrEncrypted, lstrDecrypted, lstrKey, lstrIV));
+                Assert.Equal(labData, File.ReadAllBytes(lstrDecrypted));
+            }
+            finally
+            {
+                File.Delete(lstrPlain);
+                File.Delete(lstrEncrypted);
+                File.Delete(lstrDecrypted);
+            }
+        }
     }
 }

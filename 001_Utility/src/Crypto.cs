@@ -44,6 +44,7 @@ namespace Utility
             using (AesManaged aes = new AesManaged())
             {
                 aes.Key = Encoding.UTF8.GetBytes(pstrKey);
+                aes.IV = Encoding.UTF8.GetBytes(abc);
 
                 // Create encryptor
                 ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
@@ -95,6 +96,9 @@ namespace Utility
 
             //Creating streams
             MemoryStream msEncryptedText = new MemoryStream();
+            //A generated IV goes before the encrypted text, where Decrypt reads it
+            if (pstrIV == String.Empty && poAlgorithmType == SymmetricAlgorithmType.AES)
+                msEncryptedText.Write(abIV, 0, abIV.Length);
             CryptoStream cs = new CryptoStream(msEncryptedText, objAlgorithm.CreateEncryptor(abKey, abIV), CryptoStreamMode.Write);
 
             //Encrypt the Plain Text
@@ -150,6 +154,11 @@ namespace Utility
 
             //Creating streams
             MemoryStream msEncryptedText = new MemoryStream(abEncryptedText);
+            if (pstrIV == String.Empty && poAlgorithmType == SymmetricAlgorithmType.AES)
+            {
+                abIV = new byte[16];
+                msEncryptedText.Read(abIV, 0, abIV.Length);
+            }
             CryptoStream cs = new CryptoStream(msEncryptedText, objAlgorithm.CreateDecryptor(abKey, abIV), CryptoStreamMode.Read);
             StreamReader sr = new StreamReader(cs);
 
@@ -307,7 +316,6 @@ namespace Utility
 
         private static bool DecryptFile(string pstrInputFile, string pstrOutputFile, string pstrKey, string pstrIV, SymmetricAlgorithmType poAlgorithmType)
         {
-            String strTemp;
             byte[] abKey;
             byte[] abIV;
 
@@ -325,22 +333,14 @@ namespace Utility
             //Get Algorithm Object
             SymmetricAlgorithm objAlgorithm = CryptoHelper.GetSymmetricAlgorithmObject(poAlgorithmType);
 
-            //Create streams for decryption
+            //Create stream for decryption
             CryptoStream cs = new CryptoStream(fsInputFile, objAlgorithm.CreateDecryptor(abKey, abIV), CryptoStreamMode.Read);
-            StreamReader sr = new StreamReader(cs);
-            StreamWriter sw = new StreamWriter(fsOutputFile);
 
-            //Decrypt the input file and write to output file till the end of the input file is reached
-            while (sr.EndOfStream == false)
-            {
-                strTemp = sr.ReadLine();
-                sw.WriteLine(strTemp);
-            }
+            //Decrypt the input file and write its bytes to the output file
+            cs.CopyTo(fsOutputFile);
 
             //Close All the files
-            sr.Close();
             cs.Close();
-            sw.Close();
             fsInputFile.Close();
             fsOutputFile.Close();
 
