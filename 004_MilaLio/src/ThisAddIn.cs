@@ -48,8 +48,9 @@ namespace MilaLio
         /// </summary>
         public Microsoft.Office.Tools.CustomTaskPane moCustomTaskPane;
         /// <summary>
-        /// Set once panes have been shown through AddAllCRMTaskPanes. When Word uses a single
-        /// taskbar entry, it stops a second pane being added to the active document.
+        /// Set once panes have been shown through AddAllCRMTaskPanes and cleared when
+        /// RemoveAllCRMTaskPanes removes them. When Word uses a single taskbar entry, it stops a
+        /// second pane being added to the active document.
         /// </summary>
         public bool isDisplayed = false;
         public bool showCRMTaskpane = false;
@@ -232,6 +233,7 @@ namespace MilaLio
 
                 }
             }
+            isDisplayed = false;
         }
         /// <summary>
         /// Removes panes whose window is null, again working from the last index down. Any
@@ -276,9 +278,9 @@ namespace MilaLio
 
         void mobjTimer_Tick(object sender, EventArgs e)
         {
-            // Stopping the timer first makes this a one-shot tick, even when the work below
-            // throws.
-            mobjTimer.Stop();
+            // Stopping the ticking timer first makes this a one-shot tick, even when the work below
+            // throws or a later document has since replaced mobjTimer.
+            ((System.Windows.Forms.Timer)sender).Stop();
             try
             {
                 Helper.WriteToLogFile("WordlThisAddin- mobjTimer_Tick : Start", LoggingLevel.Debug);
