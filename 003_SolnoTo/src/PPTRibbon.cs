@@ -889,8 +889,9 @@ namespace SolnoTo
                 mobjCurrentRibbon.InvalidateControl("btnSettings");
                 mobjCurrentRibbon.Invalidate();
             }
-            catch (Exception)
+            catch (Exception exp)
             {
+                Helper.WriteToLogFile("PPTRibbon.cs-  btnHelp_Click " + exp.Message + ": :" + exp.StackTrace, LoggingLevel.Error);
             }
         }
 
@@ -1077,13 +1078,19 @@ namespace SolnoTo
                 if (thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true)
                 {
                     // The document and application flags are set just before Save and cleared
-                    // right after it. That makes them true only while PowerPoint's save is
-                    // running.
+                    // right after it, also when it throws. That makes them true only while
+                    // PowerPoint's save is running.
                     thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = true;
                     thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = true;
-                    thisAddIn.Application.ActivePresentation.Save();
-                    thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
-                    thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = false;
+                    try
+                    {
+                        thisAddIn.Application.ActivePresentation.Save();
+                    }
+                    finally
+                    {
+                        thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
+                        thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = false;
+                    }
                     lobjErrMsgWindow = new ErrorMessageWindow();
                     // The confirmation shows the tracked document name and the presentation's
                     // folder path, trimmed, as read after the save.
@@ -1321,14 +1328,19 @@ namespace SolnoTo
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // The progress window is closed and any error dialog shown first. Then a non-null
-            // error set is kept in mdsUploadError, or on success the collaboration buttons are
-            // invalidated so they re-check the document's server state.
+            // error set is kept in mdsUploadError, an exception of the worker is logged, or when
+            // Save succeeded the collaboration buttons are invalidated so they re-check the
+            // document's server state.
             CloseProgressbar();
             if (mobjCurrentDocument.dsError != null)
             {
                 mdsUploadError = mobjCurrentDocument.dsError;
             }
-            else
+            else if (e.Error != null)
+            {
+                Helper.WriteToLogFile("PPTRibbon.cs-  lobjBackgroundWorker_RunWorkerCompleted " + e.Error.Message + ": :" + e.Error.StackTrace, LoggingLevel.Error);
+            }
+            else if ((bool)e.Result)
             {
                 this.mobjCurrentRibbon.InvalidateControl("tglbtnSocial");
                 this.mobjCurrentRibbon.InvalidateControl("btnCoAuther");
@@ -1344,8 +1356,8 @@ namespace SolnoTo
         private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Runs on a thread-pool thread with the values SaveDocument stored. The worker goes by
-            // reference so Save can report progress through it.
-            mobjCurrentDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
+            // reference so Save can report progress through it; its result goes to the completion.
+            e.Result = mobjCurrentDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }
 
         private delegate void CloseProgressbarWindowDelegate();
@@ -1356,11 +1368,13 @@ namespace SolnoTo
         private void CloseProgressbar()
         {
             // The error is read from the add-in's current document rather than
-            // mobjCurrentDocument. A first UploadError row whose status is anything but "200"
-            // counts as a failure.
+            // mobjCurrentDocument. An error set whose first UploadError row has a status other
+            // than "200", or that has no UploadError row, counts as a failure.
             mobjProgressBarWindow.Close();
             mobjCurrentDocument.mblnIsSaveingDocument = false;
-            if (thisAddIn.mobjOfficeApplication.CurrentDocument.dsError != null && Convert.ToString(thisAddIn.mobjOfficeApplication.CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+            DataSet lobjError = thisAddIn.mobjOfficeApplication.CurrentDocument.dsError;
+            string lstrStatus = lobjError != null && lobjError.Tables["UploadError"] != null && lobjError.Tables["UploadError"].Rows.Count > 0 ? Convert.ToString(lobjError.Tables["UploadError"].Rows[0]["status"]) : string.Empty;
+            if (lobjError != null && lstrStatus != "200")
             {
                 mobjErrorMessageWindow = new ErrorMessageWindow();
                 
@@ -1369,7 +1383,7 @@ namespace SolnoTo
                 // Status "409" gets a dialog whose merge button either overwrites the local copy
                 // when the 2007 flag is set or downloads and merges otherwise. Any other failing
                 // status gets the plain error image.
-                if (Convert.ToString(thisAddIn.mobjOfficeApplication.CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                if (lstrStatus == "409")
                 {
                     if (Helper.mblnIsPowerpoint2007)
                     {
@@ -1483,6 +1497,11 @@ namespace SolnoTo
                         // Runs after the blocking upload returns, so the tracked name changes only
                         // once the progress window has closed.
                         thisAddIn.mobjOfficeApplication.CurrentDocument.CurrentDocumentName = mobjSaveAs.mstrFileName;
+                    }
+                    else
+                    {
+                        // Cancelled: no Save clears the flag, so later saves are uploaded again.
+                        thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
                     }
                 }
             }

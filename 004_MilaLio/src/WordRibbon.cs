@@ -823,7 +823,7 @@ namespace MilaLio
         /// <summary>
         /// Opens the same Setting dialog as Settings but with mblnIsHelpClick set. After the modal
         /// dialog closes, the whole ribbon is invalidated because settings may change the site list
-        /// that drives GetEnabled. Exceptions here are swallowed without logging.
+        /// that drives GetEnabled. Exceptions here are logged.
         /// </summary>
         public void btnHelp_Click(IRibbonControl control)
         {
@@ -838,8 +838,9 @@ namespace MilaLio
                 this.mobjCurrentRibbon.InvalidateControl("btnSettings");
                 this.mobjCurrentRibbon.Invalidate();
             }
-            catch (Exception)
+            catch (Exception lobjEx)
             {
+                Helper.WriteToLogFile("WordRibbon.cs-  btnHelp_Click " + lobjEx.Message + ": :" + lobjEx.StackTrace, LoggingLevel.Error);
             }
         }
 
@@ -993,12 +994,19 @@ namespace MilaLio
                 {
                     //Save as DMS Files Local
                     this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = true;
-                    // Both flags are raised only for the length of Save, so save-event handlers
-                    // elsewhere in the add-in can tell this ribbon local save from other saves.
+                    // Both flags are raised only for the length of Save, also when it throws, so
+                    // save-event handlers elsewhere in the add-in can tell this ribbon local save
+                    // from other saves.
                     thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = true;
-                    thisAddIn.Application.ActiveDocument.Save();
-                    this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
-                    thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = false;
+                    try
+                    {
+                        thisAddIn.Application.ActiveDocument.Save();
+                    }
+                    finally
+                    {
+                        this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
+                        thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = false;
+                    }
                     lobjErrorMessageWindow = new ErrorMessageWindow();
                     // Built after Save, so ActiveDocument.Path gives the folder the file now sits
                     // in.
@@ -1201,9 +1209,9 @@ namespace MilaLio
 
         /// <summary>
         /// Runs on the UI thread after the upload: it first closes the progress window and shows
-        /// any server error. Then it either keeps the document's error dataset or, on success,
-        /// refreshes the collaboration buttons, which a document just put on the server can now
-        /// enable.
+        /// any server error. Then it keeps the document's error dataset, logs an exception of the
+        /// worker, or, when Save succeeded, refreshes the collaboration buttons, which a document
+        /// just put on the server can now enable.
         /// </summary>
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
@@ -1212,7 +1220,11 @@ namespace MilaLio
             {
                 this.mdsUploadError = this.mobjCurrentDocument.dsError;
             }
-            else
+            else if (e.Error != null)
+            {
+                Helper.WriteToLogFile("WordRibbon.cs-  lobjBackgroundWorker_RunWorkerCompleted " + e.Error.Message + ": :" + e.Error.StackTrace, LoggingLevel.Error);
+            }
+            else if ((bool)e.Result)
             {
                 //  Refreshing the Ribbon
                 this.mobjCurrentRibbon.InvalidateControl("tglbtnSocial");
@@ -1225,8 +1237,9 @@ namespace MilaLio
         private void lobjBackgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             // Runs on a thread-pool thread; the worker goes by ref so the document's Save can
-            // report progress and see cancellation on the same instance.
-            this.mobjCurrentDocument.Save(this.mstrFolderID, this.mstrFilename, this.mobjSite, ref mobjBackgroundWorker);
+            // report progress and see cancellation on the same instance. Save's result goes to
+            // the completion.
+            e.Result = this.mobjCurrentDocument.Save(this.mstrFolderID, this.mstrFilename, this.mobjSite, ref mobjBackgroundWorker);
         }
 
         private delegate void CloseProgressbarWindowDelegate();
@@ -1239,14 +1252,18 @@ namespace MilaLio
             this.mobjProgressBarWindow.Close();
 
             thisAddIn.mobjOfficeApplication.CurrentDocument.mblnNewDocument = false;
-            if (this.thisAddIn.mobjOfficeApplication.CurrentDocument.dsError != null)
+            // An error set whose first UploadError row has a status other than "200", or that has
+            // no UploadError row, counts as a failure.
+            DataSet lobjError = this.thisAddIn.mobjOfficeApplication.CurrentDocument.dsError;
+            string lstrStatus = lobjError != null && lobjError.Tables["UploadError"] != null && lobjError.Tables["UploadError"].Rows.Count > 0 ? Convert.ToString(lobjError.Tables["UploadError"].Rows[0]["status"]) : string.Empty;
+            if (lobjError != null)
             {
-                if (Convert.ToString(this.thisAddIn.mobjOfficeApplication.CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                if (lstrStatus != "200")
                 {
                     this.mobjErrorMessageWindow = new ErrorMessageWindow();
                     Helper.CreateModalDialog(this.mobjErrorMessageWindow);
                     this.mobjErrorMessageWindow.ShowInTaskbar = false;
-                    if (Convert.ToString(this.thisAddIn.mobjOfficeApplication.CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                    if (lstrStatus == "409")
                     {
                         this.mobjErrorMessageWindow.SetImageProperty("ERROR-MERGE");
                         this.mobjErrorMessageWindow.MergeButton.PreviewMouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(MergeButton_PreviewMouseLeftButtonDown);
@@ -1318,6 +1335,11 @@ namespace MilaLio
                         mblnSaveAsClicked = true;
                         this.SaveDocument(this.thisAddIn.mobjOfficeApplication.CurrentDocument, this.mobjSaveAs.mstrFolderID, this.mobjSaveAs.mstrFileName, this.mobjSaveAs.mobjSite, this.mobjSaveAs.Dispatcher);
                         thisAddIn.mobjOfficeApplication.CurrentDocument.CurrentDocumentName = this.mobjSaveAs.mstrFileName;
+                    }
+                    else
+                    {
+                        // Cancelled: no Save clears the flag, so later saves are uploaded again.
+                        this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
                     }
                 }
             }

@@ -843,12 +843,12 @@ namespace CyraNex
                 // Invalidate the online, offline button of ribbon tab based on setting saved information.
                 mobjCurrentRibbon.InvalidateControl("btnSettings");
                 // The whole ribbon is invalidated, because settings can change mode and sites that
-                // many GetEnabled and label callbacks depend on. Exceptions in this handler are
-                // swallowed without logging.
+                // many GetEnabled and label callbacks depend on.
                 mobjCurrentRibbon.Invalidate();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Helper.WriteToLogFile("XLSRibbon.cs-  btnHelp_Click " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.Error);
             }
 
         }
@@ -1167,15 +1167,19 @@ namespace CyraNex
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Runs on the UI thread after the upload, including after a cancel. It closes the
-            // window and shows any error, then either keeps the error set or refreshes the
-            // controls that depend on server state.
+            // window and shows any error, then keeps the error set, logs an exception of the
+            // worker, or, when Save succeeded, refreshes the controls that depend on server state.
             CloseProgressbar();
             if (mobjCurrentDocument.dsError != null)
             {
                 // With an error the social, co-author and update controls are not refreshed.
                 mdsUploadError = mobjCurrentDocument.dsError;
             }
-            else
+            else if (e.Error != null)
+            {
+                Helper.WriteToLogFile("XLSRibbon.cs-  lobjBackgroundWorker_RunWorkerCompleted " + e.Error.Message + ": :" + e.Error.StackTrace, LoggingLevel.Error);
+            }
+            else if ((bool)e.Result)
             {
                 mobjCurrentRibbon.InvalidateControl("tglbtnSocial");
                 mobjCurrentRibbon.InvalidateControl("btnCoAuther");
@@ -1186,30 +1190,32 @@ namespace CyraNex
         private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             // Runs on a pool thread; the worker is passed by ref so Save can report progress and
-            // see cancellation through it.
-            mobjCurrentDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
+            // see cancellation through it. Save's result goes to the completion.
+            e.Result = mobjCurrentDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }
 
         private delegate void CloseProgressbarWindowDelegate();
         /// <summary>
         /// Closes the progress window and clears the saving flag. When the current document holds
-        /// an error whose first UploadError row has a status other than "200", an error window is
-        /// shown.
+        /// an error whose first UploadError row has a status other than "200", or that has no
+        /// UploadError row, an error window is shown.
         /// </summary>
         private void CloseProgressbar()
         {
             mobjProgressBarWindow.Close();
             mobjCurrentDocument.mblnIsSaveingDocument = false;
             // The status comes from row 0 of the "UploadError" table of the current document's
-            // error set.
-            if ((thisAddIn.mobjOfficeApplication.CurrentDocument.dsError != null) && (Convert.ToString(thisAddIn.mobjOfficeApplication.CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200"))
+            // error set; an error set without such a row counts as a failure too.
+            DataSet lobjError = thisAddIn.mobjOfficeApplication.CurrentDocument.dsError;
+            string lstrStatus = lobjError != null && lobjError.Tables["UploadError"] != null && lobjError.Tables["UploadError"].Rows.Count > 0 ? Convert.ToString(lobjError.Tables["UploadError"].Rows[0]["status"]) : string.Empty;
+            if ((lobjError != null) && (lstrStatus != "200"))
             {
                 mobjErrorMessageWindow = new ErrorMessageWindow();
                 Helper.CreateModalDialog(mobjErrorMessageWindow);
                 mobjErrorMessageWindow.ShowInTaskbar = false;
                 // Status "409" shows the merge variant of the error window and wires its merge
                 // button; any other status shows the plain error image.
-                if (Convert.ToString(thisAddIn.mobjOfficeApplication.CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                if (lstrStatus == "409")
                 {
                     mobjErrorMessageWindow.SetImageProperty("ERROR-MERGE");
                     mobjErrorMessageWindow.MergeButton.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(MergeButton_PreviewMouseLeftButtonDown);
@@ -1285,6 +1291,11 @@ namespace CyraNex
                         SaveDocument(thisAddIn.mobjOfficeApplication.CurrentDocument, mobjSaveAs.mstrFolderID, mobjSaveAs.mstrFileName, mobjSaveAs.mobjSite, mobjSaveAs.Dispatcher);
                         thisAddIn.mobjOfficeApplication.CurrentDocument.CurrentDocumentName = mobjSaveAs.mstrFileName;
                     }
+                    else
+                    {
+                        // Cancelled: no Save clears the flag, so later saves are uploaded again.
+                        thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
+                    }
                 }
 
             }
@@ -1314,13 +1325,19 @@ namespace CyraNex
                 // then shows where the local copy is.
                 if (thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument)
                 {
-                    // Both flags are raised only around the Save call and lowered right after, so
-                    // only a save started here runs with them set.
+                    // Both flags are raised only around the Save call and lowered right after, also
+                    // when it throws, so only a save started here runs with them set.
                     thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = true;
                     thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = true;
-                    thisAddIn.Application.ActiveWorkbook.Save();
-                    thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
-                    thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = false;
+                    try
+                    {
+                        thisAddIn.Application.ActiveWorkbook.Save();
+                    }
+                    finally
+                    {
+                        thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsSaveRibbonClicked = false;
+                        thisAddIn.mobjOfficeApplication.mblnIsSaveLocalClicked = false;
+                    }
                     objWindow = new ErrorMessageWindow();
                     // The message quotes the document name and the active workbook's folder path.
                     objWindow.ErrorMessage = "\"" + thisAddIn.mobjOfficeApplication.CurrentDocument.CurrentDocumentName + "\"" + " has been saved locally to your FenroDor for Office folder: " + "\"" + thisAddIn.Application.ActiveWorkbook.Path.ToString().Trim() + "\"" + ".";
