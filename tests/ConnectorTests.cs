@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -50,6 +51,16 @@ namespace Tests
             string lstrPath = Path.Combine(lstrDir, pstrName);
             File.WriteAllText(lstrPath, pstrText);
             return lstrPath;
+        }
+
+        /// <summary>A UI thread's context: what a worker posts to it waits for RunPosted while Hold is set, else runs at once.</summary>
+        private class UIThread : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> mobjPosted = new ConcurrentQueue<Action>();
+            public bool Hold;
+            public int Waiting { get { return mobjPosted.Count; } }
+            public override void Post(SendOrPostCallback d, object state) { if (Hold) mobjPosted.Enqueue(() => d(state)); else d(state); }
+            public void RunPosted() { Action a; while (mobjPosted.TryDequeue(out a)) a(); }
         }
 
         [Fact]
@@ -117,6 +128,34 @@ namespace Tests
             Assert.Equal(string.Empty, lstrResult);
             Assert.Equal(1, lintVersion);
             Assert.Equal("Budget, version one.", File.ReadAllText(lstrLocal));
+
+            // A download that can't be written is no success.
+            string lstrNoFolder = Path.Combine(Path.GetDirectoryName(lstrLocal), "gone", "Budget.xlsx");
+            Assert.NotEqual(string.Empty, ConnectorFixture.InWorker(w => lobjConnector.DownloadFile(ldrBudget["short_url"].ToString(), lstrNoFolder, lobjSite.Cookies, out lintVersion, ref w)));
+            Assert.NotEqual(string.Empty, lobjConnector.DownloadFile(ldrBudget["short_url"].ToString(), lstrNoFolder, lobjSite.Cookies, out lintVersion));
+
+            // A file above 21 MB: no percent reported is below 0.
+            Constants.UPLOAD_PACKET_SIZE = 1048576;
+            string lstrBig = TempFile("Big.xlsx", new string('b', 22000000));
+            string lstrReply = ConnectorFixture.InWorker(w => lobjConnector.UploadFile(lstrBig, "101", "Big.xlsx", lobjSite.Cookies, ref w));
+            string lstrBigURL = lobjSite.URL + "/d/" + lobjConnector.GetDataSetFromJSON(lstrReply, "UploadError").Tables["UploadError"].Rows[0]["id"];
+            int lintLeast = 0;
+            SynchronizationContext lobjTestContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new UIThread());
+            try
+            {
+                lstrResult = ConnectorFixture.InWorker(w =>
+                {
+                    w.ProgressChanged += (s, e) => lintLeast = Math.Min(lintLeast, e.ProgressPercentage);
+                    return lobjConnector.DownloadFile(lstrBigURL, lstrBig, lobjSite.Cookies, out lintVersion, ref w);
+                });
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(lobjTestContext);
+            }
+            Assert.Equal(string.Empty, lstrResult);
+            Assert.Equal(0, lintLeast);
         }
 
         [Fact]
@@ -157,6 +196,18 @@ namespace Tests
             lobjConnector.strParentFolderID = "101";
             Assert.Equal(2, lobjConnector.DownloadLatestVersion(lstrShortURL, "Pitch.pptx", lobjSite.Cookies, out lstrLatest));
             Assert.Equal("Pitch, version two.", File.ReadAllText(lstrLatest));
+
+            // Offline, no merge file is handed back.
+            MangoRequestWrapper.mblnIsOnlineMode = false;
+            try
+            {
+                lobjConnector.DownloadLatestVersion(lstrShortURL, "Pitch.pptx", lobjSite.Cookies, out lstrLatest);
+                Assert.Equal(string.Empty, lstrLatest);
+            }
+            finally
+            {
+                MangoRequestWrapper.mblnIsOnlineMode = true;
+            }
         }
 
         [Fact]
@@ -192,6 +243,25 @@ namespace Tests
 
             Assert.Equal("OK", lobjConnector.DeleteDocumentComment(ldtComments.Rows[1]["id"].ToString(), lobjSite.Cookies));
             Assert.Single(lobjConnector.GetDocumentComments("1001", lobjSite.Cookies).Tables["coauthers"].Rows.Cast<DataRow>());
+
+            // Quotes, backslashes and line breaks are posted as typed.
+            Assert.NotNull(lobjConnector.AddDocumentComment("1001", "Say \"done\"\nin C:\\Plans", lobjSite.Cookies));
+            Assert.Equal("Say \"done\"\nin C:\\Plans", lobjConnector.GetDocumentComments("1001", lobjSite.Cookies).Tables["coauthers"].Rows[1]["body"]);
+
+            // A posted stream request is as long as its UTF-8 bytes.
+            int lintStatus;
+            long lngSize;
+            string lstrMessage = string.Empty;
+            new MangoRequest(lobjSite.URL, lobjSite.URL + "/api/files/1001/comments.json").GetResponseStream("POST", "{\"ms_request\":{\"comment\":{\"body\":\"Café\"}}}", lobjSite.Cookies, out lintStatus, ref lstrMessage, out lngSize).Close();
+            Assert.Equal(0, lintStatus);
+            Assert.Equal("Café", lobjConnector.GetDocumentComments("1001", lobjSite.Cookies).Tables["coauthers"].Rows[2]["body"]);
+        }
+
+        [Fact]
+        public void GetResponse_ReadsAnUncompressedReply()
+        {
+            string lstrCookie = string.Empty, lstrMessage;
+            Assert.Equal("Document server stand-in", new MangoRequest(mobjServer.URL, mobjServer.URL + "/").GetResponse("GET", string.Empty, ref lstrCookie, out lstrMessage));
         }
 
         [Fact]
@@ -286,6 +356,33 @@ namespace Tests
             }
             finally
             {
+                lobjSites.RemoveAccount(lobjSite.URL, lobjSite.UserID);
+            }
+        }
+
+        [Fact]
+        public void BackgroundManager_FetchesARequestQueuedAsTheWorkerFinishes()
+        {
+            Site lobjSite = LogInAnn();
+            FenroDorSites lobjSites = new FenroDorSites();
+            Assert.True(lobjSites.AddSite(lobjSite));
+            SynchronizationContext lobjTestContext = SynchronizationContext.Current;
+            UIThread lobjUIThread = new UIThread { Hold = true };
+            try
+            {
+                // The worker finds its queue empty; its completion waits for the busy UI thread.
+                SynchronizationContext.SetSynchronizationContext(lobjUIThread);
+                BackgroundManager lobjManager = new BackgroundManager();
+                Assert.True(SpinWait.SpinUntil(() => lobjUIThread.Waiting > 0, TimeSpan.FromSeconds(10)));
+                ManualResetEvent lobjRefreshed = new ManualResetEvent(false);
+                lobjManager.RefreshEvent += (s, pstrFolderID, pdtList) => lobjRefreshed.Set();
+                lobjManager.AddListRequest("101", lobjSite.Cookies, "Word", lobjSite.Name, true);
+                lobjUIThread.RunPosted();
+                Assert.True(lobjRefreshed.WaitOne(TimeSpan.FromSeconds(20)));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(lobjTestContext);
                 lobjSites.RemoveAccount(lobjSite.URL, lobjSite.UserID);
             }
         }

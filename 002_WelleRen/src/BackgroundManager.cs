@@ -1,7 +1,8 @@
 /*
  * Queues folder-listing requests and works through them one at a time on a single BackgroundWorker
  * thread. AddListRequest looks up the site URL by a trimmed, case-insensitive name match, skips
- * any folder already waiting in the queue, and starts the worker if it is idle. The worker builds
+ * any folder already waiting in the queue, and starts the worker if it is idle (or, if the worker
+ * is just finishing, its completion starts it again). The worker builds
  * a Connector for each request, fetches the list, and raises RefreshEvent with the folder ID and
  * the table. Callers and the worker share the queue, and every access to it happens under
  * lock(this).
@@ -29,6 +30,7 @@ namespace WelleRen
             backgroundQueue = new Queue<UpdateList>();
             backroundWorker = new BackgroundWorker();
             backroundWorker.DoWork += new DoWorkEventHandler(backroundWorker_DoWork);
+            backroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backroundWorker_RunWorkerCompleted);
             // The worker starts right away; while the queue is empty, DoWork finds nothing and
             // returns at once.
             backroundWorker.RunWorkerAsync();
@@ -70,7 +72,8 @@ namespace WelleRen
                 {
                     backgroundQueue.Enqueue(mobjUpdateList);
                     // Enqueue and this IsBusy check share one lock, and the worker takes the same
-                    // lock to dequeue.
+                    // lock to dequeue. IsBusy stays true until the worker's completion runs, which
+                    // then starts it again for a request queued meanwhile.
                     if (!backroundWorker.IsBusy)
                     {
                         backroundWorker.RunWorkerAsync();
@@ -133,6 +136,17 @@ namespace WelleRen
                 {
                     // Only the message is logged, and the loop goes on to the next queued request.
                     Helper.WriteToLogFile("BackGroundManager.cs_backroundWorker_DoWork():- " + ex.Message.ToString(), LoggingLevel.Error);
+                }
+            }
+        }
+
+        private void backroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            lock (this)
+            {
+                if (backgroundQueue.Count > 0 && !backroundWorker.IsBusy)
+                {
+                    backroundWorker.RunWorkerAsync();
                 }
             }
         }

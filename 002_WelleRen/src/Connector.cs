@@ -116,7 +116,7 @@ namespace WelleRen
 
         /// <summary>
         /// Controls the download error dialogs. When this is false, a WebException during
-        /// DownloadFile is swallowed and no dialog is shown.
+        /// DownloadFile is returned as its message with no dialog shown.
         /// </summary>
         public static bool mblnIsNetWorkConnected = false;
 
@@ -631,10 +631,10 @@ namespace WelleRen
                                     intTotalBytes = intTotalBytes + intBytesRead1;
                                     lngBytes[1] = intTotalBytes;
                                     // The percentage is 100 times the counted bytes divided by the
-                                    // expected total, using integer division. With 200000 bytes
-                                    // expected and 50000 counted, ReportProgress gets 25 and the
-                                    // array [200000, 50000].
-                                    lobjBackgroundWorker.ReportProgress(Convert.ToInt32((100 * intTotalBytes) / lngDownloadSize), lngBytes);
+                                    // expected total, using integer division, and 0 when the reply
+                                    // gives no size. With 200000 bytes expected and 50000 counted,
+                                    // ReportProgress gets 25 and the array [200000, 50000].
+                                    lobjBackgroundWorker.ReportProgress(Convert.ToInt32(lngDownloadSize > 0 ? (100L * intTotalBytes) / lngDownloadSize : 0), lngBytes);
                                 }
                             }
                             else
@@ -669,12 +669,13 @@ namespace WelleRen
             }
             catch (WebException Ex)
             {
+                lstrResult = Ex.Message;
                 // Dialogs appear only while mblnIsNetWorkConnected is true. The name of the
                 // WebException status picks the dialog: RequestCanceled and Timeout each get their
                 // own message, and every other status gets the generic connection message.
                 if (mblnIsNetWorkConnected)
                 {
-                    string lstrFileName = pstrLocalPath.Substring(pstrLocalPath.LastIndexOf('\\') + 2);
+                    string lstrFileName = pstrLocalPath.Substring(pstrLocalPath.LastIndexOf('\\') + 1);
                     if (Ex.Status.ToString().ToUpper() == "REQUESTCANCELED")
                     {
                         MessageBox.Show("An unknown error has occurred. The file " + lstrFileName + "' could not be downloaded. Please try again", "Download Canceled", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -691,8 +692,8 @@ namespace WelleRen
             }
             catch (Exception Ex)
             {
-                // Other exceptions are only logged, and the method then returns the current
-                // result.
+                // Other exceptions are logged, and their message is returned as the failure.
+                lstrResult = Ex.Message;
                 Helper.WriteToLogFile("Connector.cs -  DownloadFile()  " + Ex.Message, LoggingLevel.Level3);
             }
             finally
@@ -712,8 +713,8 @@ namespace WelleRen
         }
 
         /// <summary>
-        /// Same download as the overload above but without progress reporting or cancellation, and
-        /// a null stream leaves the result empty. DownloadLatestVersion uses this overload.
+        /// Same download as the overload above but without progress reporting or cancellation.
+        /// DownloadLatestVersion uses this overload.
         /// </summary>
         public string DownloadFile(string pstrFileURL, string pstrLocalPath, string pstrCookie, out int pintVersionNo)
         {
@@ -761,12 +762,17 @@ namespace WelleRen
                         }
                     }
                 }
+                else
+                {
+                    lstrResult = "Operation Cancelled";
+                }
             }
             catch (WebException Ex)
             {
+                lstrResult = Ex.Message;
                 if (mblnIsNetWorkConnected)
                 {
-                    string lstrFileName = pstrLocalPath.Substring(pstrLocalPath.LastIndexOf('\\') + 2);
+                    string lstrFileName = pstrLocalPath.Substring(pstrLocalPath.LastIndexOf('\\') + 1);
                     if (Ex.Status.ToString().ToUpper() == "REQUESTCANCELED")
                     {
                         MessageBox.Show("An unknown error has occurred. The file " + lstrFileName + "' could not be downloaded. Please try again", "Download Canceled", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -783,6 +789,7 @@ namespace WelleRen
             }
             catch (Exception Ex)
             {
+                lstrResult = Ex.Message;
                 Helper.WriteToLogFile("Connector.cs -  DownloadFile()  " + Ex.Message, LoggingLevel.Level3);
             }
             finally
@@ -1074,9 +1081,8 @@ namespace WelleRen
                     lstrRequestURL = mstrServerURL + "/api/files/" + pstrFileID + "/comments.json";
                 }
                 // The body puts the text under ms_request.comment.body, with a single empty string
-                // in attachments. The text is inserted verbatim, so it must already be valid
-                // inside a JSON string.
-                string lstrRequestData = "{\"ms_request\":{\"comment\":{\"attachments\":[\"\"],\"body\":\"" + pstrComment + "\"}}}";
+                // in attachments. The text is written as a JSON string, escaped.
+                string lstrRequestData = "{\"ms_request\":{\"comment\":{\"attachments\":[\"\"],\"body\":" + JsonConvert.ToString(pstrComment) + "}}}";
                 // Get the response from server
                 MangoRequestWrapper _serviceProxy = new MangoRequestWrapper(mblnIsTimerRequest, mstrServerURL, lstrRequestURL);
                 Helper.WriteToLogFile("Connector.cs - AddDocumentComment $$$JSON RequestURL : " + lstrRequestURL, LoggingLevel.Level4);

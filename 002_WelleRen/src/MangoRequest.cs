@@ -87,7 +87,7 @@ namespace WelleRen
         /// </summary>
         static void SetCertificateValidationCallback()
         {
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
             ServicePointManager.ServerCertificateValidationCallback += delegate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
             {
                 return sslPolicyErrors == SslPolicyErrors.None;
@@ -117,7 +117,7 @@ namespace WelleRen
             }
             SetCertificateValidationCallback();
 
-            objWebRequest.Headers.Add("Accept-Encoding", "gzip,deflate");
+            objWebRequest.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 
             if (pstrRequestMethod != GET_METHOD)
             {
@@ -196,7 +196,7 @@ namespace WelleRen
             string result = "";
             try
             {
-                using (Stream decompressionStream = new GZipStream(pobjResponseStream, CompressionMode.Decompress))
+                using (Stream decompressionStream = pobjResponseStream)
                 {
                     byte[] buffer = new byte[4096];
                     using (MemoryStream memory = new MemoryStream())
@@ -246,7 +246,7 @@ namespace WelleRen
             StreamWriter objWriter = null;
             objWebRequest = (HttpWebRequest)WebRequest.Create(RequestURL);
             objWebRequest.Method = pstrRequestMethod;
-            objWebRequest.ContentLength = pstrRequestText.Length;
+            objWebRequest.ContentLength = Encoding.UTF8.GetByteCount(pstrRequestText);
             objWebRequest.Timeout = Int32.MaxValue;
                 
             if (pstrCookie != string.Empty)

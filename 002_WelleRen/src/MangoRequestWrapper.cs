@@ -114,8 +114,8 @@ namespace WelleRen
             }
             catch (Exception objEx)
             {
-                strResponse = objEx.Message;
-                return strResponse;
+                Helper.WriteToLogFile("MangoRequestWrapper.cs - GetResponse " + objEx.Message, LoggingLevel.Level3);
+                return string.Empty;
             }
         }
 

@@ -2,8 +2,8 @@
  * Stand-in for the document server that WelleRen's Connector and MangoRequest talk to (the real
  * server cannot be had). It listens on http://127.0.0.1:PORT/ and serves every request the client
  * sends, in the form the client sends it and reads the reply:
- *  - JSON calls (MangoRequest.GetResponse) get a gzip-compressed body on success, because the
- *    client always runs a 2xx body through GZipStream; errors come back uncompressed;
+ *  - JSON calls (MangoRequest.GetResponse) get a gzip-compressed body on success, since the
+ *    client asks for gzip; errors come back uncompressed;
  *  - downloads (MangoRequest.GetResponseStream) are redirected once so that the final URL carries
  *    "&file_version_no=N", and are sent uncompressed with a Content-Length;
  *  - uploads (MangoRequest.HttpUploadFile) are multipart and answered with plain JSON
@@ -628,7 +628,7 @@ namespace DocServer
             SendPlain(pobjContext, 200, lobjReply.ToString(Formatting.None));
         }
 
-        /// <summary>Success replies of JSON calls: gzip, which is what the client reads.</summary>
+        /// <summary>Success replies of JSON calls: gzip, which the client asks for.</summary>
         private static void SendJson(HttpListenerContext pobjContext, JToken pobjJson)
         {
             byte[] larrPlain = Encoding.UTF8.GetBytes(pobjJson.ToString(Formatting.None));
