@@ -12,7 +12,7 @@ namespace OfficeConnectUI
     {
         public bool IsValidatedURL(string pstrURL)
         {
-            Regex objRegEx = new Regex(@"((https?):((//)|(\\\\))+[\w\d:#@%/;$()~_?\+-=\\\.&]+)");
+            Regex objRegEx = new Regex(@"^((https?):((//)|(\\\\))+[\w\d:#@%/;$()~_?\+-=\\\.&]+)$");
             try
             {
                 if (objRegEx.IsMatch(pstrURL) == true)

@@ -124,8 +124,8 @@ namespace OfficeConnectUI
 
             if (this.grvPreviewReview.IsVisible == false)
                 CloseWindow();
-
-            mobjTimerClose.Start();
+            else
+                mobjTimerClose.Start();
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace OfficeConnectUI
             }
             catch (Exception ex)
             {
-
+                mstrResult = string.Empty;
             }
         }
     }

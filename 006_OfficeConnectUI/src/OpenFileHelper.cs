@@ -478,6 +478,7 @@ namespace OfficeConnectUI
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("OpenFileHelper.DownloadFileToBeOpened() -" + ex.Message, LoggingLevel.EndUser);
+                mblnIsDownloadCancelled = true;
             }
         }
 
@@ -523,7 +524,8 @@ namespace OfficeConnectUI
                     lobjBinding = SidePanelControl.gvcName.DisplayMemberBinding as Binding;
                     ldtDataTable = SidePanelControl.GetSortedList(lobjBinding.Path.Path, pdtListViewItem, SidePanelControl.mSortDescAbbrev);
                 }
-                else if (SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED"))
+                else if (SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED")
+                         && !SidePanelControl.mgvlastColumnSorted.Header.ToString().Trim().ToUpper().Contains("MODIFIED BY"))
                 {
                     ldtDataTable = SidePanelControl.GetSortedList("updated_at", pdtListViewItem, SidePanelControl.mSortDescAbbrev);
                 }
@@ -580,16 +582,21 @@ namespace OfficeConnectUI
             object lobjMissingValue = System.Reflection.Missing.Value;
             object lobjFalseValue = false;
             int lintVersionNo = 0;
+            ExcelInterop.Application lobjExcel = null;
+            ExcelInterop.Workbook lobjWorkbook = null;
             try
             {
-                ExcelInterop.Application lobjExcel = new ExcelInterop.Application();
+                lobjExcel = new ExcelInterop.Application();
                 lobjExcel.Visible = false;
-                ExcelInterop.Workbook lobjWorkbook = lobjExcel.Workbooks.Open(pstrLocalPath, lobjMissingValue, lobjFalseValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue);
+                lobjWorkbook = lobjExcel.Workbooks.Open(pstrLocalPath, lobjMissingValue, lobjFalseValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjMissingValue);
                 if (!lobjWorkbook.MultiUserEditing)
                 {
                     lobjWorkbook.RemovePersonalInformation = false;
                     string llocalPath = System.IO.Path.Combine(Helper.GetBelveTecApplicationDataPath(), System.IO.Path.GetFileNameWithoutExtension(pstrLocalPath) + "_Shared" + System.IO.Path.GetExtension(pstrLocalPath));
                     lobjWorkbook.SaveAs(llocalPath, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjFalseValue, lobjMissingValue, ExcelInterop.XlSaveAsAccessMode.xlShared, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                    // The open workbook is the shared copy now: close it so that it can be uploaded and deleted.
+                    lobjWorkbook.Close(lobjFalseValue);
+                    lobjWorkbook = null;
 
                     Connector lobjConnector = new Connector(mobjProperties.objSite.URL);
                     lobjConnector.UploadFileNewVersion(llocalPath, mobjProperties.ID, mobjProperties.VersionNo, mobjProperties.FileName, mobjProperties.objSite.Cookies, ref pobjBackgroundWorker);
@@ -597,12 +604,21 @@ namespace OfficeConnectUI
                     lobjConnector.DownloadFile(mobjProperties.ShortURL, pstrLocalPath, mobjProperties.objSite.Cookies, out lintVersionNo, ref pobjBackgroundWorker);
                     mobjProperties.VersionNo = mobjProperties.VersionNo = lintVersionNo.ToString();
                 }
-                lobjWorkbook.Close();
-                lobjExcel = null;
             }
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("OpenFileHelper.ShareWorkbook() -" + ex.Message, LoggingLevel.EndUser);
+            }
+            finally
+            {
+                if (lobjWorkbook != null)
+                {
+                    lobjWorkbook.Close(lobjFalseValue);
+                }
+                if (lobjExcel != null)
+                {
+                    lobjExcel.Quit();
+                }
             }
         }
 

@@ -296,7 +296,7 @@ namespace OfficeConnectUI
                                 lintServerVersionNo = 0;
                             }
                             lblnCheckForNewUpgrade = CheckingValue(lintOlderVersionNo, lintServerVersionNo);
-                            if (lblnCheckForNewUpgrade == true)
+                            if (lblnCheckForNewUpgrade == true || lintOlderVersionNo > lintServerVersionNo)
                             {
                                 break;
                             }
@@ -400,7 +400,7 @@ namespace OfficeConnectUI
                 lobjSendMocUpgradeRequest = CreateRequestString();
                 if (lobjSendMocUpgradeRequest != string.Empty)
                 {
-                    lobjHttpWebRequest.ContentLength = lobjSendMocUpgradeRequest.Length;
+                    lobjHttpWebRequest.ContentLength = Encoding.UTF8.GetByteCount(lobjSendMocUpgradeRequest);
                     lobjHttpWebRequest.ContentType = "text/plain";
                     lobjHttpWebRequest.PreAuthenticate = true;
                     lobjHttpWebRequest.Method = "POST";
@@ -412,6 +412,7 @@ namespace OfficeConnectUI
                     {
                         //to post request data
                         lReqStream.Write(btPostDate, 0, btPostDate.Length);
+                        lReqStream.Close();
                     }
 
                     //to get response data
@@ -420,6 +421,8 @@ namespace OfficeConnectUI
                     {
                         lobjStreamReader = new StreamReader(lobjHttpWebResponse.GetResponseStream());
                         lstrResponse = lobjStreamReader.ReadToEnd();
+                        lobjStreamReader.Close();
+                        lobjHttpWebResponse.Close();
 
 
                         if (lstrResponse != string.Empty)
@@ -644,7 +647,7 @@ namespace OfficeConnectUI
             double lintCoAuthorTimer = 0;
             try
             {
-                lobjMOCSettingsConfig = new SettingsConfig();
+                lobjMOCSettingsConfig = new Serializer().ReadSettingsConfig(Helper.GetSettingsConfigFile());
                 if (chkUpdate.IsChecked == true)
                 {
                     if (mblnIsCheckForUpdateUnChecked == true)

@@ -95,9 +95,10 @@ namespace OfficeConnectUI
 
         private void txtPageNumber_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (this.txtPageNumber.Text.Trim() != string.Empty)
+            int lintPageNumber;
+            if (Int32.TryParse(this.txtPageNumber.Text.Trim(), out lintPageNumber))
             {
-                this.documentViewerPreview.GoToPage(Convert.ToInt32(this.txtPageNumber.Text.Trim()));
+                this.documentViewerPreview.GoToPage(lintPageNumber);
             }
         }
 
