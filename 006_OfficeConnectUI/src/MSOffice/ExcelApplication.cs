@@ -169,30 +169,38 @@ namespace OfficeConnectUI.MSOffice
             try
             {
 
-                if (CurrentDocument.mblnIsServerDocument)
+                if (mobjDocuments.ContainsKey(pobjWorkBook) && mobjDocuments[pobjWorkBook].mblnIsServerDocument)
                 {
                     mobjDocuments[pobjWorkBook].mobjCustomTaskPane.Visible = false;
-                    if (!mobjExcelApplication.ActiveWorkbook.Saved)
+                    if (!pobjWorkBook.Saved)
                     {
                         OnCloseMessageWindow loOnCloseMessageWindow = new OnCloseMessageWindow();
-                        mobjExcelApplication.ActiveWorkbook.Saved = true;
+                        pobjWorkBook.Saved = true;
                         bool SaveAsUI = false;
                         bool Cancel = false;
-                        loOnCloseMessageWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + CurrentDocument.mobjProperties.FileName + "'?";
+                        loOnCloseMessageWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + mobjDocuments[pobjWorkBook].mobjProperties.FileName + "'?";
                         loOnCloseMessageWindow.ShowDialog();
                         if (loOnCloseMessageWindow.mstrStatus == "Save")
                         {
                             mblnIsSaveClick = true;
+                            mobjDocuments[pobjWorkBook].dsError = null;
                             mobjExcelApplication_WorkbookBeforeSave(pobjWorkBook, SaveAsUI, ref Cancel);
+                            // The upload failed: the workbook stays open with its changes.
+                            if (mobjDocuments[pobjWorkBook].dsError != null && Convert.ToString(mobjDocuments[pobjWorkBook].dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                            {
+                                pobjWorkBook.Saved = false;
+                                pblnCancel = true;
+                                return;
+                            }
                             if (Utility.Helper.mblnIsOverwriteLocalVersionRibbonClick == false)
                             {
-                                CurrentDocument.EndCoAuthorSession();
+                                mobjDocuments[pobjWorkBook].EndCoAuthorSession();
                             }
                             else
                             {
-                                if (CurrentDocument.mobjTimer != null)
+                                if (mobjDocuments[pobjWorkBook].mobjTimer != null)
                                 {
-                                    CurrentDocument.mobjTimer.Stop();
+                                    mobjDocuments[pobjWorkBook].mobjTimer.Stop();
                                 }
                             }
                             RemoveDocument(pobjWorkBook);
@@ -201,20 +209,20 @@ namespace OfficeConnectUI.MSOffice
                         {
                             if (Utility.Helper.mblnIsOverwriteLocalVersionRibbonClick == false)
                             {
-                                CurrentDocument.EndCoAuthorSession();
+                                mobjDocuments[pobjWorkBook].EndCoAuthorSession();
                             }
                             else
                             {
-                                if (CurrentDocument.mobjTimer != null)
+                                if (mobjDocuments[pobjWorkBook].mobjTimer != null)
                                 {
-                                    CurrentDocument.mobjTimer.Stop();
+                                    mobjDocuments[pobjWorkBook].mobjTimer.Stop();
                                 }
                             }
                             RemoveDocument(pobjWorkBook);
                         }
                         else
                         {
-                            mobjExcelApplication.ActiveWorkbook.Saved = false;
+                            pobjWorkBook.Saved = false;
                             pblnCancel = true;
                         }
                     }
@@ -226,9 +234,9 @@ namespace OfficeConnectUI.MSOffice
                         }
                         else
                         {
-                            if (CurrentDocument.mobjTimer != null)
+                            if (mobjDocuments[pobjWorkBook].mobjTimer != null)
                             {
-                                CurrentDocument.mobjTimer.Stop();
+                                mobjDocuments[pobjWorkBook].mobjTimer.Stop();
                             }
                         }
                         RemoveDocument(pobjWorkBook);
@@ -345,6 +353,7 @@ namespace OfficeConnectUI.MSOffice
                                     mblnIsSaveClick = false;
                                     loDocument.mblnIsSaveingDocument = true;
                                     loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
+                                    loDocument.mblnIsSaveingDocument = false;
                                 }
                                 else
                                 {
@@ -356,13 +365,13 @@ namespace OfficeConnectUI.MSOffice
                                     SaveFileToCloud();
                                 }
                             }
-                            if (CurrentDocument.dsError != null && Convert.ToString(CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200" && loDocument.mblnIsSaveRibbonClicked == false)
+                            if (loDocument.dsError != null && Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200" && loDocument.mblnIsSaveRibbonClicked == false)
                             {
                                 mobjErrorMessageWindow = new ErrorMessageWindow();
                                 Utility.Helper.CreateModalDialog(mobjErrorMessageWindow);
                                 mobjErrorMessageWindow.ShowInTaskbar = false;
 
-                                if (Convert.ToString(CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                                if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
                                 {
                                     mobjErrorMessageWindow.SetImageProperty("ERROR-MERGE");
                                     mobjErrorMessageWindow.MergeButton.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(MergeButton_PreviewMouseLeftButtonDown);
@@ -372,9 +381,9 @@ namespace OfficeConnectUI.MSOffice
                                     mobjErrorMessageWindow.SetImageProperty("ERROR");
                                 }
 
-                                if (CurrentDocument.dsError.Tables.Count > 0 && CurrentDocument.dsError.Tables["UploadError"] != null && CurrentDocument.dsError.Tables["UploadError"].Rows.Count > 0)
+                                if (loDocument.dsError.Tables.Count > 0 && loDocument.dsError.Tables["UploadError"] != null && loDocument.dsError.Tables["UploadError"].Rows.Count > 0)
                                 {
-                                    mobjErrorMessageWindow.ErrorMessage = CurrentDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
+                                    mobjErrorMessageWindow.ErrorMessage = loDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
                                 }
                                 else
                                 {
@@ -404,11 +413,11 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjErrorMessageWindow != null)
             {
-                CurrentDocument.dsError = null;
+                loDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
 
-            CurrentDocument.DownloadAndMerge(false, true);
+            loDocument.DownloadAndMerge(false, true);
         }
 
         private void mobjExcelAppEvent_NewWorkbook(Microsoft.Office.Interop.Excel.Workbook pobjWorkbook)
@@ -686,11 +695,16 @@ namespace OfficeConnectUI.MSOffice
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToString().Trim().Contains("Excel cannot open the file 'TestExtension.xlsx' because the file format or file extension is not valid."))
+                if (ex.Message.ToString().Trim().Contains("because the file format or file extension is not valid."))
                 {
                     System.Windows.MessageBox.Show(ex.Message.ToString(), "Microsoft Excel", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 Utility.Helper.WriteToLogFile("OfficeApplication.cs -ExcelApplication - Open() -" + ex.Message, Utility.LoggingLevel.Critical);
+            }
+            finally
+            {
+                mblnIsOpenCalled = false;
+                mblnIsServerDocument = false;
             }
         }
 

@@ -43,13 +43,13 @@ namespace OfficeConnectUI.MSOffice
             object oFalse = false;
 
             Microsoft.Office.Interop.Excel.Application myExcelApplication = null;
+            string OnlyForPreview = string.Empty;
             try
             {
                 myExcelApplication =
                     new Microsoft.Office.Interop.Excel.Application();
 
                 myExcelApplication.Visible = false;
-                string OnlyForPreview = string.Empty;
                 OnlyForPreview = mobjProperties.LocalFileURL.ToString().Trim().Remove(mobjProperties.LocalFileURL.ToString().Trim().LastIndexOf('\\') + 1);
                 OnlyForPreview = OnlyForPreview + Path.GetFileNameWithoutExtension(mobjProperties.FileName) + "_OnlyPreviewFile" + Path.GetExtension(mobjProperties.FileName);
 
@@ -83,6 +83,14 @@ namespace OfficeConnectUI.MSOffice
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("ExcelDocument.cs -  Preview " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.DEBUG);
+                if (myExcelApplication != null)
+                {
+                    myExcelApplication.Quit();
+                }
+                if (File.Exists(OnlyForPreview.Trim()))
+                {
+                    File.Delete(OnlyForPreview.Trim());
+                }
                 return false;
             }
         }
@@ -95,6 +103,7 @@ namespace OfficeConnectUI.MSOffice
             object falseObject = false;
             string strPathName = string.Empty;
             string strFolderID = string.Empty;
+            string strResponse = string.Empty;
             try
             {
                 if (pstrFileName == string.Empty)
@@ -169,11 +178,12 @@ namespace OfficeConnectUI.MSOffice
                                                        System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                 }
 
-                UploadFile(pstrFolderID, strPathName, filename, pstrFileName, pobjSite, ref pobjBackgroundWorker);
+                strResponse = UploadFile(pstrFolderID, strPathName, filename, pstrFileName, pobjSite, ref pobjBackgroundWorker);
             }
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("ExcelDocument.cs -  Save() - " + ex.Message, LoggingLevel.DEBUG);
+                dsError = GetUploadErrorDataSet("Error in Uploading file!");
             }
             finally
             {
@@ -189,7 +199,7 @@ namespace OfficeConnectUI.MSOffice
                 { }
             }
 
-            return true;
+            return strResponse == "200";
 
         }
 
@@ -288,11 +298,11 @@ namespace OfficeConnectUI.MSOffice
         {
             string strPath = string.Empty;
             bool retval = false;
+            Microsoft.Office.Interop.Excel.Application myExcelApplication = null;
             try
             {
                 object nullObject = System.Reflection.Missing.Value;
                 object falseObject = false;
-                Microsoft.Office.Interop.Excel.Application myExcelApplication = null;
                 Microsoft.Office.Interop.Excel.Workbook myExcelWorkbook = null;
                 myExcelApplication =
                     new Microsoft.Office.Interop.Excel.Application();
@@ -308,13 +318,13 @@ namespace OfficeConnectUI.MSOffice
                     nullObject, nullObject, nullObject);
 
                 myExcelWorkbook.MergeWorkbook(strPath);
+                myExcelWorkbook.Save();
                 if (File.Exists(mobjProperties.LocalFileURL))
                 {
                     System.IO.File.Delete(mobjProperties.LocalFileURL);
                 }
 
                 System.IO.File.Copy(pobjFileToOpen, mobjProperties.LocalFileURL);
-                mobjDocument = myExcelWorkbook;
 
                 myExcelWorkbook.Close(System.Reflection.Missing.Value,
                                                   System.Reflection.Missing.Value,
@@ -327,6 +337,10 @@ namespace OfficeConnectUI.MSOffice
             catch (Exception)
             {
                 retval = false;
+                if (myExcelApplication != null)
+                {
+                    myExcelApplication.Quit();
+                }
             }
             finally
             {
@@ -369,6 +383,7 @@ namespace OfficeConnectUI.MSOffice
                     if (MergeLocalFile(pstrFileToMerge))
                     {
                         OpenLocalCopy(mobjProperties.LocalFileURL, mobjProperties);
+                        mobjDocument = ((ExcelApplication)mobjApplication).ExcelApplicationObject.ActiveWorkbook;
                
                         mobjProperties.VersionNo = pintVersionNo.ToString();
 

@@ -178,19 +178,19 @@ namespace OfficeConnectUI.MSOffice
             {
                 lstrValue = " KB of ";
                 ldbValue = plngarrProgressdata[1] / 1024;
-                ldbDecimalValue1 = plngarrProgressdata[1] % 1024;
+                ldbDecimalValue1 = plngarrProgressdata[1] % 1024 * 10 / 1024;
             }
             else if (plngarrProgressdata[1] >= 1048576 && plngarrProgressdata[1] < 1073741824)
             {
                 lstrValue = " MB of ";
                 ldbValue = plngarrProgressdata[1] / 1048576;
-                ldbDecimalValue1 = plngarrProgressdata[1] % 1048576;
+                ldbDecimalValue1 = plngarrProgressdata[1] % 1048576 * 10 / 1048576;
             }
             else
             {
                 lstrValue = " GB of ";
                 ldbValue = plngarrProgressdata[1] / 1073741824;
-                ldbDecimalValue1 = plngarrProgressdata[1] % 1073741824;
+                ldbDecimalValue1 = plngarrProgressdata[1] % 1073741824 * 10 / 1073741824;
             }
 
             if (plngarrProgressdata[0] < 1024)
@@ -202,19 +202,19 @@ namespace OfficeConnectUI.MSOffice
             {
                 lstrTotalBytes = " KB";
                 ldbTotalBytes = plngarrProgressdata[0] / 1024;
-                ldbDecimalValue2 = plngarrProgressdata[0] % 1024;
+                ldbDecimalValue2 = plngarrProgressdata[0] % 1024 * 10 / 1024;
             }
             else if (plngarrProgressdata[0] >= 1048576 && plngarrProgressdata[0] < 1073741824)
             {
                 lstrTotalBytes = " MB";
                 ldbTotalBytes = plngarrProgressdata[0] / 1048576;
-                ldbDecimalValue2 = plngarrProgressdata[0] % 1048576;
+                ldbDecimalValue2 = plngarrProgressdata[0] % 1048576 * 10 / 1048576;
             }
             else
             {
                 lstrTotalBytes = " GB";
                 ldbTotalBytes = plngarrProgressdata[0] / 1073741824;
-                ldbDecimalValue2 = plngarrProgressdata[0] % 1073741824;
+                ldbDecimalValue2 = plngarrProgressdata[0] % 1073741824 * 10 / 1073741824;
             }
 
             if (ldbDecimalValue1.ToString().Length >= 2)

@@ -334,7 +334,7 @@ namespace OfficeConnectUI.MSOffice
             return lstrStatus;
         }
 
-        private DataSet GetUploadErrorDataSet(string pstrInfo)
+        protected DataSet GetUploadErrorDataSet(string pstrInfo)
         {
             DataSet lobjDataSet = new DataSet();
             DataTable lobjTable = lobjDataSet.Tables.Add("UploadError");

@@ -200,29 +200,29 @@ namespace OfficeConnectUI.MSOffice
         {
             try
             {
-                if (CurrentDocument != null)
+                if (mobjDocuments.ContainsKey(pobjPresentation))
                 {
-                    if (CurrentDocument.mblnIsServerDocument)
+                    if (mobjDocuments[pobjPresentation].mblnIsServerDocument)
                     {
                         mobjDocuments[pobjPresentation].mobjCustomTaskPane.Visible = false;
-                        if (mobjPowerPointApplication.ActivePresentation.Saved == MsoTriState.msoFalse)
+                        if (pobjPresentation.Saved == MsoTriState.msoFalse)
                         {                      
                             OnCloseMessageWindow loWindow = new OnCloseMessageWindow();
-                            mobjPowerPointApplication.ActivePresentation.Saved = MsoTriState.msoTrue;
-                            loWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + CurrentDocument.mobjProperties.FileName + "'?";
+                            pobjPresentation.Saved = MsoTriState.msoTrue;
+                            loWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + mobjDocuments[pobjPresentation].mobjProperties.FileName + "'?";
                             loWindow.ShowDialog();
                             if (loWindow.mstrStatus == "Save")
                             {
                                 mblnIsSaveClick = true;
                                 if (!Helper.mblnIsOverwriteLocalVersionRibbonClick)
                                 {
-                                    CurrentDocument.EndCoAuthorSession();
+                                    mobjDocuments[pobjPresentation].EndCoAuthorSession();
                                 }
                                 else
                                 {
-                                    if (CurrentDocument.mobjTimer != null)
+                                    if (mobjDocuments[pobjPresentation].mobjTimer != null)
                                     {
-                                        CurrentDocument.mobjTimer.Stop();
+                                        mobjDocuments[pobjPresentation].mobjTimer.Stop();
                                     }
                                 }
                                 mobjPowerPointApplication_PresentationSave(pobjPresentation);
@@ -233,20 +233,20 @@ namespace OfficeConnectUI.MSOffice
                             {
                                 if (!Helper.mblnIsOverwriteLocalVersionRibbonClick)
                                 {
-                                    CurrentDocument.EndCoAuthorSession();
+                                    mobjDocuments[pobjPresentation].EndCoAuthorSession();
                                 }
                                 else
                                 {
-                                    if (CurrentDocument.mobjTimer != null)
+                                    if (mobjDocuments[pobjPresentation].mobjTimer != null)
                                     {
-                                        CurrentDocument.mobjTimer.Stop();
+                                        mobjDocuments[pobjPresentation].mobjTimer.Stop();
                                     }
                                 }
                                 RemoveDocument(pobjPresentation);
                             }
                             else
                             {
-                                mobjPowerPointApplication.ActivePresentation.Saved = MsoTriState.msoFalse;
+                                pobjPresentation.Saved = MsoTriState.msoFalse;
                                 mobjPowerPointApplication.DisplayAlerts = PpAlertLevel.ppAlertsNone;
                             }
                         }
@@ -257,14 +257,14 @@ namespace OfficeConnectUI.MSOffice
 
                                 if (!Helper.mblnIsPreviewDocument)
                                 {
-                                    CurrentDocument.EndCoAuthorSession();
+                                    mobjDocuments[pobjPresentation].EndCoAuthorSession();
                                 }
                             }
                             else
                             {
-                                if (CurrentDocument.mobjTimer != null)
+                                if (mobjDocuments[pobjPresentation].mobjTimer != null)
                                 {
-                                    CurrentDocument.mobjTimer.Stop();
+                                    mobjDocuments[pobjPresentation].mobjTimer.Stop();
                                 }
                             }
                             RemoveDocument(pobjPresentation);
@@ -380,14 +380,14 @@ namespace OfficeConnectUI.MSOffice
 
                                 }
 
-                                if (CurrentDocument.dsError != null && Convert.ToString(CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                                if (loDocument.dsError != null && Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
                                 {
                                     if (!loDocument.mblnIsSaveRibbonClicked)
                                     {
                                         mobjErrorMessageWindow = new ErrorMessageWindow();
                                         Helper.CreateModalDialog(mobjErrorMessageWindow);
                                         mobjErrorMessageWindow.ShowInTaskbar = false;
-                                        if (Convert.ToString(CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                                        if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
                                         {
                                             if (Helper.mblnIsPowerpoint2007)
                                             {
@@ -404,9 +404,9 @@ namespace OfficeConnectUI.MSOffice
                                         {
                                             mobjErrorMessageWindow.SetImageProperty("ERROR");
                                         }
-                                        if (CurrentDocument.dsError.Tables.Count > 0 && CurrentDocument.dsError.Tables["UploadError"] != null && CurrentDocument.dsError.Tables["UploadError"].Rows.Count > 0)
+                                        if (loDocument.dsError.Tables.Count > 0 && loDocument.dsError.Tables["UploadError"] != null && loDocument.dsError.Tables["UploadError"].Rows.Count > 0)
                                         {
-                                            mobjErrorMessageWindow.ErrorMessage = CurrentDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
+                                            mobjErrorMessageWindow.ErrorMessage = loDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
                                         }
                                         else
                                         {
@@ -440,19 +440,19 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjErrorMessageWindow != null)
             {
-                CurrentDocument.dsError = null;
+                loDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
-            CurrentDocument.OverwriteLocal(true);
+            loDocument.OverwriteLocal(true);
         }
         public void MergeButton_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             if (mobjErrorMessageWindow != null)
             {
-                CurrentDocument.dsError = null;
+                loDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
-            CurrentDocument.DownloadAndMerge(false, true);
+            loDocument.DownloadAndMerge(false, true);
         }
 
         private void mobjPowerPointApplication_AfterNewPresentation(Presentation pobjPresentation)
@@ -522,6 +522,10 @@ namespace OfficeConnectUI.MSOffice
                 else
                 {
                     InitializeRibbonTab("FenroDor");
+                }
+                if (!mblnIsOpenCalled)
+                {
+                    mblnIsServerDocument = false;
                 }
                 CurrentRibbon.InvalidateControl("btnSaveandPublish");
                 CurrentRibbon.InvalidateControl("btnSaveAs");
@@ -714,6 +718,12 @@ namespace OfficeConnectUI.MSOffice
             {
                 Helper.WriteToLogFile("OfficeApplication.cs -PowerPointApplication - Open() -" + ex.Message, LoggingLevel.Error);
             }
+            finally
+            {
+                mblnIsServerDocument = false;
+                mblnIsOpenCalled = false;
+                mblnOpenedServerDoc = false;
+            }
         }
 
         public void AddDocument(Presentation pobjDocument, bool pblnIsServerDocument, bool pblnIsFileFromRecentList, string pstrFilePath, DocumentProperties pobjProperties)
@@ -732,9 +742,9 @@ namespace OfficeConnectUI.MSOffice
 
         public void RemoveDocument(Presentation pobjDocument)
         {
-            if (CurrentDocument != null)
+            if (mobjDocuments.ContainsKey(pobjDocument))
             {
-                CurrentDocument.mobjCustomTaskPane.Visible = false;
+                mobjDocuments[pobjDocument].mobjCustomTaskPane.Visible = false;
                 mobjDocuments.Remove(pobjDocument);
                 if (mobjDocuments.Count <= 1)
                 {

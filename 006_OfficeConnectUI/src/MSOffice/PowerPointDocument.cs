@@ -56,6 +56,7 @@ namespace OfficeConnectUI.MSOffice
             mblnIsSaveRibbonClicked = true;
             string lstrLocalFilePath = string.Empty;
             string lstrLocalVersionFilePath = string.Empty;
+            string lstrResponse = string.Empty;
             try
             {
                 if (pstrFileName == string.Empty)
@@ -78,11 +79,12 @@ namespace OfficeConnectUI.MSOffice
                 if (File.Exists(strFilePath))
                     File.Delete(strFilePath);
                 mobjDocument.SaveAs(strFilePath, PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTriStateMixed);
-                UploadFile(pstrFolderID, lstrLocalFilePath, strFilePath, pstrFileName, pobjSite, ref pobjBackgroundWorker);
+                lstrResponse = UploadFile(pstrFolderID, lstrLocalFilePath, strFilePath, pstrFileName, pobjSite, ref pobjBackgroundWorker);
             }
             catch (Exception exGeneral)
             {
                 Utility.Helper.WriteToLogFile("PowerPointDocument -  Save() - " + exGeneral.Message , Utility.LoggingLevel.Error);
+                dsError = GetUploadErrorDataSet("Error in Uploading file!");
             }
             finally
             {
@@ -94,7 +96,7 @@ namespace OfficeConnectUI.MSOffice
                 }
                 catch { }
             }
-            return true;
+            return lstrResponse == "200";
         }
 
 

@@ -114,28 +114,35 @@ namespace OfficeConnectUI.MSOffice
 
             try
             {
-                if (CurrentDocument.mblnIsServerDocument)
+                if (mobjDocuments[pobjWordDocumnet].mblnIsServerDocument)
                 {
                     mobjDocuments[pobjWordDocumnet].mobjCustomTaskPane.Visible = false;
-                    if (!mobjWordApplication.ActiveDocument.Saved)
+                    if (!pobjWordDocumnet.Saved)
                     {
                         OnCloseMessageWindow lobjOnCloseMessageWindow = new OnCloseMessageWindow();
-                        mobjWordApplication.ActiveDocument.Saved = true;
+                        pobjWordDocumnet.Saved = true;
                         bool lblnSaveAsUI = false;
                         bool lCancel = false;
-                        lobjOnCloseMessageWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + CurrentDocument.mobjProperties.FileName + "'?";
+                        lobjOnCloseMessageWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + mobjDocuments[pobjWordDocumnet].mobjProperties.FileName + "'?";
                         lobjOnCloseMessageWindow.ShowDialog();
                         if (lobjOnCloseMessageWindow.mstrStatus == "Save")
                         {
                             mblnIsSaveClick = true;
+                            mobjDocuments[pobjWordDocumnet].dsError = null;
                             mobjWordApplicationObject_DocumentBeforeSave(pobjWordDocumnet, ref lblnSaveAsUI, ref lCancel);
+                            // The upload failed: the document stays open with its changes.
+                            if (mobjDocuments[pobjWordDocumnet].dsError != null && Convert.ToString(mobjDocuments[pobjWordDocumnet].dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                            {
+                                pobjWordDocumnet.Saved = false;
+                                pblnCancel = true;
+                            }
                         }
                         else if (lobjOnCloseMessageWindow.mstrStatus == "DontSave")
                         {
                         }
                         else
                         {
-                            mobjWordApplication.ActiveDocument.Saved = false;
+                            pobjWordDocumnet.Saved = false;
                             pblnCancel = true;
                         }
 
@@ -236,14 +243,14 @@ namespace OfficeConnectUI.MSOffice
                                     mblnIsSaveClick = false;
                                     loDocument.mblnIsSaveingDocument = true;
                                     loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
-                                    if (CurrentDocument.dsError != null)
+                                    if (loDocument.dsError != null)
                                     {
-                                        if (Convert.ToString(CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                                        if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
                                         {
                                             mobjErrorMessageWindow = new ErrorMessageWindow();
                                             Helper.CreateModalDialog(mobjErrorMessageWindow);
                                             mobjErrorMessageWindow.ShowInTaskbar = false;
-                                            if (Convert.ToString(CurrentDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                                            if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
                                             {
                                                 mobjErrorMessageWindow.SetImageProperty("ERROR-MERGE");
                                                 mobjErrorMessageWindow.MergeButton.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(MergeButton_PreviewMouseLeftButtonDown);
@@ -252,9 +259,9 @@ namespace OfficeConnectUI.MSOffice
                                             {
                                                 mobjErrorMessageWindow.SetImageProperty("ERROR");
                                             }
-                                            if (CurrentDocument.dsError.Tables.Count > 0 && CurrentDocument.dsError.Tables["UploadError"] != null && CurrentDocument.dsError.Tables["UploadError"].Rows.Count > 0)
+                                            if (loDocument.dsError.Tables.Count > 0 && loDocument.dsError.Tables["UploadError"] != null && loDocument.dsError.Tables["UploadError"].Rows.Count > 0)
                                             {
-                                                mobjErrorMessageWindow.ErrorMessage = CurrentDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
+                                                mobjErrorMessageWindow.ErrorMessage = loDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
                                             }
                                             else
                                             {
@@ -297,10 +304,10 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjErrorMessageWindow != null)
             {
-                CurrentDocument.dsError = null;
+                loDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
-            CurrentDocument.DownloadAndMerge(false, true);
+            loDocument.DownloadAndMerge(false, true);
         }
         
         private void mobjAppEvents_NewDocument(Microsoft.Office.Interop.Word.Document pobjWordDoc)
@@ -531,6 +538,7 @@ namespace OfficeConnectUI.MSOffice
             finally
             {
                 mblnIsOpenCalled = false;
+                mblnIsServerDocument = false;
             }
         }
 

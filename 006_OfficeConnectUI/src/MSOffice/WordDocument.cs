@@ -52,7 +52,7 @@ namespace OfficeConnectUI.MSOffice
                         { mobjTimer.Stop(); }
                     }
 
-                    ((WordApplication)this.mobjApplication).CurrentDocument.mobjCustomTaskPane.Visible = false;
+                    mobjCustomTaskPane.Visible = false;
                     ((WordApplication)this.mobjApplication).RemoveDocument(mobjDocument);
 
                     if (((WordApplication)this.mobjApplication).mobjDocuments.Count <= 1)
@@ -77,11 +77,12 @@ namespace OfficeConnectUI.MSOffice
                 object Nothing = System.Reflection.Missing.Value;
                 object oTrue = true, oFalse = false;
                 object objPath = mobjProperties.LocalFileURL;
+                Microsoft.Office.Interop.Word.Application myWordApplication = null;
 
                 try
                 {
 
-                    Microsoft.Office.Interop.Word.Application myWordApplication =
+                    myWordApplication =
                         new Microsoft.Office.Interop.Word.Application();
 
                     myWordApplication.Visible = false;
@@ -145,6 +146,11 @@ namespace OfficeConnectUI.MSOffice
                 catch (Exception ex)
                 {
                     Helper.WriteToLogFile("XPSDocumentViewer.cs -  Window_Loaded " + ex.Message + ": :" + ex.StackTrace, LoggingLevel.DEBUG);
+                    if (myWordApplication != null)
+                    {
+                        object objDoNotSave = WdSaveOptions.wdDoNotSaveChanges;
+                        myWordApplication.Quit(ref objDoNotSave, ref Nothing, ref Nothing);
+                    }
                     return false;
                 }
             }
@@ -226,6 +232,7 @@ namespace OfficeConnectUI.MSOffice
                 catch (Exception ex)
                 {
                     Helper.WriteToLogFile("WordDocument.cs-  Save() -  " + ex.Message, LoggingLevel.DEBUG);
+                    dsError = GetUploadErrorDataSet("Error in Uploading file!");
 
                     return false;
                 }
