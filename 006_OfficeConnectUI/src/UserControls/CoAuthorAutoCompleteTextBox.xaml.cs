@@ -2,6 +2,7 @@
  * Drives the co-author search box. Every text change queries the site's user directory through the
  * connector, using the site URL and cookies. The results fill the suggestion list and popup on the
  * owning UC_Expander. An empty box hides that popup, and the Down arrow moves focus into the list.
+ * The prompt text that fills the box when focus leaves it is no search and leaves the popup as it is.
  * UC_ExpanderControl must be assigned before typing starts, because every handler reaches through
  * it. An optional 500 ms DispatcherTimer repeats the same search into the ldtUserList field.
  */
@@ -41,6 +42,10 @@ namespace OfficeConnectUI.UserControls
         /// timer.
         /// </summary>
         private DispatcherTimer mobjSearchListTimer;
+        /// <summary>
+        /// Shown in the box when focus leaves it; it is no search text.
+        /// </summary>
+        private const string mstrPromptText = "Enter name or email address";
 
 
         public bool lblnCheckStatus = false;
@@ -60,7 +65,7 @@ namespace OfficeConnectUI.UserControls
         }
 
         /// <summary>
-        /// Waits for the directory search on the UI thread on every text change.
+        /// Waits for the directory search on the UI thread on every text change but the prompt text.
         /// </summary>
         private void txtAuto_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -73,6 +78,11 @@ namespace OfficeConnectUI.UserControls
             var lstrSearchText = txtAuto.Text;
             try
             {
+                // The prompt text set on leaving the box searches nothing and keeps the popup as it is.
+                if (txtAuto.Text.Equals(mstrPromptText))
+                {
+                    return;
+                }
                 if (!txtAuto.Text.Equals(""))
                 {
                     objGetUserList = new WelleRen.Connector(UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.URL);
@@ -126,8 +136,8 @@ namespace OfficeConnectUI.UserControls
             UC_ExpanderControl.lbSuggestion.ItemsSource = null;
         }
         /// <summary>
-        /// Returns the Users table for the current text, a new empty table when the text is empty,
-        /// or null when the search throws or no Users table exists.
+        /// Returns the Users table for the current text, a new empty table when the text is empty
+        /// or the prompt text, or null when the search throws or no Users table exists.
         /// </summary>
         public System.Data.DataTable GetUSerList()
         {
@@ -137,7 +147,7 @@ namespace OfficeConnectUI.UserControls
             System.Data.DataSet ldtUserList = new System.Data.DataSet();
             try
             {
-                if (txtAuto.Text != string.Empty)
+                if (txtAuto.Text != string.Empty && txtAuto.Text != mstrPromptText)
                 {
                     objGetUserList = new WelleRen.Connector(UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.URL);
                     ldtUserList = objGetUserList.SearchUsers(txtAuto.Text, UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.Cookies);
@@ -202,7 +212,7 @@ namespace OfficeConnectUI.UserControls
         private void txtAuto_LostFocus(object sender, RoutedEventArgs e)
         {
                 // Replaces whatever was typed with the prompt text whenever focus leaves.
-                txtAuto.Text = "Enter name or email address";
+                txtAuto.Text = mstrPromptText;
         }
         private void txtAuto_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {

@@ -80,6 +80,8 @@ namespace OfficeConnectUI.UserControls
             {
                 strURL = Convert.ToString(lblSiteURL.Text);
                 strUser = Convert.ToString(lblUserName.Text);
+                // Cleared so that an answer to an earlier message never confirms this removal.
+                ConnectorHelper.mstrResult = string.Empty;
                 if (mobjSetting != null)
                 {
                     ConnectorHelper.ShowMessage("Are you sure you want to remove this account? ", "Remove Account ", "YesNo", "Question", mobjSetting);

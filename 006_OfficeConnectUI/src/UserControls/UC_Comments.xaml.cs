@@ -60,9 +60,10 @@ namespace OfficeConnectUI.UserControls
         {
            
             lobjConnector = new Connector(OfficeDoc.mobjProperties.objSite.URL);
-            mdsDocumentComments = lobjConnector.GetDocumentComments(OfficeDoc.mobjProperties.ID, OfficeDoc.mobjProperties.objSite.Cookies);
+            // Handed over on the UI thread just before its own fill, so overlapping fetches never share it.
+            DataSet ldsDocumentComments = lobjConnector.GetDocumentComments(OfficeDoc.mobjProperties.ID, OfficeDoc.mobjProperties.objSite.Cookies);
 
-            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new FillCommentsListBoxDelegate(FillCommentsListBox));
+            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new FillCommentsListBoxDelegate(() => { mdsDocumentComments = ldsDocumentComments; FillCommentsListBox(); }));
         }
 
         private delegate void FillCommentsDataDelegate();
@@ -108,7 +109,7 @@ namespace OfficeConnectUI.UserControls
                                 UC_UserCommentTemplate lobjItem = null;
                                 for (int i = 0; i < mdtUsers.Rows.Count; i++)
                                 {
-                                    string lstrCommnetID = mdtCommentsDetails.Rows[i]["id"].ToString();
+                                    string lstrCommnetID = mdtCommentsDetails.Rows[i]["id"].ToString().ToUpper();
                                     string lstrComnetIDGrid = string.Empty;
                                     bool lblnIsFound = false;
                                     for (int j = 0; j < lstUserComments.Items.Count; j++)
@@ -137,7 +138,7 @@ namespace OfficeConnectUI.UserControls
                                     bool IsFound = false;
                                     for (int j = 0; j < mdtCommentsDetails.Rows.Count; j++)
                                     {
-                                        string lstrComnetIDGrid = mdtCommentsDetails.Rows[j]["id"].ToString();
+                                        string lstrComnetIDGrid = mdtCommentsDetails.Rows[j]["id"].ToString().ToUpper();
                                         if (lstrCommnetID == lstrComnetIDGrid)
                                         {
                                             i += 1;
@@ -158,9 +159,9 @@ namespace OfficeConnectUI.UserControls
                             }
                         }
 
-                        else if (lstUserComments.Items.Count == 1)
+                        else if (lstUserComments.Items.Count > 0)
                         {
-                            lstUserComments.Items.RemoveAt(0);
+                            RemoveOldCommentsFromList();
                         }
                     }
                     else

@@ -424,6 +424,8 @@ namespace OfficeConnectUI.UserControls
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("UC_OpenFile.cs -  FetchOpenDialougeData " + ex.Message);
+                // The list, breadcrumb and cursor are still reset for the selected site.
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OpenDialogUIDelegate(OpenDialogUI));
             }
         }
 

@@ -53,6 +53,9 @@ namespace OfficeConnectUI.UserControls
             private void GetFileDetails(string pstrCookies)
             {
                 double ldblSize = 0;
+                // Nothing of an earlier file is kept, so a failed fetch can't open it again.
+                lobjProperties = null;
+                lstrResponse = string.Empty;
                 mobjConnector = new Connector(OfficeDocumentFild.mobjProperties.objSite.URL);
                 ldtsFileDetails = mobjConnector.GetFileDetails(mstrFileID, pstrCookies);
                 if (ldtsFileDetails != null && ldtsFileDetails.Tables["File"] != null && ldtsFileDetails.Tables["File"].Rows.Count > 0)
@@ -77,7 +80,7 @@ namespace OfficeConnectUI.UserControls
             {
                 try
                 {
-                    if (lstrResponse == string.Empty)
+                    if (lstrResponse == string.Empty && lobjProperties != null)
                     {
                         string lstrFileType = GetFileType(lobjProperties.FileName);
                         if (OfficeDocumentFild.mobjApplication.mobjApplicationType.ToString().Trim().ToUpper() == lstrFileType.Trim().ToUpper())
@@ -114,7 +117,8 @@ namespace OfficeConnectUI.UserControls
                     }
                     else if (lstrResponse.Trim().ToUpper() != "OPERATION CANCELLED")
                     {
-                        mdsDownloadError = mobjConnector.GetDataSetFromJSON(lstrResponse, "DownloadError");
+                        // No server message when the details or the download failed before one came.
+                        mdsDownloadError = lstrResponse == string.Empty ? new DataSet() : mobjConnector.GetDataSetFromJSON(lstrResponse, "DownloadError");
                         ErrorMessageWindow lobjWindow = new ErrorMessageWindow();
                         if (mdsDownloadError.Tables.Count > 0 && mdsDownloadError.Tables["DownloadError"] != null && mdsDownloadError.Tables["DownloadError"].Rows.Count > 0)
                         {
@@ -194,8 +198,13 @@ namespace OfficeConnectUI.UserControls
             /// </summary>
             /// <param name="sender"></param>
             /// <param name="e"></param>
-            private void lobjBackgroundWorker_RunWorkerCompleted(object sender, EventArgs e)
+            private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
             {
+                // A fetch or download that threw leaves no file to open.
+                if (e.Error != null)
+                {
+                    lobjProperties = null;
+                }
                 SetFileDetails();
             }
 

@@ -110,7 +110,7 @@ namespace OfficeConnectUI.UserControls
                             }
                             else
                             {
-                               string[] arrFileName = txtFileName.Text.Split('.');
+                               string[] arrFileName = txtFileName.Text.Split(new char[] { '.' }, 2);
                                if (arrFileName.Length > 0)
                                {
                                   txtFileName.Text = arrFileName[0].Trim() + "." + arrFileName[1].Trim();
@@ -350,6 +350,8 @@ namespace OfficeConnectUI.UserControls
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("UC_SaveAs.cs -  FetchSaveAsDialougeData " + ex.Message, LoggingLevel.Error);       
+                // The list, breadcrumb and cursor are still reset for the selected site.
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new SaveAsDialogUIDelegate(SaveAsDialogUI));
             }
         }
 
@@ -726,14 +728,14 @@ namespace OfficeConnectUI.UserControls
         public bool ValidateString(string pstrStringValue)
         {
             String lstrFileNameWithoutExtension = pstrStringValue;
-            System.Text.RegularExpressions.Regex regexItem = new System.Text.RegularExpressions.Regex("[\\/:*?<>|#\"{}%~&]");
+            System.Text.RegularExpressions.Regex regexItem = new System.Text.RegularExpressions.Regex("[\\\\/:*?<>|#\"{}%~&]");
             if (pstrStringValue.Trim() != string.Empty)
             {
                 if (pstrStringValue.Trim().Contains("."))
                 {
                     lstrFileNameWithoutExtension = pstrStringValue.Trim().Split('.')[0];
                 }
-                if (regexItem.IsMatch(lstrFileNameWithoutExtension.Trim()))
+                if (regexItem.IsMatch(pstrStringValue.Trim()))
                 {
                     ConnectorHelper.ShowMessage("The file name is invalid or empty. A file name cannot contain any of the following characters: \\ / : * ? < > | # \" { } % ~ &", "Save As", "OK", "Exclamation", GetParentWindow());
                     return false;

@@ -127,7 +127,7 @@ namespace OfficeConnectUI.UserControls
                             }
                             else
                             {
-                                string[] strarr = txtFileName.Text.Split('.');
+                                string[] strarr = txtFileName.Text.Split(new char[] { '.' }, 2);
                                 if (strarr.Length > 0)
                                 {
                                     txtFileName.Text = strarr[0].Trim() + "." + strarr[1].Trim();
@@ -353,6 +353,8 @@ namespace OfficeConnectUI.UserControls
             {
 
                 Helper.WriteToLogFile("UC_SavePublish.FetchSavePublishDialogData" + ex.Message, LoggingLevel.Error);
+                // The list, breadcrumb and cursor are still reset for the selected site.
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new SavePublishDialogUIDelegate(SavePublishDialogUI));
             }
 
         }
@@ -766,7 +768,7 @@ namespace OfficeConnectUI.UserControls
         public bool ValidateString(string pstrStringValue)
         {
             string strStringValue = pstrStringValue;
-            System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex(@"[\/:*?<>|#""{}%~&]");
+            System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex(@"[\\/:*?<>|#""{}%~&]");
             if (pstrStringValue.Trim() != string.Empty)
             {
                 if (pstrStringValue.Trim().Contains("."))
@@ -774,7 +776,7 @@ namespace OfficeConnectUI.UserControls
                     strStringValue = pstrStringValue.Trim().Split('.')[0];
                 }
 
-                if (rgx.IsMatch(strStringValue.Trim()))
+                if (rgx.IsMatch(pstrStringValue.Trim()))
                 {
 
                     ConnectorHelper.ShowMessage("The file name is invalid or empty. A file name cannot contain any of the following characters: \\ / : * ? < > | # \" { } % ~ &", "Save Online", "OK", "Exclamation", GetParentWindow());

@@ -309,6 +309,8 @@ namespace OfficeConnectUI.UserControls
                 {
                     lstFenroDorSiteDocLib.DataContext = GetSortedList("Type", dtMenuItems, mSortDescAbbrev);
                 }
+                // Kept in the shown order, as selected indexes are read against this table.
+                mdtFenroDorDocLib = lstFenroDorSiteDocLib.DataContext as DataTable;
 
                 lstFenroDorSiteDocLib.UnselectAll();
             }
