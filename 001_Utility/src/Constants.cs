@@ -37,9 +37,9 @@ namespace Utility
 
         public const string EMAIL_MESSAGE = "EMAIL";
 
-        public const string MERGE_MESSGAE = "MERGE";
+        public const string MERGE_MESSAGE = "MERGE";
 
-        public const string UPGRADE_MESSGAE = "UPGRADE";
+        public const string UPGRADE_MESSAGE = "UPGRADE";
 
         public const string ERROR_OVERWRITE_LOCAL = "ERROR_OVERWRITE_LOCAL";
 
@@ -358,7 +358,7 @@ namespace Utility
 
         public const string COAUTHORSTATUSJSON = "/check_coauthor_status.json?last_poll_time=";
 
-        public const string COATUTHORLIST = "/file_editors.json";
+        public const string COAUTHORLIST = "/file_editors.json";
 
         public const string COAUTHORENDJSON = "/coauthor_end.json";
 
@@ -372,7 +372,7 @@ namespace Utility
 
         public const string SOCIALRIBBONCLICK = "SOCIAL";
 
-        public const int READ_WRITE_TIMEOUT = 2147483647;
+        public const int READ_WRITE_TIMEOUT = int.MaxValue;
 
         /// <summary>
         /// file size in 1 KB = 1024 bytes

@@ -33,7 +33,7 @@ namespace Utility
             return Encrypt(pstrPlainText, pstrKey, pstrIV, SymmetricAlgorithmType.Rijndael);
         }
 
-        public static string AESEncrypt(string pstrPlainText, string pstrKey, string abc)
+        public static string AESEncrypt(string pstrPlainText, string pstrKey, string pstrIV)
         {
             if (pstrPlainText == null || pstrPlainText.Length <= 0)
                 throw new ArgumentNullException("plainText");
@@ -44,7 +44,7 @@ namespace Utility
             using (AesManaged aes = new AesManaged())
             {
                 aes.Key = Encoding.UTF8.GetBytes(pstrKey);
-                aes.IV = Encoding.UTF8.GetBytes(abc);
+                aes.IV = Encoding.UTF8.GetBytes(pstrIV);
 
                 // Create encryptor
                 ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
@@ -163,10 +163,10 @@ namespace Utility
             StreamReader sr = new StreamReader(cs);
 
             //Decrypt the Encrypted Stream
-            string pstrPlainText = sr.ReadToEnd();
+            string strPlainText = sr.ReadToEnd();
 
             //Return decrypted text from Stream reader
-            return pstrPlainText;
+            return strPlainText;
         }
         #endregion Text Decryption
 

@@ -17,8 +17,8 @@ namespace Utility
         #region 3DES
         public static string TripleDESEncrypt(string pstrPlainText, string pstrKey)
         {
-            string pstrIV = "0123456789ABCDEF";
-            return Encrypt(pstrPlainText, pstrKey, pstrIV, SymmetricAlgorithmType.TripleDES);
+            string strIV = "0123456789ABCDEF";
+            return Encrypt(pstrPlainText, pstrKey, strIV, SymmetricAlgorithmType.TripleDES);
         }
 
         private static string Encrypt(string pstrPlainText, string pstrKey, string pstrIV, SymmetricAlgorithmType poAlgorithmType)
@@ -74,8 +74,8 @@ namespace Utility
         #region 3DES
         public static string TripleDESDecrypt(string pstrEncryptedText, string pstrKey)
         {
-            string pstrIV = "0123456789ABCDEF";
-            return Decrypt(pstrEncryptedText, pstrKey, pstrIV, SymmetricAlgorithmType.TripleDES);
+            string strIV = "0123456789ABCDEF";
+            return Decrypt(pstrEncryptedText, pstrKey, strIV, SymmetricAlgorithmType.TripleDES);
         }
 
         private static string Decrypt(string pstrEncryptedText, string pstrKey, string pstrIV, SymmetricAlgorithmType poAlgorithmType)
@@ -114,10 +114,10 @@ namespace Utility
             StreamReader sr = new StreamReader(cs);
 
             //Read the data from the stream reader
-            string pstrPlainText = sr.ReadToEnd();
+            string strPlainText = sr.ReadToEnd();
 
             //Return the binary values
-            return Encoding.UTF8.GetBytes(pstrPlainText);
+            return Encoding.UTF8.GetBytes(strPlainText);
         }
         #endregion 3DES
 

@@ -3,7 +3,7 @@ using System;
 namespace Utility
 {
     /// <summary>
-    /// RecentFileList is a wrapper class to handle RecetnlList class
+    /// RecentFileList is a wrapper class to handle the RecentListConfig class
     /// </summary>
     public class RecentFileList
     {
