@@ -90,8 +90,8 @@ namespace MilaLio
         /// Field copies reused by btnOnLineOffLine_Click, which reads the settings config, changes
         /// the online flags and writes it back.
         /// </summary>
-        private Serializer lobjSerializer;
-        private SettingsConfig lobjSettingsConfig;
+        private Serializer mobjSerializer;
+        private SettingsConfig mobjSettingsConfig;
         #endregion Private/Protected/Internal Variables
 
         #region Constructor
@@ -136,8 +136,8 @@ namespace MilaLio
         {
             try
             {
-                // These locals hide the fields of the same names, so this check never touches the
-                // config that btnOnLineOffLine_Click reads.
+                // These are locals, not the fields btnOnLineOffLine_Click reuses, so this check never
+                // touches the config that the click reads.
                 Serializer lobjSerializer = new Serializer();
                 SettingsConfig lobjSettingsConfig = null;
                 lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
@@ -622,10 +622,10 @@ namespace MilaLio
                     lobjConnector = new Connector(lobjSiteCombo[0].URL.Trim());
                     // The times before and after Authenticate are taken only to log how long the
                     // login call took.
-                    DateTime startTimetMangoSaveFile = DateTime.Now;
+                    DateTime ldtStartTime = DateTime.Now;
                     lobjConnector.Authenticate(lobjSiteCombo[0].URL.Trim() + "/api/login.json", lobjSiteCombo[0].UserID, lobjSiteCombo[0].Password, out lstrResponse);
-                    DateTime EndTimetMangoSaveFile = DateTime.Now;
-                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (EndTimetMangoSaveFile - startTimetMangoSaveFile).ToString(), LoggingLevel.Info);
+                    DateTime ldtEndTime = DateTime.Now;
+                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (ldtEndTime - ldtStartTime).ToString(), LoggingLevel.Info);
                     // An empty response leaves the stored cookies as they were.
                     if (lstrResponse != string.Empty)
                     {
@@ -692,14 +692,14 @@ namespace MilaLio
         /// </summary>
         public void btnOnLineOffLine_Click(IRibbonControl control)
         {
-            lobjSerializer = new Serializer();
-            lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
+            mobjSerializer = new Serializer();
+            mobjSettingsConfig = mobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
             if (OfficeApplication.mblnIsNetworkAvailable == false)
             {
                 OfficeApplication.mblnIsOnlineMode = false;
                 MangoRequestWrapper.mblnIsOnlineMode = false;
-                lobjSettingsConfig.MOCSettings.WordOnlineOffLine = false;
-                lobjSettingsConfig.MOCSettings.WordNoNetWorkState = "OnLine";
+                mobjSettingsConfig.MOCSettings.WordOnlineOffLine = false;
+                mobjSettingsConfig.MOCSettings.WordNoNetWorkState = "OnLine";
                 ConnectorHelper.ShowMessage("Please check network connection.", "Network Error", "OK", "Error", null);
             }
             else
@@ -708,12 +708,12 @@ namespace MilaLio
                 // MangoRequestWrapper and the config so all three agree.
                 OfficeApplication.mblnIsOnlineMode = !OfficeApplication.mblnIsOnlineMode;
                 MangoRequestWrapper.mblnIsOnlineMode = OfficeApplication.mblnIsOnlineMode;
-                lobjSettingsConfig.MOCSettings.WordOnlineOffLine = OfficeApplication.mblnIsOnlineMode;
+                mobjSettingsConfig.MOCSettings.WordOnlineOffLine = OfficeApplication.mblnIsOnlineMode;
             }
             // OfficeApplication is updated before the config is saved, so the add-in reacts to the
             // new mode even if writing the file fails.
             thisAddIn.mobjOfficeApplication.UpdateOnNetworkAvailability(OfficeApplication.mblnIsNetworkAvailable);
-            lobjSerializer.SaveSettingsConfig(lobjSettingsConfig, Helper.GetSettingsConfigFile());
+            mobjSerializer.SaveSettingsConfig(mobjSettingsConfig, Helper.GetSettingsConfigFile());
         }
 
         #region GetLabel Callbacks
