@@ -379,23 +379,23 @@ namespace MilaLio
         /// <returns>True or False</returns>
         public bool GetEnabled(IRibbonControl control)
         {
-            // Despite its name this is true when at least one site profile exists, meaning the
+            // True when at least one site profile exists, meaning the
             // controls may be enabled. DisableRibbon rereads the site list on every GetEnabled
             // call.
-            bool lblnDisableRibbon = !this.DisableRibbon();
+            bool lblnEnableRibbon = !this.DisableRibbon();
             try
             {
                 switch (control.Id)
                 {
                     case "btnSaveAsDraft":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
 
                     case "btnSaveLocal":
                         // Saving locally needs an open document; with none open the button is
                         // disabled even when a profile exists.
                         if (this.thisAddIn.Application.Documents.Count > 0)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -404,10 +404,10 @@ namespace MilaLio
 
                     case "btnSaveandPublish":
                         // Publishing needs online mode, an available network and an open document,
-                        // and then also a site profile through lblnDisableRibbon.
+                        // and then also a site profile through lblnEnableRibbon.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.Application.Documents.Count > 0)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -418,7 +418,7 @@ namespace MilaLio
                         // Save As to the server has the same conditions as Save Online.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.Application.Documents.Count > 0)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -430,22 +430,22 @@ namespace MilaLio
                         // document.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
                             return false;
                         }
                     case "menuShare":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
 
                     case "btnCoAuther":
                         // Co-authoring is enabled only for a server document while online with a
                         // network and a profile; when any condition fails, this branch also hides
                         // the document's task pane, so a requery can close the pane.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.mobjOfficeApplication.CurrentDocument != null && this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnDisableRibbon)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.mobjOfficeApplication.CurrentDocument != null && this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnEnableRibbon)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -455,9 +455,9 @@ namespace MilaLio
                     case "menuUpdate":
                         // Same conditions as co-authoring, but a disabled update menu does not
                         // touch the task pane.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.mobjOfficeApplication.CurrentDocument != null && this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnDisableRibbon)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.mobjOfficeApplication.CurrentDocument != null && this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnEnableRibbon)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -467,9 +467,9 @@ namespace MilaLio
                     case "tglbtnSocial":
                         // Same conditions as co-authoring, and a disabled Social button also hides
                         // the document's task pane.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.mobjOfficeApplication.CurrentDocument != null && this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnDisableRibbon)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && this.thisAddIn.mobjOfficeApplication.CurrentDocument != null && this.thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnEnableRibbon)
                         {
-                            return lblnDisableRibbon;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -477,13 +477,13 @@ namespace MilaLio
                             return false;
                         }
                     case "btnFileUpdates":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
 
                     case "btnMerge":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
 
                     case "btnOverwrite":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
                        
                     case "btnSettings":
                         // Settings is always enabled; with no network it returns at once and
@@ -509,10 +509,10 @@ namespace MilaLio
                         return true;
 
                     case "menuOnLineOffLine":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
 
                     case "btnOnLineOffLine":
-                        return lblnDisableRibbon;
+                        return lblnEnableRibbon;
 
                     // Any control Id not listed here is reported as disabled.
                     default:
@@ -537,7 +537,6 @@ namespace MilaLio
             // Returns true, meaning profile-dependent controls are disabled, when FillSiteCombo
             // yields no sites or when reading them throws; false only when at least one site
             // exists.
-            Site lobjSite = new Site();
             FenroDorSites lobjFenroDorSites = null;
             List<Site> lobjSiteCombo = new List<Site>();
             try
@@ -867,9 +866,9 @@ namespace MilaLio
         private void Merge()
         {
             //  Update timer
-            DoWorkDelegate lobjPptDoWorkDelegate = new DoWorkDelegate(DownLoadAndMerge);
+            DoWorkDelegate lobjMergeDelegate = new DoWorkDelegate(DownLoadAndMerge);
             thisAddIn.mobjOfficeApplication.CurrentDocument.StartMergeTimerJob();
-            lobjPptDoWorkDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
+            lobjMergeDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
         }
 
         /// <summary>
@@ -884,7 +883,7 @@ namespace MilaLio
             {
                 pobjOfficeDocument.mblnIsRibbonMergeClick = true;
             }
-            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new TwoArgumentDownLoadAndMergeDelegate(MergeLocalCopy), pobjOfficeDocument);
+            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new MergeLocalCopyDelegate(MergeLocalCopy), pobjOfficeDocument);
         }
 
         /// <summary>
@@ -1202,9 +1201,9 @@ namespace MilaLio
         private void lobjBackgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
             int lintPercentageCompleted;
-            long[] ldbUploadedSize = e.UserState as long[];
-            lintPercentageCompleted = Convert.ToInt32(e.ProgressPercentage.ToString());
-            OfficeApplication.SetProgressBarStatus("Uploaded ", this.mobjProgressBarWindow, lintPercentageCompleted, ldbUploadedSize);
+            long[] llngUploadedSize = e.UserState as long[];
+            lintPercentageCompleted = e.ProgressPercentage;
+            OfficeApplication.SetProgressBarStatus("Uploaded ", this.mobjProgressBarWindow, lintPercentageCompleted, llngUploadedSize);
         }
 
         /// <summary>
@@ -1412,7 +1411,7 @@ namespace MilaLio
 		/// </summary>
 		private delegate void DoWorkDelegate(OfficeDocument pobjOfficeDocument, Dispatcher pobjDispatcher);
         private delegate void TwoArgumentDelegate(OfficeDocument pobjOfficeDocument, Dispatcher pobjDispatcher);
-        private delegate void TwoArgumentDownLoadAndMergeDelegate(OfficeDocument pobjOfficeDocument);
+        private delegate void MergeLocalCopyDelegate(OfficeDocument pobjOfficeDocument);
         private delegate void DocumentUpdatesDelegate(OfficeDocument pobjOfficeDocument, bool pblnUpdatesAvailable, string pstrErrorResponse);
 
         /// <summary>
