@@ -57,8 +57,8 @@ namespace MilaLio
         public OfficeApplication mobjOfficeApplication;
         IRibbonExtensibility mobjRibbon;
         public IRibbonUI mobjCurrentRibbon;
-        Serializer lobjSerializer;
-        SettingsConfig lobjSettingsConfig;
+        Serializer mobjSerializer;
+        SettingsConfig mobjSettingsConfig;
         /// <summary>
         /// Created anew by each InitializeDocument call, and it fires only once because its tick
         /// handler stops it first.
@@ -81,12 +81,12 @@ namespace MilaLio
 
             try
             {
-                lobjSerializer = new Serializer();
-                lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
-                if (Convert.ToInt32(lobjSettingsConfig.MOCSettings.BufferSize) != 0)
+                mobjSerializer = new Serializer();
+                mobjSettingsConfig = mobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
+                if (Convert.ToInt32(mobjSettingsConfig.MOCSettings.BufferSize) != 0)
                 {
-                    Constants.DOWNLOAD_PACKET_SIZE = Convert.ToInt32(lobjSettingsConfig.MOCSettings.BufferSize);
-                    Constants.UPLOAD_PACKET_SIZE = Convert.ToInt32(lobjSettingsConfig.MOCSettings.BufferSize);
+                    Constants.DOWNLOAD_PACKET_SIZE = Convert.ToInt32(mobjSettingsConfig.MOCSettings.BufferSize);
+                    Constants.UPLOAD_PACKET_SIZE = Convert.ToInt32(mobjSettingsConfig.MOCSettings.BufferSize);
                 }
                 else
                 {
@@ -356,7 +356,7 @@ namespace MilaLio
             {
 
 
-                XmlSerializer loXMLSerilize = new XmlSerializer(typeof(DocumentProperties));
+                XmlSerializer loXMLSerializer = new XmlSerializer(typeof(DocumentProperties));
                 XmlSerializerNamespaces loNameSpace = new XmlSerializerNamespaces();
 
                 if (File.Exists(pstrFileName))
@@ -370,13 +370,12 @@ namespace MilaLio
                     // DTD processing is prohibited and no resolver is set, so deserializing the
                     // file cannot pull in external entities.
                     reader = new XmlTextReader(fs) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-                    loDocumentProperties = (DocumentProperties)loXMLSerilize.Deserialize(reader);
+                    loDocumentProperties = (DocumentProperties)loXMLSerializer.Deserialize(reader);
                 }
                 else if (this.Application.Documents.Count == 1)//Scenario: Open From Recent List
                 {
                     RecentFileList loRecentFileList = new RecentFileList("Word");
-                    RecentFile loRecentFile = new RecentFile();
-                    loRecentFile = loRecentFileList.GetRecentFile(this.Application.ActiveDocument.FullName);
+                    RecentFile loRecentFile = loRecentFileList.GetRecentFile(this.Application.ActiveDocument.FullName);
                     if (loRecentFile != null)
                     {
                         FenroDorSites loSites = new FenroDorSites();
@@ -455,9 +454,9 @@ namespace MilaLio
                 mobjOfficeApplication.CurrentRibbon = mobjCurrentRibbon;
                 // Registers the document Word already holds and opens a handed-over server document.
                 InitializeDocument();
-                // SetDownloadUploadBufferSize leaves the settings it read in lobjSettingsConfig.
+                // SetDownloadUploadBufferSize leaves the settings it read in mobjSettingsConfig.
                 SetDownloadUploadBufferSize();
-                OfficeApplication.mblnIsOnlineMode = lobjSettingsConfig.MOCSettings.WordOnlineOffLine;
+                OfficeApplication.mblnIsOnlineMode = mobjSettingsConfig.MOCSettings.WordOnlineOffLine;
                 MangoRequestWrapper.mblnIsOnlineMode = OfficeApplication.mblnIsOnlineMode;
                 string lstrSerFile = Helper.GetWordSitesDictionaryConfigFile();
                 if (File.Exists(lstrSerFile))
@@ -480,11 +479,11 @@ namespace MilaLio
         {
             FenroDorSites loSites = new FenroDorSites();
             Polenter.Serialization.SharpSerializer lobjSharpSerializer = new SharpSerializer(true);
-            string sSerFile = string.Empty;
+            string lstrSerFile = string.Empty;
             try
             {
-                sSerFile = Helper.GetWordSitesDictionaryConfigFile();
-                lobjSharpSerializer.Serialize(Connector.mSiteDictionary, sSerFile);
+                lstrSerFile = Helper.GetWordSitesDictionaryConfigFile();
+                lobjSharpSerializer.Serialize(Connector.mSiteDictionary, lstrSerFile);
                 Helper.WriteToLogFile("WordlThisAddin-  OnDisconnection : Start", LoggingLevel.Debug);
             }
             catch (Exception loEx)
