@@ -56,7 +56,7 @@ namespace OfficeConnectUI.UserControls
                 }
                 catch (Exception ex)
                 {
-                    Helper.WriteToLogFile("UC_AccountGroupControl.cs -  lblEdit_MouseLeftButtonDown " + ex.Message, LoggingLevel.Error);
+                    Helper.WriteToLogFile("UC_AccountDetails.xaml.cs -  lblEdit_MouseLeftButtonDown " + ex.Message, LoggingLevel.Error);
                 }
             }
             else
@@ -94,7 +94,7 @@ namespace OfficeConnectUI.UserControls
             }
             catch (Exception ex)
             {
-                Helper.WriteToLogFile("UC_AccountGroupControl.cs-  lblRemove_MouseLeftButtonDown " + ex.Message, LoggingLevel.Error); 
+                Helper.WriteToLogFile("UC_AccountDetails.xaml.cs -  lblRemove_MouseLeftButtonDown " + ex.Message, LoggingLevel.Error); 
             }
         }
     }

@@ -253,8 +253,7 @@ namespace OfficeConnectUI.UserControls
             DependencyObject parent = this.Parent;
             parent = LogicalTreeHelper.GetParent(parent);
             Window ownerWindow = parent as Window;
-            double dblWidth = Convert.ToDouble(ownerWindow.Width);
-            return dblWidth;
+            return ownerWindow.Width;
         }
 
         /// <summary>
@@ -362,7 +361,7 @@ namespace OfficeConnectUI.UserControls
                 strSiteSelected = System.Convert.ToString(objContent.lblContentSiteName.Text);
                 this.Cursor = Cursors.Wait;
                 this.mintSelectedIndex = cmbSiteName.SelectedIndex;
-                FetchOpenDialogDatDelegate objDelegate = new FetchOpenDialogDatDelegate(FetchOpenDialougeData);
+                FetchOpenDialogDataDelegate objDelegate = new FetchOpenDialogDataDelegate(FetchOpenDialogData);
                 objDelegate.BeginInvoke(strSiteSelected, null, null);
 
             }
@@ -378,19 +377,19 @@ namespace OfficeConnectUI.UserControls
         /// Fetches the Dialog data
         /// </summary>
         /// <param name="pstrSiteName"></param>
-        delegate void FetchOpenDialogDatDelegate(string pstrSiteName);
-        private void FetchOpenDialougeData(string pstrSiteName)
+        delegate void FetchOpenDialogDataDelegate(string pstrSiteName);
+        private void FetchOpenDialogData(string pstrSiteName)
         {
             string strCookie = string.Empty;
             DateTime startTime = DateTime.Now;
             string strEvent = string.Empty;
             Site objSite = new Site();
-            FenroDorSites objFenroDorSities = new FenroDorSites();
+            FenroDorSites objFenroDorSites = new FenroDorSites();
             this.mdtListViewItems = new DataTable();
             this.imgBreadCrumbArrow.objOpenFileHelper = this.mobjOpenFileHelper;
             try
             {
-                objSite = objFenroDorSities.GetSiteURLdetails(pstrSiteName);
+                objSite = objFenroDorSites.GetSiteURLdetails(pstrSiteName);
                 
                 this.mobjSite = objSite;
                 if (this.mintSelectedIndex > 0)
@@ -403,7 +402,7 @@ namespace OfficeConnectUI.UserControls
                     Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (endTime1 - startTime1).ToString(), LoggingLevel.Detail);
                     if (strCookie != string.Empty)
                     {
-                        objFenroDorSities.AddCookies(objSite, strCookie);
+                        objFenroDorSites.AddCookies(objSite, strCookie);
                     }
                 }
 
@@ -418,12 +417,12 @@ namespace OfficeConnectUI.UserControls
                 this.mdtListViewItems = this.mobjOpenFileHelper.GetListViewData(string.Empty, strEvent, false);
 
                 DateTime endTime = DateTime.Now;
-                Helper.WriteToLogFile("UC_OpenFile.cs -  FetchOpenDialougeData Time-Difference : " + (endTime - startTime).ToString());
+                Helper.WriteToLogFile("UC_OpenFile.cs -  FetchOpenDialogData Time-Difference : " + (endTime - startTime).ToString());
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OpenDialogUIDelegate(OpenDialogUI));
             }
             catch (Exception ex)
             {
-                Helper.WriteToLogFile("UC_OpenFile.cs -  FetchOpenDialougeData " + ex.Message);
+                Helper.WriteToLogFile("UC_OpenFile.cs -  FetchOpenDialogData " + ex.Message);
                 // The list, breadcrumb and cursor are still reset for the selected site.
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OpenDialogUIDelegate(OpenDialogUI));
             }

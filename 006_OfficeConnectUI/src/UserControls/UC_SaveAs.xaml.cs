@@ -21,7 +21,7 @@ namespace OfficeConnectUI.UserControls
         public string mstrBreadCrumbFolder = string.Empty;
         private OpenFileHelper mobjOpenFileHelper;
         public DataTable mdtListViewItems;
-        Connector lobjConnector = null;
+        Connector mobjConnector = null;
         public Site mobjSite = null;
         public List<Site> mstrSites = new List<Site>();
         private OfficeDocument mobjOfficeDoc;
@@ -250,8 +250,7 @@ namespace OfficeConnectUI.UserControls
             DependencyObject parent = this.Parent;
             parent = LogicalTreeHelper.GetParent(parent);
     
-            Window win = parent as Window;
-            return win;
+            return parent as Window;
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
@@ -275,7 +274,7 @@ namespace OfficeConnectUI.UserControls
         private void cmbSiteName_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             string lstrSiteURL = string.Empty;
-            string lstrUserPasswordCombo = string.Empty;
+            string lstrCookie = string.Empty;
             try
             {
                 if (mobjSite == null)
@@ -302,14 +301,14 @@ namespace OfficeConnectUI.UserControls
                 if (cmbSiteName.SelectedIndex > 0)
                 {
                     Connector lobjConnector = new Connector(mobjSite.URL.Trim());
-                    lobjConnector.Authenticate(mobjSite.URL.Trim() + "/api/login.json", mobjSite.UserID,mobjSite.Password, out lstrUserPasswordCombo);
-                    if (lstrUserPasswordCombo != string.Empty)
+                    lobjConnector.Authenticate(mobjSite.URL.Trim() + "/api/login.json", mobjSite.UserID,mobjSite.Password, out lstrCookie);
+                    if (lstrCookie != string.Empty)
                     {
-                        lobjFenroDorSites.AddCookies(mobjSite, lstrUserPasswordCombo);
+                        lobjFenroDorSites.AddCookies(mobjSite, lstrCookie);
                     }
                 }
-                FetchSaveAsDialogDatDelegate objFetchSaveAsDialogDatDelegate = new FetchSaveAsDialogDatDelegate(FetchSaveAsDialougeData);
-                objFetchSaveAsDialogDatDelegate.BeginInvoke(lstrSiteURL, null, null);
+                FetchSaveAsDialogDataDelegate objFetchSaveAsDialogDataDelegate = new FetchSaveAsDialogDataDelegate(FetchSaveAsDialogData);
+                objFetchSaveAsDialogDataDelegate.BeginInvoke(lstrSiteURL, null, null);
             }
             catch (Exception ex)
             {
@@ -317,7 +316,7 @@ namespace OfficeConnectUI.UserControls
             }      
         }
 
-        private void FetchSaveAsDialougeData(string pstrSiteName)
+        private void FetchSaveAsDialogData(string pstrSiteName)
         {
             string lstrSiteName = string.Empty;
             string lstrEvent = "COMBOBOX_SELECTIONCHANGED";
@@ -349,7 +348,7 @@ namespace OfficeConnectUI.UserControls
             }
             catch (Exception ex)
             {
-                Helper.WriteToLogFile("UC_SaveAs.cs -  FetchSaveAsDialougeData " + ex.Message, LoggingLevel.Error);       
+                Helper.WriteToLogFile("UC_SaveAs.cs -  FetchSaveAsDialogData " + ex.Message, LoggingLevel.Error);       
                 // The list, breadcrumb and cursor are still reset for the selected site.
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new SaveAsDialogUIDelegate(SaveAsDialogUI));
             }
@@ -496,7 +495,7 @@ namespace OfficeConnectUI.UserControls
                 string[] lstrSplitBreadCrumbPath = System.Text.RegularExpressions.Regex.Split(mstrBreadCrumbFolder, "<_/_>");
 
                 int lintInactiveBreadCrumbInvisibleLinkCount = 0;
-                double lCons = GetParentWindowWidth();
+                double ldblParentWidth = GetParentWindowWidth();
 
                 UC_BreadcrumbActiveLink l_lblBreadcrumbactiveLink = null;
                 double lactiveLinkWidth = 0;
@@ -510,7 +509,7 @@ namespace OfficeConnectUI.UserControls
                     l_lblBreadcrumbactiveLink.txtBreadcrumbactiveLink.Text = lstrSplitBreadCrumbfolderPath[0].ToString();
                     double lTextLength = System.Convert.ToDouble(lstrSplitBreadCrumbfolderPath[0].Length) * 7;
                     lactiveLinkWidth = lactiveLinkWidth + lTextLength;
-                    if (lactiveLinkWidth > lCons - 75)
+                    if (lactiveLinkWidth > ldblParentWidth - 75)
                     {
                         lintInactiveBreadCrumbInvisibleLinkCount = lintInactiveBreadCrumbInvisibleLinkCount + 1;
                     }
@@ -542,8 +541,7 @@ namespace OfficeConnectUI.UserControls
             parent = LogicalTreeHelper.GetParent(parent);
 
             Window win = parent as Window;
-            double d = System.Convert.ToDouble(win.Width);
-            return d;
+            return win.Width;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -818,7 +816,7 @@ namespace OfficeConnectUI.UserControls
             System.Diagnostics.Process.Start(" http://www.vendor-help.example/support/office-connect/#oc0006");
         }
 
-        private delegate void FetchSaveAsDialogDatDelegate(string pstrSiteName);
+        private delegate void FetchSaveAsDialogDataDelegate(string pstrSiteName);
         private delegate void SaveAsDialogUIDelegate();
 
         private void cmbSiteName_MouseLeave(object sender, MouseEventArgs e)

@@ -46,13 +46,13 @@ namespace OfficeConnectUI.UserControls
 
         public OpenFileHelper mobjOpenFileHelper;
 
-        private delegate void FetchSavePublishDialogDatDelegate(string pstrSiteName);
+        private delegate void FetchSavePublishDialogDataDelegate(string pstrSiteName);
 
         private delegate void SavePublishDialogUIDelegate();
 
         public DataTable mdtListViewItems;
 
-        private Connector lobjConnector;
+        private Connector mobjConnector;
 
         public Site mobjSite;
 
@@ -101,7 +101,7 @@ namespace OfficeConnectUI.UserControls
                 if (btnSave.Content.ToString().Trim().ToUpper() == "OPEN")
                 {
                     int intSelectedRow = SidePanelControl.lstFenroDorSiteDocLib.SelectedIndex;
-                    DataTable dt = SidePanelControl.mdtFenroDorDocLib as DataTable;
+                    DataTable dt = SidePanelControl.mdtFenroDorDocLib;
                     strFileName = dt.Rows[intSelectedRow]["filename"].ToString();
 
                     mobjOpenFileHelper.objOfficeApplication = objOfficeApplication;
@@ -272,10 +272,10 @@ namespace OfficeConnectUI.UserControls
             }
         }
 
-        private void cmbSearch_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cmbSiteName_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             string strSiteName = string.Empty;
-            string strsessionduration = string.Empty;
+            string strCookie = string.Empty;
             try
             {
                 Cursor = Cursors.Wait;
@@ -284,7 +284,7 @@ namespace OfficeConnectUI.UserControls
                     mobjSite = new Site();
                 }
 
-                FenroDorSites mobjFenroDorSites = new FenroDorSites();
+                FenroDorSites objFenroDorSites = new FenroDorSites();
                 AddNewContentItem objAddContentItem = new AddNewContentItem();
                 ComboBoxItem cbitem = (ComboBoxItem)cmbSiteName.SelectedValue;
                 mdtListViewItems = new DataTable();
@@ -295,33 +295,33 @@ namespace OfficeConnectUI.UserControls
 
                 strSiteName = Convert.ToString(objAddContentItem.lblContentSiteName.Text);
                 
-                mobjSite = mobjFenroDorSites.GetSiteURLdetails(strSiteName);    
+                mobjSite = objFenroDorSites.GetSiteURLdetails(strSiteName);    
 
                 if (cmbSiteName.SelectedIndex > 0)
                 {
                    
-                    Connector objbBackconnector = new Connector(mobjSite.URL.Trim());
-                    objbBackconnector.Authenticate(mobjSite.URL.Trim() + "/api/login.json", mobjSite.UserID, mobjSite.Password,out strsessionduration);
-                    if (strsessionduration != string.Empty)
+                    Connector objConnector = new Connector(mobjSite.URL.Trim());
+                    objConnector.Authenticate(mobjSite.URL.Trim() + "/api/login.json", mobjSite.UserID, mobjSite.Password,out strCookie);
+                    if (strCookie != string.Empty)
                     {
-                        mobjFenroDorSites.AddCookies(mobjSite, strsessionduration);
+                        objFenroDorSites.AddCookies(mobjSite, strCookie);
                     }
                     
                 }
 
-                FetchSavePublishDialogDatDelegate objFetchSavePublishDialogDatDelegate = new FetchSavePublishDialogDatDelegate(FetchSavePublishDialogData);
-                objFetchSavePublishDialogDatDelegate.BeginInvoke(strSiteName, null, null);
+                FetchSavePublishDialogDataDelegate objFetchSavePublishDialogDataDelegate = new FetchSavePublishDialogDataDelegate(FetchSavePublishDialogData);
+                objFetchSavePublishDialogDataDelegate.BeginInvoke(strSiteName, null, null);
             }
             catch (Exception ex)
             {
-                Helper.WriteToLogFile("UC_SavePublish.cmbSearch_SelectionChanged()" + ex.Message, LoggingLevel.Error);
+                Helper.WriteToLogFile("UC_SavePublish.cmbSiteName_SelectionChanged()" + ex.Message, LoggingLevel.Error);
             }
 
         }
 
         private void FetchSavePublishDialogData(string pstrSiteName)
         {
-            string strCombobox = "COMBOBOX_SELECTIONCHANGED";
+            string strEvent = "COMBOBOX_SELECTIONCHANGED";
             try
             {
                 SidePanelControl.objSite = mobjSite;
@@ -330,20 +330,20 @@ namespace OfficeConnectUI.UserControls
                 mobjOpenFileHelper.mobjUCSavePublish = this;
                 if (OfficeDoc.mobjProperties == null)
                 {
-                    mdtListViewItems = mobjOpenFileHelper.GetListViewData(string.Empty, strCombobox, false);
+                    mdtListViewItems = mobjOpenFileHelper.GetListViewData(string.Empty, strEvent, false);
                 }
                 else
                 {
                     if (OfficeDoc.mobjProperties.objSite.Name.Trim().ToUpper() == mobjSite.Name.Trim().ToUpper())
                     {
                         mstrLastFolderID = OfficeDoc.mobjProperties.LastFolderID;
-                        mdtListViewItems = mobjOpenFileHelper.GetListViewData(OfficeDoc.mobjProperties.LastFolderID, strCombobox, false);
+                        mdtListViewItems = mobjOpenFileHelper.GetListViewData(OfficeDoc.mobjProperties.LastFolderID, strEvent, false);
 
                     }
                     else
                     {
                         mstrLastFolderID = string.Empty;
-                        mdtListViewItems = mobjOpenFileHelper.GetListViewData(string.Empty, strCombobox, false);
+                        mdtListViewItems = mobjOpenFileHelper.GetListViewData(string.Empty, strEvent, false);
                     }
                 }
 
@@ -367,17 +367,17 @@ namespace OfficeConnectUI.UserControls
                 {
                     if (OfficeDoc.mobjProperties.objSite.Name.Trim().ToUpper() == mobjSite.Name.Trim().ToUpper())
                     {
-                        mdtListViewItems = (DataTable)mobjOpenFileHelper.SetListViewHeaderProperty(mdtListViewItems, OfficeDoc.mobjProperties.LastFolderID);
+                        mdtListViewItems = mobjOpenFileHelper.SetListViewHeaderProperty(mdtListViewItems, OfficeDoc.mobjProperties.LastFolderID);
                         mdtListViewItems = SetDefaultSorting(mdtListViewItems);
                     }
                     else
                     {
-                        mdtListViewItems = (DataTable)mobjOpenFileHelper.SetListViewHeaderProperty(mdtListViewItems, string.Empty);
+                        mdtListViewItems = mobjOpenFileHelper.SetListViewHeaderProperty(mdtListViewItems, string.Empty);
                     }
                 }
                 else
                 {
-                    mdtListViewItems = (DataTable)mobjOpenFileHelper.SetListViewHeaderProperty(mdtListViewItems, string.Empty);
+                    mdtListViewItems = mobjOpenFileHelper.SetListViewHeaderProperty(mdtListViewItems, string.Empty);
                 }
                 SidePanelControl.mdtFenroDorDocLib = mdtListViewItems;
 
@@ -481,22 +481,22 @@ namespace OfficeConnectUI.UserControls
                 double dblParentWidth = GetParentWindowWidth();
                 UC_BreadcrumbActiveLink objBreadcrumbActiveLink = null;
                 double dblwidth = 0;
-                int actTemp = 0; ;
+                int intActiveBreadcrumb = 0;
                 for (i = arrSplitParent.Length - 2; i >= 0; i--)
                 {
                     objBreadcrumbActiveLink = new UC_BreadcrumbActiveLink();
-                    string userName = arrSplitParent[i].ToString();
-                    string[] arrSplitName = System.Text.RegularExpressions.Regex.Split(userName, "<_~_>");
+                    string strFolderLink = arrSplitParent[i].ToString();
+                    string[] arrSplitName = System.Text.RegularExpressions.Regex.Split(strFolderLink, "<_~_>");
                     objBreadcrumbActiveLink.txtBreadcrumbactiveLink.Text = arrSplitName[0].ToString();
-                    double strWidth = (Convert.ToDouble(arrSplitName[0].Length) * 7);
-                    dblwidth += strWidth;
+                    double dblTextWidth = (Convert.ToDouble(arrSplitName[0].Length) * 7);
+                    dblwidth += dblTextWidth;
                     if (dblwidth > dblParentWidth - 75)
                     {
                         intTotalBreadcrumb++;
                     }
                     else
                     {
-                        actTemp++;
+                        intActiveBreadcrumb++;
                     }
                 }
                 if (intTotalBreadcrumb > 0)
@@ -508,9 +508,9 @@ namespace OfficeConnectUI.UserControls
                     imgBreadCrumbArrow.Visibility = Visibility.Hidden;
                 }
 
-                objBreadCrumb.CreateBreadCrumb(this, Panel_Breadcrumb, pstrFolderID, mstrBreadCrumbFolder, intTotalBreadcrumb,actTemp);
+                objBreadCrumb.CreateBreadCrumb(this, Panel_Breadcrumb, pstrFolderID, mstrBreadCrumbFolder, intTotalBreadcrumb,intActiveBreadcrumb);
                 dblwidth = 0;
-                actTemp = 0;
+                intActiveBreadcrumb = 0;
             }
             catch (Exception ex)
             {
@@ -523,15 +523,13 @@ namespace OfficeConnectUI.UserControls
             DependencyObject parent = Parent;
             parent = LogicalTreeHelper.GetParent(parent);
             Window parentWindow = parent as Window;
-            double windowWidth = Convert.ToDouble(parentWindow.Width);
-            return windowWidth;
+            return parentWindow.Width;
         }
         public Window GetParentWindow()
         {
             DependencyObject parent = Parent;
             parent = LogicalTreeHelper.GetParent(parent);
-            Window parentWindow = parent as Window;
-            return parentWindow;
+            return parent as Window;
         }
 
         public static string GetBelveTecApplicationDataPath()
