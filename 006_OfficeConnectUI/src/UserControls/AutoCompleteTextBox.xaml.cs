@@ -33,7 +33,7 @@ namespace OfficeConnectUI.UserControls
 
         int delayTime;
         int searchThreshold;
-        private System.Data.DataTable ldtUser = new System.Data.DataTable();
+        private System.Data.DataTable mdtUser = new System.Data.DataTable();
 
         public AutoCompleteTextBox()
         {
@@ -221,14 +221,14 @@ namespace OfficeConnectUI.UserControls
 
 
 
-                ldtUser = ldsUser.Tables["Users"];
+                mdtUser = ldsUser.Tables["Users"];
 
-                if (ldtUser != null)
+                if (mdtUser != null)
                 {
 
                     UC_ExpanderControl.lbSuggestion.Items.Clear();
 
-                    for (int cnt = 0; cnt < ldtUser.Rows.Count; cnt++)
+                    for (int cnt = 0; cnt < mdtUser.Rows.Count; cnt++)
                     {
                         UC_ExpanderControl.lbSuggestion.Visibility = System.Windows.Visibility.Visible;
 

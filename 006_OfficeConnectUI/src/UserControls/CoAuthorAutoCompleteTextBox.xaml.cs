@@ -4,7 +4,7 @@
  * owning UC_Expander. An empty box hides that popup, and the Down arrow moves focus into the list.
  * The prompt text that fills the box when focus leaves it is no search and leaves the popup as it is.
  * UC_ExpanderControl must be assigned before typing starts, because every handler reaches through
- * it. An optional 500 ms DispatcherTimer repeats the same search into the ldtUserList field.
+ * it. An optional 500 ms DispatcherTimer repeats the same search into the mdtUserList field.
  */
 using System;
 using System.Windows;
@@ -33,10 +33,10 @@ namespace OfficeConnectUI.UserControls
 
         List<string> nameList = new List<string>();
         /// <summary>
-        /// Latest timer search result; GetUSerList can return null, so the tick checks before
+        /// Latest timer search result; GetUserList can return null, so the tick checks before
         /// clearing it.
         /// </summary>
-        System.Data.DataTable ldtUserList = new System.Data.DataTable();
+        System.Data.DataTable mdtUserList = new System.Data.DataTable();
         /// <summary>
         /// Replaced by each StartTimerJob call, so it references only the most recently created
         /// timer.
@@ -48,7 +48,7 @@ namespace OfficeConnectUI.UserControls
         private const string mstrPromptText = "Enter name or email address";
 
 
-        public bool lblnCheckStatus = false;
+        public bool mblnCheckStatus = false;
         /// <summary>
         /// Constructor of CoAuthorAutoCompleteTextBox user control
         /// </summary>
@@ -69,9 +69,8 @@ namespace OfficeConnectUI.UserControls
         /// </summary>
         private void txtAuto_TextChanged(object sender, TextChangedEventArgs e)
         {
-            WelleRen.Connector objGetUserList = null;
-            // Local DataSet, separate from the DataTable field of the same name.
-            System.Data.DataSet ldtUserList = new System.Data.DataSet();
+            WelleRen.Connector lobjConnector = null;
+            System.Data.DataSet ldsUserList = new System.Data.DataSet();
             System.Data.DataTable ldtOnlyUserList = new System.Data.DataTable();
             List<string> nameList = new List<string>();
             Dictionary<string, int> userList = new Dictionary<string, int>();
@@ -85,11 +84,11 @@ namespace OfficeConnectUI.UserControls
                 }
                 if (!txtAuto.Text.Equals(""))
                 {
-                    objGetUserList = new WelleRen.Connector(UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.URL);
-                    ldtUserList = objGetUserList.SearchUsers(txtAuto.Text, UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.Cookies);
+                    lobjConnector = new WelleRen.Connector(UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.URL);
+                    ldsUserList = lobjConnector.SearchUsers(txtAuto.Text, UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.Cookies);
                     // Null when the result has no Users table, in which case the previous
                     // suggestions stay as they are.
-                    ldtOnlyUserList = ldtUserList.Tables["Users"];
+                    ldtOnlyUserList = ldsUserList.Tables["Users"];
 
                     if (ldtOnlyUserList != null)
                     {
@@ -139,20 +138,20 @@ namespace OfficeConnectUI.UserControls
         /// Returns the Users table for the current text, a new empty table when the text is empty
         /// or the prompt text, or null when the search throws or no Users table exists.
         /// </summary>
-        public System.Data.DataTable GetUSerList()
+        public System.Data.DataTable GetUserList()
         {
             
-            WelleRen.Connector objGetUserList = null;
+            WelleRen.Connector lobjConnector = null;
             System.Data.DataTable ldtOnlyUserList = new System.Data.DataTable();
-            System.Data.DataSet ldtUserList = new System.Data.DataSet();
+            System.Data.DataSet ldsUserList = new System.Data.DataSet();
             try
             {
                 if (txtAuto.Text != string.Empty && txtAuto.Text != mstrPromptText)
                 {
-                    objGetUserList = new WelleRen.Connector(UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.URL);
-                    ldtUserList = objGetUserList.SearchUsers(txtAuto.Text, UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.Cookies);
+                    lobjConnector = new WelleRen.Connector(UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.URL);
+                    ldsUserList = lobjConnector.SearchUsers(txtAuto.Text, UC_ExpanderControl.OfficeDoc.mobjProperties.objSite.Cookies);
                     ldtOnlyUserList.Clear();
-                    ldtOnlyUserList = ldtUserList.Tables["Users"];
+                    ldtOnlyUserList = ldsUserList.Tables["Users"];
                     return ldtOnlyUserList;
                 }
             }
@@ -187,9 +186,9 @@ namespace OfficeConnectUI.UserControls
                 // Skipped while the box is empty, keeping the previous result.
                 if (txtAuto.Text != string.Empty)
                 {
-                    if (ldtUserList != null)
-                        ldtUserList.Clear();
-                    ldtUserList = GetUSerList();
+                    if (mdtUserList != null)
+                        mdtUserList.Clear();
+                    mdtUserList = GetUserList();
                 }
                 // Reset Timer
                 mobjSearchListTimer.Start();

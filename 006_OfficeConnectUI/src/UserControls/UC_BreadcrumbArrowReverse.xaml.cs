@@ -22,7 +22,7 @@ namespace OfficeConnectUI.UserControls
     /// </summary>
     public partial class UC_BreadcrumbArrowReverse : UserControl
     {
-        int mintChileElementCount;
+        int mintChildElementCount;
 
         #region GLOBAL VARIABLE
         UC_OpenFile mobjUCOpenFile;
@@ -170,13 +170,13 @@ namespace OfficeConnectUI.UserControls
         /// </summary>
         public void ClearListViewData(ListBox pobjListBox)
         {
-            for (int j = 0; j < mintChileElementCount; j++)
+            for (int j = 0; j < mintChildElementCount; j++)
             {
                 pobjListBox.Items.Clear();
             }
             foreach (string x in BreadCrumb.mArrNavigationHistoryFolderPath)
             {
-                mintChileElementCount = mintChileElementCount + 1;
+                mintChildElementCount = mintChildElementCount + 1;
 
                 string[] separatingPath = System.Text.RegularExpressions.Regex.Split(x, "<_~~_>");
 

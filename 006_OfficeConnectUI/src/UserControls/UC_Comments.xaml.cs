@@ -18,7 +18,7 @@ namespace OfficeConnectUI.UserControls
 {
     public partial class UC_Comments : UserControl
     {
-        Connector lobjConnector =null;
+        Connector mobjConnector =null;
         private DataSet dsAddDocumentComment = null;
         DataSet mdsDocumentComments = null;
         private bool mblnIsFirstTime = true;
@@ -59,9 +59,9 @@ namespace OfficeConnectUI.UserControls
         public void FillCommentsData()
         {
            
-            lobjConnector = new Connector(OfficeDoc.mobjProperties.objSite.URL);
+            mobjConnector = new Connector(OfficeDoc.mobjProperties.objSite.URL);
             // Handed over on the UI thread just before its own fill, so overlapping fetches never share it.
-            DataSet ldsDocumentComments = lobjConnector.GetDocumentComments(OfficeDoc.mobjProperties.ID, OfficeDoc.mobjProperties.objSite.Cookies);
+            DataSet ldsDocumentComments = mobjConnector.GetDocumentComments(OfficeDoc.mobjProperties.ID, OfficeDoc.mobjProperties.objSite.Cookies);
 
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new FillCommentsListBoxDelegate(() => { mdsDocumentComments = ldsDocumentComments; FillCommentsListBox(); }));
         }
@@ -109,14 +109,14 @@ namespace OfficeConnectUI.UserControls
                                 UC_UserCommentTemplate lobjItem = null;
                                 for (int i = 0; i < mdtUsers.Rows.Count; i++)
                                 {
-                                    string lstrCommnetID = mdtCommentsDetails.Rows[i]["id"].ToString().ToUpper();
-                                    string lstrComnetIDGrid = string.Empty;
+                                    string lstrCommentID = mdtCommentsDetails.Rows[i]["id"].ToString().ToUpper();
+                                    string lstrCommentIDGrid = string.Empty;
                                     bool lblnIsFound = false;
                                     for (int j = 0; j < lstUserComments.Items.Count; j++)
                                     {
                                         lobjItem = (UC_UserCommentTemplate)lstUserComments.Items[j];
-                                        lstrComnetIDGrid = lobjItem.txtComment.DataContext.ToString().ToUpper();
-                                        if (lstrCommnetID == lstrComnetIDGrid)
+                                        lstrCommentIDGrid = lobjItem.txtComment.DataContext.ToString().ToUpper();
+                                        if (lstrCommentID == lstrCommentIDGrid)
                                         {
                                             lblnIsFound = true;
                                             break;
@@ -131,15 +131,15 @@ namespace OfficeConnectUI.UserControls
 
                                 for (int i = 0; i < lstUserComments.Items.Count; )
                                 {
-                                    string lstrCommnetID = string.Empty;
+                                    string lstrCommentID = string.Empty;
 
                                     lobjItem = (UC_UserCommentTemplate)lstUserComments.Items[i];
-                                    lstrCommnetID = lobjItem.txtComment.DataContext.ToString().ToUpper();
+                                    lstrCommentID = lobjItem.txtComment.DataContext.ToString().ToUpper();
                                     bool IsFound = false;
                                     for (int j = 0; j < mdtCommentsDetails.Rows.Count; j++)
                                     {
-                                        string lstrComnetIDGrid = mdtCommentsDetails.Rows[j]["id"].ToString().ToUpper();
-                                        if (lstrCommnetID == lstrComnetIDGrid)
+                                        string lstrCommentIDGrid = mdtCommentsDetails.Rows[j]["id"].ToString().ToUpper();
+                                        if (lstrCommentID == lstrCommentIDGrid)
                                         {
                                             i += 1;
                                             IsFound = true;
@@ -317,19 +317,19 @@ namespace OfficeConnectUI.UserControls
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 try
                 {
-                    string lStrComment=string.Empty;
+                    string lstrComment=string.Empty;
 
                     if (txtUserComment.Text.Contains('\"'))
                     {
-                       lStrComment = txtUserComment.Text.Trim().Replace("\"", "&#34;");
+                       lstrComment = txtUserComment.Text.Trim().Replace("\"", "&#34;");
                     }
                     else
                     {
-                        lStrComment = txtUserComment.Text.Trim();
+                        lstrComment = txtUserComment.Text.Trim();
                     }
 
-                    lobjConnector = new Connector(OfficeDoc.mobjProperties.objSite.URL);
-                    dsAddDocumentComment = lobjConnector.AddDocumentComment(OfficeDoc.mobjProperties.ID, lStrComment, OfficeDoc.mobjProperties.objSite.Cookies);
+                    mobjConnector = new Connector(OfficeDoc.mobjProperties.objSite.URL);
+                    dsAddDocumentComment = mobjConnector.AddDocumentComment(OfficeDoc.mobjProperties.ID, lstrComment, OfficeDoc.mobjProperties.objSite.Cookies);
 
                     if (dsAddDocumentComment != null)
                     {

@@ -170,17 +170,17 @@ namespace OfficeConnectUI.UserControls
                             UC_CoAuthors lobjCoAuthor = new UC_CoAuthors();
                             lobjCoAuthor.OfficeDoc = OfficeDoc;
                             lobjCoAuthor.UC_ExpanderControl = this;
-                            string purl = objDataTable.Rows[intRowCount]["photo"].ToString();
-                            if (purl != string.Empty)
+                            string lstrPhotoUrl = objDataTable.Rows[intRowCount]["photo"].ToString();
+                            if (lstrPhotoUrl != string.Empty)
                             {
                                 try
                                 {
                                     BitmapImage lImage = new BitmapImage();
                                     lImage.BeginInit();
-                                    MangoRequest lobjMangoRequest = new MangoRequest(OfficeDoc.mobjProperties.objSite.URL, purl);
-                                    int tintResCode;
+                                    MangoRequest lobjMangoRequest = new MangoRequest(OfficeDoc.mobjProperties.objSite.URL, lstrPhotoUrl);
+                                    int lintResponseCode;
                                     string lstrmsg = string.Empty;
-                                    lImage.StreamSource = lobjMangoRequest.GetResponseStream("GET", "", OfficeDoc.mobjProperties.objSite.Cookies, out tintResCode, ref lstrmsg, out lcbDataSize);
+                                    lImage.StreamSource = lobjMangoRequest.GetResponseStream("GET", "", OfficeDoc.mobjProperties.objSite.Cookies, out lintResponseCode, ref lstrmsg, out lcbDataSize);
                                     lImage.EndInit();
                                     lobjCoAuthor.imageAuthor.Source = lImage;
                                 }
@@ -189,7 +189,7 @@ namespace OfficeConnectUI.UserControls
                                     Helper.WriteToLogFile("UC_Expander.xaml.cs -  SetCoAuthorDetails photo " + lobjPhotoError.Message, LoggingLevel.Error);
                                 }
                             }
-                            lobjCoAuthor.lblPhotoPath.Content = purl;
+                            lobjCoAuthor.lblPhotoPath.Content = lstrPhotoUrl;
                             lobjCoAuthor.lblName.Content = objDataTable.Rows[intRowCount]["name"].ToString();
                             lobjCoAuthor.lblName.ToolTip = objDataTable.Rows[intRowCount]["name"].ToString();
                             lobjCoAuthor.lblType.Content = objDataTable.Rows[intRowCount]["role"].ToString();
