@@ -102,7 +102,7 @@ namespace OfficeConnectUI.UserControls
                     ucDocumentInformation.txtPath.Text = lobjProperties.LastFolderPath;
                     ucDocumentInformation.txtLink.Text = lobjProperties.ShortURL;
                     ucDocumentInformation.txtLink.ToolTip = lobjProperties.ShortURL;
-                    ucDocumentInformation.txtDescrioptions.Text = lobjProperties.Description;
+                    ucDocumentInformation.txtDescription.Text = lobjProperties.Description;
 
                     lobjConnector = new Connector(lobjProperties.objSite.URL);
                     lobjRelatedFiles = lobjConnector.GetRelatedFiles(lobjProperties.ID, lobjProperties.objSite.Cookies, OfficeDoc.mobjApplication.mobjApplicationType.ToString());
@@ -115,9 +115,9 @@ namespace OfficeConnectUI.UserControls
                         for (int lintRowCount = 0; lintRowCount < ldtFiles.Rows.Count; lintRowCount++)
                         {
                             lobjFileRow = new UC_OtherFilesInFolder();
-                            lobjFileRow.OfficeDocumentFild = OfficeDoc;
-                            lobjFileRow.lblSiteName.Text = Convert.ToString(ldtFiles.Rows[lintRowCount]["filename"]);
-                            lobjFileRow.lblSiteName.DataContext = Convert.ToString(ldtFiles.Rows[lintRowCount]["id"]);
+                            lobjFileRow.OfficeDoc = OfficeDoc;
+                            lobjFileRow.lblFileName.Text = Convert.ToString(ldtFiles.Rows[lintRowCount]["filename"]);
+                            lobjFileRow.lblFileName.DataContext = Convert.ToString(ldtFiles.Rows[lintRowCount]["id"]);
                             lstOtherFilesInFolder.Items.Add(lobjFileRow);
                         }
                     }
@@ -132,7 +132,7 @@ namespace OfficeConnectUI.UserControls
                     ucDocumentInformation.txtPath.Text = string.Empty;
                     ucDocumentInformation.txtLink.Text = string.Empty;
                     ucDocumentInformation.txtLink.ToolTip = null;
-                    ucDocumentInformation.txtDescrioptions.Text = string.Empty;
+                    ucDocumentInformation.txtDescription.Text = string.Empty;
                 }
             }
             catch (Exception ex)

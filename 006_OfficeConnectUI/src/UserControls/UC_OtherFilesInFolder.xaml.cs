@@ -24,15 +24,15 @@ namespace OfficeConnectUI.UserControls
             delegate void GetFileDetailsDelegate(string pstrFileID, string pstrCookies);
             Connector mobjConnector;
             DataSet mdsDownloadError;
-            DataSet ldtsFileDetails;
+            DataSet mdsFileDetails;
             ProgressBarWindow mobjProgressBarWindow;
-            BackgroundWorker lobjBackgroundWorker;
-            public OfficeDocument OfficeDocumentFild { get; set; }
-            DocumentProperties lobjProperties;
-            int lintVersionNo = 0;
+            BackgroundWorker mobjBackgroundWorker;
+            public OfficeDocument OfficeDoc { get; set; }
+            DocumentProperties mobjFileProperties;
+            int mintVersionNo = 0;
             string mstrFileID = string.Empty;
             string strSelectedFileSize = string.Empty;
-            string lstrResponse = string.Empty;
+            string mstrResponse = string.Empty;
 
             #endregion Data Members
 
@@ -54,25 +54,25 @@ namespace OfficeConnectUI.UserControls
             {
                 double ldblSize = 0;
                 // Nothing of an earlier file is kept, so a failed fetch can't open it again.
-                lobjProperties = null;
-                lstrResponse = string.Empty;
-                mobjConnector = new Connector(OfficeDocumentFild.mobjProperties.objSite.URL);
-                ldtsFileDetails = mobjConnector.GetFileDetails(mstrFileID, pstrCookies);
-                if (ldtsFileDetails != null && ldtsFileDetails.Tables["File"] != null && ldtsFileDetails.Tables["File"].Rows.Count > 0)
+                mobjFileProperties = null;
+                mstrResponse = string.Empty;
+                mobjConnector = new Connector(OfficeDoc.mobjProperties.objSite.URL);
+                mdsFileDetails = mobjConnector.GetFileDetails(mstrFileID, pstrCookies);
+                if (mdsFileDetails != null && mdsFileDetails.Tables["File"] != null && mdsFileDetails.Tables["File"].Rows.Count > 0)
                 {
-                    lobjProperties = new DocumentProperties();
-                    ldblSize = Convert.ToDouble(ldtsFileDetails.Tables["File"].Rows[0]["Size"]) / Constants.UPLOAD_PACKET_SIZE;
+                    mobjFileProperties = new DocumentProperties();
+                    ldblSize = Convert.ToDouble(mdsFileDetails.Tables["File"].Rows[0]["Size"]) / Constants.UPLOAD_PACKET_SIZE;
                     strSelectedFileSize = ldblSize.ToString() + " MB";
-                    lobjProperties.ShortURL = Convert.ToString(ldtsFileDetails.Tables["File"].Rows[0]["Short_url"]);
-                    lobjProperties.FileName = Convert.ToString(ldtsFileDetails.Tables["File"].Rows[0]["FileName"]);
-                    lobjProperties.ID = Convert.ToString(ldtsFileDetails.Tables["File"].Rows[0]["ID"]);
-                    lobjProperties.VersionNo = Convert.ToString(ldtsFileDetails.Tables["File"].Rows[0]["version_no"]);
-                    lobjProperties.LocalFileURL = Helper.GetDirectoryPath(OfficeDocumentFild.mobjProperties.objSite.Name, OfficeDocumentFild.mobjProperties.LastFolderID) + "\\" + Path.GetFileName(lobjProperties.FileName);
-                    lobjProperties.Description = Convert.ToString(ldtsFileDetails.Tables["File"].Rows[0]["description"]);
-                    lobjProperties.LastFolderID = OfficeDocumentFild.mobjProperties.LastFolderID;
-                    lobjProperties.LastFolderPath = OfficeDocumentFild.mobjProperties.LastFolderPath;
-                    lobjProperties.objSite = OfficeDocumentFild.mobjProperties.objSite;
-                    lstrResponse = mobjConnector.DownloadFile(lobjProperties.ShortURL, lobjProperties.LocalFileURL, lobjProperties.objSite.Cookies, out lintVersionNo, ref lobjBackgroundWorker);
+                    mobjFileProperties.ShortURL = Convert.ToString(mdsFileDetails.Tables["File"].Rows[0]["Short_url"]);
+                    mobjFileProperties.FileName = Convert.ToString(mdsFileDetails.Tables["File"].Rows[0]["FileName"]);
+                    mobjFileProperties.ID = Convert.ToString(mdsFileDetails.Tables["File"].Rows[0]["ID"]);
+                    mobjFileProperties.VersionNo = Convert.ToString(mdsFileDetails.Tables["File"].Rows[0]["version_no"]);
+                    mobjFileProperties.LocalFileURL = Helper.GetDirectoryPath(OfficeDoc.mobjProperties.objSite.Name, OfficeDoc.mobjProperties.LastFolderID) + "\\" + Path.GetFileName(mobjFileProperties.FileName);
+                    mobjFileProperties.Description = Convert.ToString(mdsFileDetails.Tables["File"].Rows[0]["description"]);
+                    mobjFileProperties.LastFolderID = OfficeDoc.mobjProperties.LastFolderID;
+                    mobjFileProperties.LastFolderPath = OfficeDoc.mobjProperties.LastFolderPath;
+                    mobjFileProperties.objSite = OfficeDoc.mobjProperties.objSite;
+                    mstrResponse = mobjConnector.DownloadFile(mobjFileProperties.ShortURL, mobjFileProperties.LocalFileURL, mobjFileProperties.objSite.Cookies, out mintVersionNo, ref mobjBackgroundWorker);
                 }
             }
 
@@ -80,16 +80,16 @@ namespace OfficeConnectUI.UserControls
             {
                 try
                 {
-                    if (lstrResponse == string.Empty && lobjProperties != null)
+                    if (mstrResponse == string.Empty && mobjFileProperties != null)
                     {
-                        string lstrFileType = GetFileType(lobjProperties.FileName);
-                        if (OfficeDocumentFild.mobjApplication.mobjApplicationType.ToString().Trim().ToUpper() == lstrFileType.Trim().ToUpper())
+                        string lstrFileType = GetFileType(mobjFileProperties.FileName);
+                        if (OfficeDoc.mobjApplication.mobjApplicationType.ToString().Trim().ToUpper() == lstrFileType.Trim().ToUpper())
                         {
-                            OfficeDocumentFild.mobjApplication.Open(lobjProperties.LocalFileURL, lobjProperties);
+                            OfficeDoc.mobjApplication.Open(mobjFileProperties.LocalFileURL, mobjFileProperties);
                         }
                         else
                         {
-                            WriteXMLOfficeDocumentProperties(lobjProperties, lstrFileType);
+                            WriteXMLOfficeDocumentProperties(mobjFileProperties, lstrFileType);
                             if (lstrFileType.Trim().ToUpper() == ApplicationType.Word.ToString().Trim().ToUpper())
                             {
                                 Process lobjWordProcess = new Process();
@@ -111,14 +111,14 @@ namespace OfficeConnectUI.UserControls
                             }
                             else
                             {
-                                Process.Start(lobjProperties.LocalFileURL);
+                                Process.Start(mobjFileProperties.LocalFileURL);
                             }
                         }
                     }
-                    else if (lstrResponse.Trim().ToUpper() != "OPERATION CANCELLED")
+                    else if (mstrResponse.Trim().ToUpper() != "OPERATION CANCELLED")
                     {
                         // No server message when the details or the download failed before one came.
-                        mdsDownloadError = lstrResponse == string.Empty ? new DataSet() : mobjConnector.GetDataSetFromJSON(lstrResponse, "DownloadError");
+                        mdsDownloadError = mstrResponse == string.Empty ? new DataSet() : mobjConnector.GetDataSetFromJSON(mstrResponse, "DownloadError");
                         ErrorMessageWindow lobjWindow = new ErrorMessageWindow();
                         if (mdsDownloadError.Tables.Count > 0 && mdsDownloadError.Tables["DownloadError"] != null && mdsDownloadError.Tables["DownloadError"].Rows.Count > 0)
                         {
@@ -145,7 +145,7 @@ namespace OfficeConnectUI.UserControls
 
             private void BtnCancel_Click(object sender, RoutedEventArgs e)
             {
-                lobjBackgroundWorker.CancelAsync();
+                mobjBackgroundWorker.CancelAsync();
                 mobjProgressBarWindow.Close();
             }
             #endregion Private Routines
@@ -163,19 +163,19 @@ namespace OfficeConnectUI.UserControls
                 {
                     mobjProgressBarWindow = new ProgressBarWindow();
                     mobjProgressBarWindow.BtnCancel.Click += new System.Windows.RoutedEventHandler(this.BtnCancel_Click);
-                    mstrFileID = Convert.ToString(lblSiteName.DataContext);
+                    mstrFileID = Convert.ToString(lblFileName.DataContext);
 
-                    lobjBackgroundWorker = new System.ComponentModel.BackgroundWorker();
-                    lobjBackgroundWorker.WorkerReportsProgress = true;
-                    lobjBackgroundWorker.WorkerSupportsCancellation = true;
-                    lobjBackgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.lobjBackgroundWorker_DoWork);
-                    lobjBackgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.lobjBackgroundWorker_RunWorkerCompleted);
-                    lobjBackgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.lobjBackgroundWorker_ProgressChanged);
-                    lobjBackgroundWorker.RunWorkerAsync();
+                    mobjBackgroundWorker = new System.ComponentModel.BackgroundWorker();
+                    mobjBackgroundWorker.WorkerReportsProgress = true;
+                    mobjBackgroundWorker.WorkerSupportsCancellation = true;
+                    mobjBackgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.mobjBackgroundWorker_DoWork);
+                    mobjBackgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.mobjBackgroundWorker_RunWorkerCompleted);
+                    mobjBackgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.mobjBackgroundWorker_ProgressChanged);
+                    mobjBackgroundWorker.RunWorkerAsync();
 
                     Helper.CreateModalDialog(mobjProgressBarWindow);
                     mobjProgressBarWindow.ShowInTaskbar = false;
-                    mobjProgressBarWindow.FileName = "Downloading " + '"' + lblSiteName.Text.ToString() + '"' + ".";
+                    mobjProgressBarWindow.FileName = "Downloading " + '"' + lblFileName.Text.ToString() + '"' + ".";
                     mobjProgressBarWindow.Title = "Downloading";
                     mobjProgressBarWindow.ProgressStatus.Text = "Waiting for server response...";
                     mobjProgressBarWindow.ShowDialog();
@@ -186,24 +186,24 @@ namespace OfficeConnectUI.UserControls
                 }
             }
 
-            private void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+            private void mobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
             {
-                int pintProgressPercentage;
-                long[] plngArrProgressData = e.UserState as Array as long[];
-                pintProgressPercentage = Convert.ToInt32(e.ProgressPercentage.ToString());
-                OfficeApplication.SetProgressBarStatus("Downloaded ", mobjProgressBarWindow, pintProgressPercentage, plngArrProgressData);
+                int lintProgressPercentage;
+                long[] llngArrProgressData = e.UserState as Array as long[];
+                lintProgressPercentage = e.ProgressPercentage;
+                OfficeApplication.SetProgressBarStatus("Downloaded ", mobjProgressBarWindow, lintProgressPercentage, llngArrProgressData);
             }
             /// <summary>
             /// This method invoke after the background worker completes file download
             /// </summary>
             /// <param name="sender"></param>
             /// <param name="e"></param>
-            private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+            private void mobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
             {
                 // A fetch or download that threw leaves no file to open.
                 if (e.Error != null)
                 {
-                    lobjProperties = null;
+                    mobjFileProperties = null;
                 }
                 SetFileDetails();
             }
@@ -213,9 +213,9 @@ namespace OfficeConnectUI.UserControls
             /// </summary>
             /// <param name="sender"></param>
             /// <param name="e"></param>
-            private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+            private void mobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
             {
-                GetFileDetails(OfficeDocumentFild.mobjProperties.objSite.Cookies);
+                GetFileDetails(OfficeDoc.mobjProperties.objSite.Cookies);
             }
 
             private string GetFileType(string pstrFileName)
@@ -256,7 +256,7 @@ namespace OfficeConnectUI.UserControls
                 }
             }
 
-            private bool WriteXMLOfficeDocumentProperties(DocumentProperties pobjDocumentProperties, string lobjAppType)
+            private bool WriteXMLOfficeDocumentProperties(DocumentProperties pobjDocumentProperties, string pstrAppType)
             {
                 XmlSerializer lobjSerializer;
                 XmlSerializerNamespaces lobjNamespaces;
@@ -267,10 +267,10 @@ namespace OfficeConnectUI.UserControls
                 {
                     lobjSerializer = new XmlSerializer(typeof(DocumentProperties));
                     lobjNamespaces = new XmlSerializerNamespaces();
-                    string lstrfilename = lobjAppType + "_StartupProps.xml";
+                    string lstrfilename = pstrAppType + "_StartupProps.xml";
                     lobjTextWriter = new StreamWriter(new FileStream(Helper.GetMangoSpringApplicationDataPath() + "\\" + lstrfilename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read));
                     lobjSerializer.Serialize(lobjTextWriter, pobjDocumentProperties, lobjNamespaces);
-                    Helper.WriteToLogFile(Helper.GetMangoSpringApplicationDataPath() + "\\" + lstrfilename + " write success appType : " + lobjAppType, LoggingLevel.Debug);
+                    Helper.WriteToLogFile(Helper.GetMangoSpringApplicationDataPath() + "\\" + lstrfilename + " write success appType : " + pstrAppType, LoggingLevel.Debug);
                     lblnResult = true;
                 }
                 catch (Exception lobjException)
