@@ -110,7 +110,7 @@ namespace OfficeConnectUI.UserControls
                 }
             }
             catch (Exception ex)
-            { Utility.Helper.WriteToLogFile("UC_CoAuthoers.xaml.cs -  lblStatus_MouseLeftButtonDown " + ex.Message, Utility.LoggingLevel.Error); }
+            { Utility.Helper.WriteToLogFile("UC_CoAuthors.xaml.cs -  txtRemove_MouseLeftButtonUp " + ex.Message, Utility.LoggingLevel.Error); }
         }
     }
 }

@@ -135,20 +135,20 @@ namespace OfficeConnectUI.UserControls
 
                                     lobjItem = (UC_UserCommentTemplate)lstUserComments.Items[i];
                                     lstrCommentID = lobjItem.txtComment.DataContext.ToString().ToUpper();
-                                    bool IsFound = false;
+                                    bool lblnIsFound = false;
                                     for (int j = 0; j < mdtCommentsDetails.Rows.Count; j++)
                                     {
                                         string lstrCommentIDGrid = mdtCommentsDetails.Rows[j]["id"].ToString().ToUpper();
                                         if (lstrCommentID == lstrCommentIDGrid)
                                         {
                                             i += 1;
-                                            IsFound = true;
+                                            lblnIsFound = true;
                                             break;
                                         }
 
                                     }
 
-                                    if (!IsFound)
+                                    if (!lblnIsFound)
                                     {
                                         
 

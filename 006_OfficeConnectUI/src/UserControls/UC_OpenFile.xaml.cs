@@ -180,12 +180,12 @@ namespace OfficeConnectUI.UserControls
                 else if (pstrEventName == "FOLDERUP")
                 {
                     string[] strFolderIds = Regex.Split(mstrBreadCrumbFolder, "<_/_>");
-                    string strArray = string.Empty;
+                    string strFolderPath = string.Empty;
                     for (int intIndex = 0; intIndex < strFolderIds.Length - 2; intIndex++)
                     {
-                        strArray = strArray + strFolderIds[intIndex].ToString() + "<_/_>";
+                        strFolderPath = strFolderPath + strFolderIds[intIndex].ToString() + "<_/_>";
                     }
-                    mstrBreadCrumbFolder = strArray;
+                    mstrBreadCrumbFolder = strFolderPath;
                 }
                 else if (pstrEventName == "WINDOWRESIZED")
                 {

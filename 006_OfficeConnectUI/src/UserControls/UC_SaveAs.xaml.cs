@@ -755,16 +755,16 @@ namespace OfficeConnectUI.UserControls
                 ListBox l_lstBox = (ListBox)sender;
                 if (l_lstBox.SelectedItem != null)
                 {
-                    ListBoxItem l_lstBoxITem = (ListBoxItem)l_lstBox.SelectedItem;
-                    string lstrDataContext = (string)l_lstBoxITem.DataContext;
-                    string[] breadCrmbVal = System.Text.RegularExpressions.Regex.Split(lstrDataContext, "<_~~_>");
+                    ListBoxItem l_lstBoxItem = (ListBoxItem)l_lstBox.SelectedItem;
+                    string lstrDataContext = (string)l_lstBoxItem.DataContext;
+                    string[] lstrBreadCrumbValues = System.Text.RegularExpressions.Regex.Split(lstrDataContext, "<_~~_>");
                     DataTable l_dt = new DataTable();
-                    l_dt = mobjOpenFileHelper.GetListViewData(breadCrmbVal[1].ToString(), "", false);
+                    l_dt = mobjOpenFileHelper.GetListViewData(lstrBreadCrumbValues[1].ToString(), "", false);
                     mobjOpenFileHelper.SidePanelControl = this.lstMangoSiteDocLib;
                     l_dt = mobjOpenFileHelper.SetDefaultSorting(l_dt);
                     SidePanelControl.lstFenroDorSiteDocLib.DataContext = l_dt;
                     SidePanelControl.mdtFenroDorDocLib = l_dt;
-                    CreateBreadCrumb(breadCrmbVal[0].ToString(), breadCrmbVal[1].ToString(), "BREADCRUMB");
+                    CreateBreadCrumb(lstrBreadCrumbValues[0].ToString(), lstrBreadCrumbValues[1].ToString(), "BREADCRUMB");
                     breadcrumbPopup.IsOpen = false;
                 }
             }
