@@ -108,12 +108,12 @@ namespace SolnoTo
         /// <summary>
         /// Contains object of Serializer
         /// </summary>
-        private Serializer lobjSerializer;
+        private Serializer mobjSerializer;
 
         /// <summary>
         /// Contains SettingsConfig
         /// </summary>
-        private SettingsConfig lobjSettingsConfig;
+        private SettingsConfig mobjSettingsConfig;
         /// <summary>
         /// Created anew by each SaveFileToCloud call, which also wires the worker's DoWork,
         /// ProgressChanged and RunWorkerCompleted handlers to it. The DoWork handler passes it by
@@ -282,33 +282,33 @@ namespace SolnoTo
             // Runs on a thread-pool thread, because GetEnabled starts it through BeginInvoke. Its
             // exceptions are caught and logged here, so they never reach the ribbon.
             FenroDorSites lobjMAsites = null;
-            List<Site> lstrSites = new List<Site>();
-            Connector tobjConnector;
-            string mstrResponse = string.Empty;
+            List<Site> lobjSites = new List<Site>();
+            Connector lobjConnector;
+            string lstrCookie = string.Empty;
             try
             {
                 lobjMAsites = new FenroDorSites();
                 // Only the first stored site is used. With no sites nothing happens and
                 // mblnIsLoginCalled stays false, so GetEnabled starts this method again on its
                 // next btnSettings query.
-                lstrSites = lobjMAsites.FillSiteCombo();
-                if (lstrSites.Count > 0)
+                lobjSites = lobjMAsites.FillSiteCombo();
+                if (lobjSites.Count > 0)
                 {
-                    tobjConnector = new Connector(lstrSites[0].URL.Trim());
+                    lobjConnector = new Connector(lobjSites[0].URL.Trim());
                     // The two timestamps only measure the authenticate call for the log entry
                     // below.
-                    DateTime mdtAuthenticateStartTime = DateTime.Now;
+                    DateTime ldtAuthenticateStartTime = DateTime.Now;
                     // The login URL is the trimmed site URL plus a fixed path. The stored user ID
-                    // and password are sent, and the response text comes back through the out
+                    // and password are sent, and the session cookie comes back through the out
                     // parameter.
-                    tobjConnector.Authenticate(lstrSites[0].URL.Trim() + "/api/login.json", lstrSites[0].UserID, lstrSites[0].Password, out mstrResponse);
-                    DateTime mdtAuthenticateEndime = DateTime.Now;
-                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (mdtAuthenticateEndime - mdtAuthenticateStartTime) + string.Empty, LoggingLevel.Info);
-                    // An empty response stores no cookies, but the login flag below is still set.
+                    lobjConnector.Authenticate(lobjSites[0].URL.Trim() + "/api/login.json", lobjSites[0].UserID, lobjSites[0].Password, out lstrCookie);
+                    DateTime ldtAuthenticateEndTime = DateTime.Now;
+                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (ldtAuthenticateEndTime - ldtAuthenticateStartTime) + string.Empty, LoggingLevel.Info);
+                    // An empty cookie is not stored, but the login flag below is still set.
                     // After that, GetEnabled does not start another login.
-                    if (mstrResponse != string.Empty)
+                    if (lstrCookie != string.Empty)
                     {
-                        lobjMAsites.AddCookies(lstrSites[0], mstrResponse);
+                        lobjMAsites.AddCookies(lobjSites[0], lstrCookie);
                     }
 
                     mblnIsLoginCalled = true;
@@ -483,19 +483,19 @@ namespace SolnoTo
             // DisableRibbon returns true when no site is stored, so this local is true only when
             // at least one site exists. Most cases return it directly, which disables those
             // controls until a site is saved.
-            bool lblnRibbonDisable = !DisableRibbon();
+            bool lblnRibbonEnabled = !DisableRibbon();
             try
             {
                 switch (control.Id)
                 {
                     case "btnSaveAsDraft":
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     case "btnSaveLocal":
                         // Save Local needs at least one open presentation in PowerPoint. It does
                         // not depend on online mode or network.
                         if (thisAddIn.Application.Presentations.Count > 0)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
 
                         return false;
@@ -504,7 +504,7 @@ namespace SolnoTo
                         // and a stored site. If any of these is missing, the button is greyed out.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
 
                         return false;
@@ -512,7 +512,7 @@ namespace SolnoTo
                         // Save As uses exactly the same conditions as the online save.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
 
                         return false;
@@ -522,20 +522,20 @@ namespace SolnoTo
                         // document. That allows opening even with no tracked document.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
 
                         return false;
 
                     case "menuShare":
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     case "btnCoAuther":
                         // Co-author is enabled only for a server document, while online, with
                         // network and a stored site. Otherwise its task pane is hidden as well as
                         // the button disabled, so an open pane does not outlive those conditions.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonDisable)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonEnabled)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
                         else
                         {
@@ -546,18 +546,18 @@ namespace SolnoTo
                     case "menuUpdate":
                         // The update menu uses the same conditions as co-author but leaves the
                         // task pane alone.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonDisable)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonEnabled)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
 
                         return false;
                     case "tglbtnSocial":
                         // Social uses the same conditions as co-author. Because both share one
                         // task pane, the else branch hides that shared pane too.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonDisable)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonEnabled)
                         {
-                            return lblnRibbonDisable;
+                            return lblnRibbonEnabled;
                         }
                         else
                         {
@@ -566,7 +566,7 @@ namespace SolnoTo
                             return false;
                         }
                     case "btnFileUpdates":
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     case "btnMerge":
                         // Merge is always disabled once Helper.mblnIsPowerpoint2007 is set.
                         // SaveDocument sets that flag for major versions below 14, and for those
@@ -576,9 +576,9 @@ namespace SolnoTo
                             return false;
                         }
 
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     case "btnOverwrite":
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     case "btnSettings":
                         // Settings is always enabled, so it doubles as the place where the first
                         // background login starts. While the network is up and no login has
@@ -591,8 +591,8 @@ namespace SolnoTo
                                 // BeginInvoke runs GetNewCookies on the thread pool with no
                                 // callback. CheckforUpdateAuto, by contrast, runs synchronously on
                                 // the ribbon thread inside this callback.
-                                GetNewCookiesDelegate mobjGetNewCookiesDelegate = new GetNewCookiesDelegate(GetNewCookies);
-                                mobjGetNewCookiesDelegate.BeginInvoke(null, null);
+                                GetNewCookiesDelegate lobjGetNewCookiesDelegate = new GetNewCookiesDelegate(GetNewCookies);
+                                lobjGetNewCookiesDelegate.BeginInvoke(null, null);
                                 CheckforUpdateAuto();
                             }
 
@@ -604,9 +604,9 @@ namespace SolnoTo
                         }
 
                     case "menuOnLineOffLine":
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     case "btnOnLineOffLine":
-                        return lblnRibbonDisable;
+                        return lblnRibbonEnabled;
                     default:
                         // Any control ID not listed is disabled.
                         return false;
@@ -627,7 +627,6 @@ namespace SolnoTo
         /// <returns>Returns true</returns>
         public bool DisableRibbon()
         {
-            Site lSite = new Site();
             FenroDorSites lMAsites = null;
             List<Site> lSites = new List<Site>();
             try
@@ -734,17 +733,17 @@ namespace SolnoTo
         {
             // The settings file is read on each click and kept in fields, so the new mode is saved
             // along with the other settings at the end.
-            lobjSerializer = new Serializer();
-            lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
+            mobjSerializer = new Serializer();
+            mobjSettingsConfig = mobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
             // Without network, the mode is forced offline, the saved online setting is set to
             // false, and the no-network state is written before the user is warned. With network,
             // the mode simply flips.
             if (!OfficeApplication.mblnIsNetworkAvailable)
             {
                 OfficeApplication.mblnIsOnlineMode = false;
-                lobjSettingsConfig.MOCSettings.PowerPointOnlineOffLine = false;
+                mobjSettingsConfig.MOCSettings.PowerPointOnlineOffLine = false;
                 MangoRequestWrapper.mblnIsOnlineMode = false;
-                lobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState = "OnLine";
+                mobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState = "OnLine";
                 ConnectorHelper.ShowMessage("Please check network connection.", "Network Error", "OK", "Error", (Window)null);
             }
             else
@@ -753,13 +752,13 @@ namespace SolnoTo
                 // MangoRequestWrapper keeps its own static copy of the mode, so that copy,
                 // OfficeApplication's flag and the saved setting are all changed together.
                 MangoRequestWrapper.mblnIsOnlineMode = OfficeApplication.mblnIsOnlineMode;
-                lobjSettingsConfig.MOCSettings.PowerPointOnlineOffLine = OfficeApplication.mblnIsOnlineMode;
+                mobjSettingsConfig.MOCSettings.PowerPointOnlineOffLine = OfficeApplication.mblnIsOnlineMode;
             }
 
             // Refreshes the add-in for the current network state before the settings are written
             // back to disk.
             thisAddIn.mobjOfficeApplication.UpdateOnNetworkAvailability(OfficeApplication.mblnIsNetworkAvailable);
-            lobjSerializer.SaveSettingsConfig(lobjSettingsConfig, Helper.GetSettingsConfigFile());
+            mobjSerializer.SaveSettingsConfig(mobjSettingsConfig, Helper.GetSettingsConfigFile());
         }
 
         /// <summary>
@@ -834,18 +833,18 @@ namespace SolnoTo
             // Dispatcher.CurrentDispatcher is taken on the ribbon thread before the work moves to
             // the thread pool. That gives UpdatesAvailable a way to hand its result back to the
             // thread that owns the document's UI.
-            TwoArgumentDelegate tobjTwoArgumentDelegate = new TwoArgumentDelegate(UpdatesAvailable);
-            tobjTwoArgumentDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
+            TwoArgumentDelegate lobjTwoArgumentDelegate = new TwoArgumentDelegate(UpdatesAvailable);
+            lobjTwoArgumentDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
         }
 
         private void UpdatesAvailable(OfficeDocument pobjOfficeDocument, Dispatcher pobjDispatcher)
         {
-            String strResponse = string.Empty;
-            // Runs on the thread pool. The server check fills strResponse with any error text, and
+            string lstrErrorResponse = string.Empty;
+            // Runs on the thread pool. The server check fills lstrErrorResponse with any error text, and
             // the result is then queued to the captured dispatcher instead of being acted on here.
-            bool lblnUpdateAvailable = pobjOfficeDocument.UpdatesAvailable(ref strResponse);
+            bool lblnUpdateAvailable = pobjOfficeDocument.UpdatesAvailable(ref lstrErrorResponse);
             pobjDispatcher.BeginInvoke(
-                DispatcherPriority.Normal, new DocumentUpdatesDelegate(DocumentUpdates), pobjOfficeDocument, lblnUpdateAvailable, strResponse);
+                DispatcherPriority.Normal, new DocumentUpdatesDelegate(DocumentUpdates), pobjOfficeDocument, lblnUpdateAvailable, lstrErrorResponse);
         }
 
         /// <summary>
@@ -920,13 +919,13 @@ namespace SolnoTo
         /// </summary>
         private void Merge()
         {
-            DoWorkDelegate tobjDoWorkDelegate = new DoWorkDelegate(DownLoadAndMerge);
+            DoWorkDelegate lobjDoWorkDelegate = new DoWorkDelegate(DownLoadAndMerge);
             // The merge timer job is started on the ribbon thread before the background check
             // begins.
             thisAddIn.mobjOfficeApplication.CurrentDocument.StartMergeTimerJob();
             // The server check runs on the thread pool, with the current dispatcher captured for
             // the return trip.
-            tobjDoWorkDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
+            lobjDoWorkDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
         }
 
         /// <summary>
@@ -946,7 +945,7 @@ namespace SolnoTo
 
             // The merge itself is queued to the captured dispatcher thread, with the document as
             // its only argument.
-            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new TwoArgumentDownLoadAndMergeDelegate(MergeLocalCopy), pobjOfficeDocument);
+            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new MergeLocalCopyDelegate(MergeLocalCopy), pobjOfficeDocument);
         }
 
         /// <summary>
@@ -1017,10 +1016,10 @@ namespace SolnoTo
         {
             try
             {
-                DoWorkDelegate tobjDoWorkDelegate = new DoWorkDelegate(OverwriteLocal);
+                DoWorkDelegate lobjDoWorkDelegate = new DoWorkDelegate(OverwriteLocal);
                 // Like the update check, the server query runs on the thread pool and the
                 // overwrite itself is queued back to the captured dispatcher.
-                tobjDoWorkDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
+                lobjDoWorkDelegate.BeginInvoke(thisAddIn.mobjOfficeApplication.CurrentDocument, Dispatcher.CurrentDispatcher, null, null);
             }
             catch (Exception ex)
             {
@@ -1035,11 +1034,11 @@ namespace SolnoTo
         /// <param name="pobjDispatcher">this is a Dispatcher object.</param>
         private void OverwriteLocal(OfficeDocument pobjOfficeDocument, Dispatcher pobjDispatcher)
         {
-            String strResponse = string.Empty;
+            string lstrErrorResponse = string.Empty;
             // Runs on the thread pool. Any error text from the server check is carried to
             // OverWriteLocalCopyFile along with the result.
-            bool lblnUpdateAvailable = pobjOfficeDocument.UpdatesAvailable(ref strResponse);
-            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new OverWriteLocalFileDelegate(OverWriteLocalCopyFile), pobjOfficeDocument, lblnUpdateAvailable, strResponse);
+            bool lblnUpdateAvailable = pobjOfficeDocument.UpdatesAvailable(ref lstrErrorResponse);
+            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new OverWriteLocalFileDelegate(OverWriteLocalCopyFile), pobjOfficeDocument, lblnUpdateAvailable, lstrErrorResponse);
         }
 
         /// <summary>
@@ -1068,7 +1067,7 @@ namespace SolnoTo
             // The wait cursor is set first, and the finally block below restores the arrow cursor
             // whichever branch runs.
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-            FileDialog tobjFileDialog = null;
+            FileDialog lobjFileDialog = null;
             ErrorMessageWindow lobjErrMsgWindow = null;
             try
             {
@@ -1104,13 +1103,13 @@ namespace SolnoTo
                 }
                 else if (thisAddIn.Application.ActivePresentation.Path == string.Empty)
                 {
-                    tobjFileDialog = thisAddIn.Application.get_FileDialog(MsoFileDialogType.msoFileDialogSaveAs);
-                    tobjFileDialog.InitialFileName = thisAddIn.Application.ActivePresentation.Name;
+                    lobjFileDialog = thisAddIn.Application.get_FileDialog(MsoFileDialogType.msoFileDialogSaveAs);
+                    lobjFileDialog.InitialFileName = thisAddIn.Application.ActivePresentation.Name;
                     // Show returns once the user closes the dialog. SelectedItems is 1-based, so
                     // Item(1) is the first chosen path, which is passed to SaveAs in the default
                     // format.
-                    tobjFileDialog.Show();
-                    thisAddIn.Application.ActivePresentation.SaveAs(tobjFileDialog.SelectedItems.Item(1), PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTriStateMixed);
+                    lobjFileDialog.Show();
+                    thisAddIn.Application.ActivePresentation.SaveAs(lobjFileDialog.SelectedItems.Item(1), PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTriStateMixed);
                 }
                 else
                 {
@@ -1314,10 +1313,10 @@ namespace SolnoTo
         {
             // The as cast yields null when UserState is not an Int64 array, and that null is
             // passed on unchanged to SetProgressBarStatus.
-            Int64[] plngResults = e.UserState as Int64[];
-            int lintProgressPercentage = Convert.ToInt32(e.ProgressPercentage.ToString());
+            Int64[] llngResults = e.UserState as Int64[];
+            int lintProgressPercentage = e.ProgressPercentage;
 
-            OfficeApplication.SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintProgressPercentage, plngResults);
+            OfficeApplication.SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintProgressPercentage, llngResults);
         }
 
         /// <summary>
@@ -1594,6 +1593,6 @@ namespace SolnoTo
         private delegate void DoWorkDelegate(OfficeDocument pobjOfficeDocument, System.Windows.Threading.Dispatcher pobjDispatcher);
         private delegate void OverWriteLocalFileDelegate(OfficeDocument pobjOfficeDocument, bool pblnUpdatesAvailable, string pstrErrorResponse);
         private delegate void UploadFileDelegate(OfficeDocument pobjCurrentDocument, String pstrFolderID, string pstrFileName, Site pobjSite, Dispatcher pobjDispatcher);
-        private delegate void TwoArgumentDownLoadAndMergeDelegate(OfficeDocument pobjOfficeDocument);
+        private delegate void MergeLocalCopyDelegate(OfficeDocument pobjOfficeDocument);
     }
 }
