@@ -30,8 +30,6 @@ using Utility;
 using CyraNex.Properties;
 using MSOffice = OfficeConnectUI.MSOffice;
 using Office = Microsoft.Office.Core;
-using Button = Microsoft.Office.Core.IRibbonControl;
-using MenuItem = Microsoft.Office.Core.IRibbonControl;
 using Microsoft.Office.Interop.Excel;
 using WelleRen;
 
@@ -90,10 +88,10 @@ namespace CyraNex
         private bool mblnIsMergeClick;
         /// <summary>
         /// Used by btnOnLineOffLine_Click to read and write the settings file; CheckforUpdateAuto
-        /// declares locals with the same names, which hide these fields.
+        /// reads and writes it through locals of its own.
         /// </summary>
-        private Serializer lobjSerializer;
-        private SettingsConfig lobjSettingsConfig;
+        private Serializer mobjSerializer;
+        private SettingsConfig mobjSettingsConfig;
         /// <summary>
         /// Runs the upload for the current save; BtnCancel_Click and the completion handlers reach
         /// it through this field.
@@ -163,7 +161,6 @@ namespace CyraNex
             // handlers can invalidate controls.
             try
             {
-                string strOfficeVersion = System.String.Empty;
                 // Version text such as "14.0" is split on '.', and its first part "14" is kept as
                 // the major version.
                 string strOfficeMajorVersion = thisAddIn.Application.Version;
@@ -213,8 +210,8 @@ namespace CyraNex
                 {
                     // The helper alone decides, from the stored timestamp, whether enough time has
                     // passed; a false result skips the check and leaves the file untouched.
-                    bool status = Helper.CheckForUpdates24Hours(lobjSettingsConfig.MOCSettings.LastCheckForUpdateTime);
-                    if (status == true)
+                    bool lblnIsCheckDue = Helper.CheckForUpdates24Hours(lobjSettingsConfig.MOCSettings.LastCheckForUpdateTime);
+                    if (lblnIsCheckDue == true)
                     {
                         Setting lobjSetting = new Setting();
                         lobjSetting.CheckForUpdate("CHECKFORUPGRADE_AUTO");
@@ -240,30 +237,30 @@ namespace CyraNex
         /// </summary>
         public void GetNewCookies()
         {
-            FenroDorSites lobjFenroDorites = null;
+            FenroDorSites lobjFenroDorSites = null;
             List<Site> llstSites = new List<Site>();
-            Connector objConnector;
+            Connector lobjConnector;
             string lstrSessionId = String.Empty;
             try
             {
-                lobjFenroDorites = new FenroDorSites();
-                llstSites = lobjFenroDorites.FillSiteCombo();
+                lobjFenroDorSites = new FenroDorSites();
+                llstSites = lobjFenroDorSites.FillSiteCombo();
                 if (llstSites.Count > 0)
                 {
                     // Only index 0 of the site list is used; other configured sites are not
                     // authenticated here.
-                    objConnector = new Connector(llstSites[0].URL.Trim());
+                    lobjConnector = new Connector(llstSites[0].URL.Trim());
                     // The two timestamps bracket the Authenticate call so the log records how long
                     // the login request took.
-                    DateTime lResponse = DateTime.Now;
-                    objConnector.Authenticate(llstSites[0].URL.Trim() + "/api/login.json", llstSites[0].UserID, llstSites[0].Password, out lstrSessionId);
-                    DateTime lResponse1 = DateTime.Now;
-                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (lResponse1 - lResponse).ToString(), LoggingLevel.Stage);
+                    DateTime ldtAuthenticateStartTime = DateTime.Now;
+                    lobjConnector.Authenticate(llstSites[0].URL.Trim() + "/api/login.json", llstSites[0].UserID, llstSites[0].Password, out lstrSessionId);
+                    DateTime ldtAuthenticateEndTime = DateTime.Now;
+                    Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (ldtAuthenticateEndTime - ldtAuthenticateStartTime).ToString(), LoggingLevel.Stage);
                     // Cookies are stored only for a non-empty session id, but the flag below is
                     // set whenever a site exists, so a failed login is not retried by GetEnabled.
                     if (lstrSessionId != string.Empty)
                     {
-                        lobjFenroDorites.AddCookies(llstSites[0], lstrSessionId);
+                        lobjFenroDorSites.AddCookies(llstSites[0], lstrSessionId);
                     }
                     mblnIsLoginCalled = true;
                 }
@@ -448,24 +445,24 @@ namespace CyraNex
             }
             catch (Exception ex)
             {
-                Helper.WriteToLogFile(ex.Message.ToString(), LoggingLevel.Error);
+                Helper.WriteToLogFile(ex.Message, LoggingLevel.Error);
             }
 
             // True when at least one site is configured, because DisableRibbon returns false then.
             // The site list is read again on every GetEnabled call.
-            bool blnDisableControl = !DisableRibbon();
+            bool lblnRibbonEnabled = !DisableRibbon();
             try
             {
                 switch (control.Id)
                 {
                     case "btnSaveAsDraft":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
                     case "btnSaveLocal":
                         // Saving locally also needs at least one open workbook; with none the
                         // button is disabled even when sites exist.
                         if (thisAddIn.Application.Workbooks.Count > 0)
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         else
                             return false;
 
@@ -473,33 +470,33 @@ namespace CyraNex
                         // Online save needs online mode, an available network and a current
                         // document, as well as a configured site.
                         if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         else
                             return false;
 
                     case "btnSaveAs":
                         if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         else
                             return false;
 
                     case "btnOpen":
                         if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true)
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         else
                             return false;
 
                     case "menuShare":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
                     case "btnCoAuther":
                         // Co-author also needs the current document to come from the server. In
                         // every other case the shared task pane is hidden, so it cannot stay open
                         // while the button is disabled; a null CurrentDocument makes that cast
                         // throw, and the catch returns false.
-                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && blnDisableControl == true)
+                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnRibbonEnabled == true)
                         {
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         }
                         else
                         {
@@ -509,9 +506,9 @@ namespace CyraNex
 
                     case "menuUpdate":
                         // Same conditions as co-author, but nothing is hidden when they fail.
-                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && blnDisableControl == true)
+                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnRibbonEnabled == true)
                         {
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         }
                         else
                         {
@@ -522,9 +519,9 @@ namespace CyraNex
                     case "tglbtnSocial":
                         // Same test as co-author; a failure also hides the task pane that both
                         // toggles share.
-                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && blnDisableControl == true)
+                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnRibbonEnabled == true)
                         {
-                            return blnDisableControl;
+                            return lblnRibbonEnabled;
                         }
                         else
                         {
@@ -532,13 +529,13 @@ namespace CyraNex
                             return false;
                         }
                     case "btnFileUpdates":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
                     case "btnMerge":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
                     case "btnOverwrite":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
                     case "btnSettings":
                         // Settings is always enabled, with or without a network. With a network,
@@ -554,8 +551,8 @@ namespace CyraNex
                             {
                                 // BeginInvoke on the delegate queues GetNewCookies on the thread
                                 // pool, so the ribbon refresh does not wait for the login request.
-                                GetNewCookiesDelegate lobjFenroDoritesDelegate = new GetNewCookiesDelegate(GetNewCookies);
-                                lobjFenroDoritesDelegate.BeginInvoke(null, null);
+                                GetNewCookiesDelegate lobjGetNewCookiesDelegate = new GetNewCookiesDelegate(GetNewCookies);
+                                lobjGetNewCookiesDelegate.BeginInvoke(null, null);
                                 CheckforUpdateAuto();
                             }
                             return true;
@@ -563,10 +560,10 @@ namespace CyraNex
                         }
 
                     case "menuOnLineOffLine":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
                     case "btnOnLineOffLine":
-                        return blnDisableControl;
+                        return lblnRibbonEnabled;
 
 
                     // Controls not listed here are disabled.
@@ -588,13 +585,12 @@ namespace CyraNex
         public bool DisableRibbon()
         {
 
-            Site lSite = new Utility.Site();
-            FenroDorSites lobjFenroDorites = null;
+            FenroDorSites lobjFenroDorSites = null;
             List<Site> llstSites = new List<Site>();
             try
             {
-                lobjFenroDorites = new FenroDorSites();
-                llstSites = lobjFenroDorites.FillSiteCombo();
+                lobjFenroDorSites = new FenroDorSites();
+                llstSites = lobjFenroDorSites.FillSiteCombo();
                 if (llstSites.Count == 0)
                 {
                     return true;
@@ -693,8 +689,8 @@ namespace CyraNex
         {
             // Reads settings on each click; this handler has no catch, so a read failure reaches
             // Office.
-            lobjSerializer = new Serializer();
-            lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
+            mobjSerializer = new Serializer();
+            mobjSettingsConfig = mobjSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
             // Without a network the mode is forced offline and an error message is shown. With a
             // network the mode flips, for example true becomes false, and the settings value
             // follows it.
@@ -702,8 +698,8 @@ namespace CyraNex
             {
                 MSOffice.OfficeApplication.mblnIsOnlineMode = false;
                 MangoRequestWrapper.mblnIsOnlineMode = false;
-                lobjSettingsConfig.MOCSettings.ExcelOnlineOffLine = false;
-                lobjSettingsConfig.MOCSettings.ExcelNoNetWorkState = "OnLine";
+                mobjSettingsConfig.MOCSettings.ExcelOnlineOffLine = false;
+                mobjSettingsConfig.MOCSettings.ExcelNoNetWorkState = "OnLine";
                 ConnectorHelper.ShowMessage("Please check network connection.", "Network Error", "OK", "Error", null);
 
             }
@@ -713,13 +709,13 @@ namespace CyraNex
                 // The request wrapper keeps its own static copy of the mode, so both flags are set
                 // to the same value.
                 MangoRequestWrapper.mblnIsOnlineMode = MSOffice.OfficeApplication.mblnIsOnlineMode;
-                lobjSettingsConfig.MOCSettings.ExcelOnlineOffLine = MSOffice.OfficeApplication.mblnIsOnlineMode;
+                mobjSettingsConfig.MOCSettings.ExcelOnlineOffLine = MSOffice.OfficeApplication.mblnIsOnlineMode;
 
             }
             // Lets the office application update for the new mode before the settings file is
             // written.
             thisAddIn.mobjOfficeApplication.UpdateOnNetworkAvailability(MSOffice.OfficeApplication.mblnIsNetworkAvailable);
-            lobjSerializer.SaveSettingsConfig(lobjSettingsConfig, Helper.GetSettingsConfigFile());
+            mobjSerializer.SaveSettingsConfig(mobjSettingsConfig, Helper.GetSettingsConfigFile());
         }
 
         /// <summary>
@@ -803,14 +799,14 @@ namespace CyraNex
 
         private void UpdatesAvailable(MSOffice.OfficeDocument pobjOfficeDocument, Dispatcher pobjDispatcher)
         {
-            bool flgUpdatesAvailable;
+            bool lblnUpdatesAvailable;
             string lstrErrorResponse = string.Empty;
             // Server query on the worker thread; the document fills the ref string when the
             // request fails.
-            flgUpdatesAvailable = pobjOfficeDocument.UpdatesAvailable(ref lstrErrorResponse);
+            lblnUpdatesAvailable = pobjOfficeDocument.UpdatesAvailable(ref lstrErrorResponse);
             // Sends the result back to the captured Dispatcher so DocumentUpdates runs on the UI
             // thread that owns the workbook and its windows.
-            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new DocumentUpdatesDelegate(DocumentUpdates), pobjOfficeDocument, flgUpdatesAvailable, lstrErrorResponse);
+            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new DocumentUpdatesDelegate(DocumentUpdates), pobjOfficeDocument, lblnUpdatesAvailable, lstrErrorResponse);
         }
 
         private void DocumentUpdates(MSOffice.OfficeDocument pobjOfficeDocument, bool pblnUpdatesAvailable, string pstrErrorResponse)
@@ -893,7 +889,7 @@ namespace CyraNex
                 pobjOfficeDocument.mblnIsRibbonMergeClick = true;
             }
             // Posts MergeLocalCopy to the UI thread with the document as its only argument.
-            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new TwoArgumentDownLoadAndMergeDelegate(MergeLocalCopy), pobjOfficeDocument);
+            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new MergeLocalCopyDelegate(MergeLocalCopy), pobjOfficeDocument);
         }
 
         private void MergeLocalCopy(MSOffice.OfficeDocument pobjOfficeDocument)
@@ -1001,8 +997,8 @@ namespace CyraNex
             string lstrErrorResponse = string.Empty;
             // The update flag and any error text are computed off the UI thread and passed to the
             // Dispatcher as arguments.
-            bool flgUpdatesAvailable = pobjOfficeDocument.UpdatesAvailable(ref lstrErrorResponse);
-            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new OverWriteLocalFileDelegate(OverWriteLocalCopyFile), pobjOfficeDocument, flgUpdatesAvailable, lstrErrorResponse);
+            bool lblnUpdatesAvailable = pobjOfficeDocument.UpdatesAvailable(ref lstrErrorResponse);
+            pobjDispatcher.BeginInvoke(DispatcherPriority.Normal, new OverWriteLocalFileDelegate(OverWriteLocalCopyFile), pobjOfficeDocument, lblnUpdatesAvailable, lstrErrorResponse);
         }
 
         private void OverWriteLocalCopyFile(MSOffice.OfficeDocument pobjOfficeDocument, bool pblnIsUpdate, string pstrErrorResponse)
@@ -1025,9 +1021,9 @@ namespace CyraNex
         {
             // Folder, name and site start empty or null and are filled either from the save dialog
             // or from the server document's stored properties.
-            string folderID = string.Empty;
+            string lstrFolderID = string.Empty;
             string lstrFileName = string.Empty;
-            Site objSite = null;
+            Site lobjSite = null;
             try
             {
                 ExitEditMode();
@@ -1056,9 +1052,9 @@ namespace CyraNex
                         mobjSavePublishFile.ShowDialog();
                         // Values are read even when the dialog was cancelled; the mblnIsClosed
                         // check below then stops the save.
-                        folderID = mobjSavePublishFile.mstrFolderID;
+                        lstrFolderID = mobjSavePublishFile.mstrFolderID;
                         lstrFileName = mobjSavePublishFile.mstrFileName;
-                        objSite = mobjSavePublishFile.mobjSite;
+                        lobjSite = mobjSavePublishFile.mobjSite;
                         // The upload goes ahead only when the dialog set mblnIsClosed; otherwise
                         // the handler returns, and finally still refreshes the button.
                         if (!mobjSavePublishFile.mblnIsClosed)
@@ -1070,13 +1066,13 @@ namespace CyraNex
                     {
                         // A server document is saved again under its stored name and site, with an
                         // empty folder id and no dialog shown.
-                        folderID = string.Empty;
+                        lstrFolderID = string.Empty;
                         lstrFileName = thisAddIn.mobjOfficeApplication.CurrentDocument.mobjProperties.FileName.Trim();
-                        objSite = thisAddIn.mobjOfficeApplication.CurrentDocument.mobjProperties.objSite;
+                        lobjSite = thisAddIn.mobjOfficeApplication.CurrentDocument.mobjProperties.objSite;
                     }
                     // Blocks until the progress window closes, because SaveFileToCloud ends with
                     // ShowDialog.
-                    SaveDocument(thisAddIn.mobjOfficeApplication.CurrentDocument, folderID, lstrFileName, objSite, mobjSavePublishFile.Dispatcher);
+                    SaveDocument(thisAddIn.mobjOfficeApplication.CurrentDocument, lstrFolderID, lstrFileName, lobjSite, mobjSavePublishFile.Dispatcher);
                     thisAddIn.mobjOfficeApplication.CurrentDocument.CurrentDocumentName = lstrFileName;
                 }
             }
@@ -1154,14 +1150,14 @@ namespace CyraNex
 
         private void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            int lint;
+            int lintProgressPercentage;
             // UserState carries an array of file sizes when the uploader supplies one; any other
             // object gives null here.
             long[] llngFileSizes = e.UserState as long[];
-            lint = Convert.ToInt32(e.ProgressPercentage.ToString());
+            lintProgressPercentage = e.ProgressPercentage;
             // The percentage and sizes are shown in the progress window by the shared office
             // helper.
-            MSOffice.OfficeApplication.SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lint, llngFileSizes);
+            MSOffice.OfficeApplication.SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintProgressPercentage, llngFileSizes);
         }
 
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -1316,7 +1312,7 @@ namespace CyraNex
         {
             // Wait cursor is set before any work and reset to the arrow in finally.
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-            Dialog DialogActiveWorkbook = null;
+            Dialog lobjSaveAsDialog = null;
             ErrorMessageWindow objWindow = null;
             try
             {
@@ -1353,10 +1349,10 @@ namespace CyraNex
                     // dialog is shown instead of saving in place.
                     if (thisAddIn.Application.ActiveWorkbook.Path == string.Empty)
                     {
-                        DialogActiveWorkbook = thisAddIn.Application.Dialogs[XlBuiltInDialog.xlDialogSaveAs];
+                        lobjSaveAsDialog = thisAddIn.Application.Dialogs[XlBuiltInDialog.xlDialogSaveAs];
                         // Dialog.Show takes thirty optional arguments, all filled with Missing, so
                         // the dialog opens with Excel's defaults.
-                        DialogActiveWorkbook.Show(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                        lobjSaveAsDialog.Show(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                     }
                     else
                     {
@@ -1464,7 +1460,7 @@ namespace CyraNex
         /// <summary>
         /// Takes one document argument and is used only to post MergeLocalCopy to the UI thread.
         /// </summary>
-        private delegate void TwoArgumentDownLoadAndMergeDelegate(MSOffice.OfficeDocument pobjOfficeDocument);
+        private delegate void MergeLocalCopyDelegate(MSOffice.OfficeDocument pobjOfficeDocument);
         private delegate void TwoArgumentDelegate(MSOffice.OfficeDocument pobjOfficeDocument, Dispatcher pobjDispatcher);
         private delegate void UploadFileDelegate(MSOffice.OfficeDocument pobjCurrentDocument, string pstrFolderID, string pstrFileName, Site pobjSite, Dispatcher pobjDispatcher);
         /// <summary>
