@@ -483,19 +483,19 @@ namespace SolnoTo
             // DisableRibbon returns true when no site is stored, so this local is true only when
             // at least one site exists. Most cases return it directly, which disables those
             // controls until a site is saved.
-            bool lblnRibbonEnabled = !DisableRibbon();
+            bool lblnEnableRibbon = !DisableRibbon();
             try
             {
                 switch (control.Id)
                 {
                     case "btnSaveAsDraft":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     case "btnSaveLocal":
                         // Save Local needs at least one open presentation in PowerPoint. It does
                         // not depend on online mode or network.
                         if (thisAddIn.Application.Presentations.Count > 0)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
 
                         return false;
@@ -504,7 +504,7 @@ namespace SolnoTo
                         // and a stored site. If any of these is missing, the button is greyed out.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
 
                         return false;
@@ -512,7 +512,7 @@ namespace SolnoTo
                         // Save As uses exactly the same conditions as the online save.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
 
                         return false;
@@ -522,20 +522,20 @@ namespace SolnoTo
                         // document. That allows opening even with no tracked document.
                         if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
 
                         return false;
 
                     case "menuShare":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     case "btnCoAuther":
                         // Co-author is enabled only for a server document, while online, with
                         // network and a stored site. Otherwise its task pane is hidden as well as
                         // the button disabled, so an open pane does not outlive those conditions.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonEnabled)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnEnableRibbon)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -546,18 +546,18 @@ namespace SolnoTo
                     case "menuUpdate":
                         // The update menu uses the same conditions as co-author but leaves the
                         // task pane alone.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonEnabled)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnEnableRibbon)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
 
                         return false;
                     case "tglbtnSocial":
                         // Social uses the same conditions as co-author. Because both share one
                         // task pane, the else branch hides that shared pane too.
-                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnRibbonEnabled)
+                        if (OfficeApplication.mblnIsOnlineMode && OfficeApplication.mblnIsNetworkAvailable && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument && lblnEnableRibbon)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -566,7 +566,7 @@ namespace SolnoTo
                             return false;
                         }
                     case "btnFileUpdates":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     case "btnMerge":
                         // Merge is always disabled once Helper.mblnIsPowerpoint2007 is set.
                         // SaveDocument sets that flag for major versions below 14, and for those
@@ -576,9 +576,9 @@ namespace SolnoTo
                             return false;
                         }
 
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     case "btnOverwrite":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     case "btnSettings":
                         // Settings is always enabled, so it doubles as the place where the first
                         // background login starts. While the network is up and no login has
@@ -604,9 +604,9 @@ namespace SolnoTo
                         }
 
                     case "menuOnLineOffLine":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     case "btnOnLineOffLine":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
                     default:
                         // Any control ID not listed is disabled.
                         return false;
