@@ -450,19 +450,19 @@ namespace CyraNex
 
             // True when at least one site is configured, because DisableRibbon returns false then.
             // The site list is read again on every GetEnabled call.
-            bool lblnRibbonEnabled = !DisableRibbon();
+            bool lblnEnableRibbon = !DisableRibbon();
             try
             {
                 switch (control.Id)
                 {
                     case "btnSaveAsDraft":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
                     case "btnSaveLocal":
                         // Saving locally also needs at least one open workbook; with none the
                         // button is disabled even when sites exist.
                         if (thisAddIn.Application.Workbooks.Count > 0)
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         else
                             return false;
 
@@ -470,33 +470,33 @@ namespace CyraNex
                         // Online save needs online mode, an available network and a current
                         // document, as well as a configured site.
                         if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         else
                             return false;
 
                     case "btnSaveAs":
                         if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null)
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         else
                             return false;
 
                     case "btnOpen":
                         if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true)
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         else
                             return false;
 
                     case "menuShare":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
                     case "btnCoAuther":
                         // Co-author also needs the current document to come from the server. In
                         // every other case the shared task pane is hidden, so it cannot stay open
                         // while the button is disabled; a null CurrentDocument makes that cast
                         // throw, and the catch returns false.
-                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnRibbonEnabled == true)
+                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnEnableRibbon == true)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -506,9 +506,9 @@ namespace CyraNex
 
                     case "menuUpdate":
                         // Same conditions as co-author, but nothing is hidden when they fail.
-                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnRibbonEnabled == true)
+                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnEnableRibbon == true)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -519,9 +519,9 @@ namespace CyraNex
                     case "tglbtnSocial":
                         // Same test as co-author; a failure also hides the task pane that both
                         // toggles share.
-                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnRibbonEnabled == true)
+                        if (MSOffice.OfficeApplication.mblnIsOnlineMode == true && MSOffice.OfficeApplication.mblnIsNetworkAvailable == true && thisAddIn.mobjOfficeApplication.CurrentDocument != null && thisAddIn.mobjOfficeApplication.CurrentDocument.mblnIsServerDocument == true && lblnEnableRibbon == true)
                         {
-                            return lblnRibbonEnabled;
+                            return lblnEnableRibbon;
                         }
                         else
                         {
@@ -529,13 +529,13 @@ namespace CyraNex
                             return false;
                         }
                     case "btnFileUpdates":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
                     case "btnMerge":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
                     case "btnOverwrite":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
                     case "btnSettings":
                         // Settings is always enabled, with or without a network. With a network,
@@ -560,10 +560,10 @@ namespace CyraNex
                         }
 
                     case "menuOnLineOffLine":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
                     case "btnOnLineOffLine":
-                        return lblnRibbonEnabled;
+                        return lblnEnableRibbon;
 
 
                     // Controls not listed here are disabled.
