@@ -1,6 +1,6 @@
 /*
  * Window extension used by Setting: hides the minimize and maximize buttons, as
- * MessageWindowHideMinimizeAndMaximizeButtons (WPFScreen.xaml.cs) does for the message window.
+ * MessageWindowHideMinimizeAndMaximizeButtons (MessageWindow.xaml.cs) does for the message window.
  */
 using System.Windows;
 
