@@ -23,7 +23,7 @@ namespace OfficeConnectUI
                 }
                 loMessage.Show(pstrMessage, pstrWindowTitle, pstrButtonCaption, pstrImagePath);
                 loMessage.ShowDialog();
-                mstrResult = loMessage.lstrMsgResult.ToString();
+                mstrResult = loMessage.mstrMsgResult.ToString();
                 
             }
             catch (Exception ex)

@@ -17,20 +17,19 @@ namespace OfficeConnectUI
     public partial class MessageWindow : Window
     {
         #region GLOBAL VARIABLE
-        public string lstrMsgResult;
-        string lstrStatus;
+        public string mstrMsgResult;
+        string mstrStatus;
 
-        //#290079
         bool mblnIsButtonClick;
         #endregion
 
         #region CONSTRUCTOR/DESTRUCTOR
         public MessageWindow()
         {
-            lstrMsgResult = string.Empty;
-            lstrStatus = string.Empty;
+            mstrMsgResult = string.Empty;
+            mstrStatus = string.Empty;
             InitializeComponent();
-            this.SourceInitialized += (x, y) => this.MessageWindowHideMinimizeAndMaximizeButtons();       // #327298- 18 Sep 2013 HTML- 5.4 Error pane lost keypress focus on keys other than  up down  enter  esc keys.
+            this.SourceInitialized += (x, y) => this.MessageWindowHideMinimizeAndMaximizeButtons();
         }
         #endregion
 
@@ -52,18 +51,18 @@ namespace OfficeConnectUI
                 
                 if (pstrButtonCaption.Trim().ToUpper() == "TryAgainCancel".Trim().ToUpper())
                 {
-                    lstrStatus = "TryAgainCancel";
+                    mstrStatus = "TryAgainCancel";
                     btnCancel.Visibility = Visibility.Visible;
                 }
                 else if (pstrButtonCaption.Trim().ToUpper() == "OkCancel".Trim().ToUpper())
                 {
-                    lstrStatus = "OkCancel";
+                    mstrStatus = "OkCancel";
                     btnTryAgain.Content = "OK";
                     btnCancel.Visibility = Visibility.Visible;
                 }
                 else if (pstrButtonCaption.Trim().ToUpper() == "OK".Trim().ToUpper())
                 {
-                    lstrStatus = "OK";
+                    mstrStatus = "OK";
                     btnTryAgain.Content = "OK";
                     btnTryAgain.Focus();
                     btnCancel.Visibility = Visibility.Collapsed;
@@ -71,7 +70,7 @@ namespace OfficeConnectUI
                 }
                 else if (pstrButtonCaption.Trim().ToUpper() == "YesNo".Trim().ToUpper())
                 {//Provides yes and no buttons
-                    lstrStatus = "YesNo";
+                    mstrStatus = "YesNo";
                     btnTryAgain.Content = "Yes";
                     btnCancel.Content = "No";
                     btnCancel.Visibility = Visibility.Visible;
@@ -100,26 +99,24 @@ namespace OfficeConnectUI
             {
                 Utility.Helper.WriteToLogFile("MessageWindow.xaml.cs.Show() " + ex.Message, Utility.LoggingLevel.Error);
             }
-            return lstrStatus;
+            return mstrStatus;
         }
 
         public void btnTryAgain_Click(object sender, RoutedEventArgs e)
         {
-            //#290079
             mblnIsButtonClick = true;
-            lstrMsgResult = "YES";            
+            mstrMsgResult = "YES";            
             this.Close();
         }
 
         //Provides Cancel/No buttons
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            lstrMsgResult = "NO";
+            mstrMsgResult = "NO";
             this.Close();
         }
         #endregion        
 
-        //#290079
         /// <summary>
         /// focus is set on mssage window loaded        
         /// </summary>
@@ -128,7 +125,6 @@ namespace OfficeConnectUI
             btnTryAgain.Focus();
         }
 
-        //#290079
         /// <summary>
         /// On closed msg result 
         /// </summary>
@@ -136,17 +132,16 @@ namespace OfficeConnectUI
         {
             if (mblnIsButtonClick)
             {
-                lstrMsgResult = "YES";
+                mstrMsgResult = "YES";
                 mblnIsButtonClick = false;
             }
             else
             {
-                lstrMsgResult = "NO";
+                mstrMsgResult = "NO";
             }
         }
     }
 
-    // #327298- 18 Sep 2013 HTML- 5.4 Error pane lost keypress focus on keys other than  up down  enter  esc keys.
     internal static class WindowExtensionsMessageWindow
     {
         // from winuser.h
