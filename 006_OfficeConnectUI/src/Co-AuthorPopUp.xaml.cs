@@ -18,7 +18,7 @@ namespace OfficeConnectUI
         private DispatcherTimer mobjTimerClose;
         private OfficeDocument mobjOfficeDoc;
         private OfficeApplication mobjOfficeApplication;
-        private XPSDocumentViewer lobjXPSDocumentViewer;
+        private XPSDocumentViewer mobjXPSDocumentViewer;
         #endregion Variables
 
         #region Properties
@@ -68,9 +68,9 @@ namespace OfficeConnectUI
 
         #region Delegates
         /// <summary>
-        /// FetchPreviewDatDelegate
+        /// FetchPreviewDataDelegate
         /// </summary>
-        private delegate void FetchPreviewDatDelegate();
+        private delegate void FetchPreviewDataDelegate();
 
         /// <summary>
         /// OpenPreviewUIDelegate
@@ -161,8 +161,8 @@ namespace OfficeConnectUI
                 mstrXPSFile = mstrLocalNewDownloaded + DateTime.Now.ToShortTimeString().Replace(':', '_')+ ".XPS";
 
                 //Open XPSViewer Window
-                lobjXPSDocumentViewer = new XPSDocumentViewer(mstrLocalNewDownloaded, mstrXPSFile);
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new FetchPreviewDatDelegate(FetchPreviewDialougeData));
+                mobjXPSDocumentViewer = new XPSDocumentViewer(mstrLocalNewDownloaded, mstrXPSFile);
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new FetchPreviewDataDelegate(FetchPreviewDialogData));
             }
             catch (Exception error)
             {
@@ -171,19 +171,19 @@ namespace OfficeConnectUI
         }
 
         /// <summary>
-        /// FetchPreviewDialougeData
+        /// FetchPreviewDialogData
         /// </summary>
-        private void FetchPreviewDialougeData()
+        private void FetchPreviewDialogData()
         {
             try
             {
-                lobjXPSDocumentViewer.OfficeDocument = mobjOfficeDoc;   // pass office document to XPS viewer
+                mobjXPSDocumentViewer.OfficeDocument = mobjOfficeDoc;   // pass office document to XPS viewer
 
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OpenPreviewUIDelegate(CreatePreviewGUI));
             }
             catch (Exception error)
             {
-                Helper.WriteToLogFile("CoAuthorPopUp.cs -  FetchPreviewDialougeData  : " + error.Message, Utility.LoggingLevel.Error);
+                Helper.WriteToLogFile("CoAuthorPopUp.cs -  FetchPreviewDialogData  : " + error.Message, Utility.LoggingLevel.Error);
             }
         }
 
@@ -205,16 +205,16 @@ namespace OfficeConnectUI
                 lstrFile = lstrFile.Remove(lstrFile.LastIndexOf('_'));
                 lstrFile = lstrFile + lstrFileExtn;
    
-                lobjXPSDocumentViewer.Title = lstrFile + " - Preview";
+                mobjXPSDocumentViewer.Title = lstrFile + " - Preview";
                 
-                lobjXPSDocumentViewer.OfficeDocument.Preview(mstrLocalNewDownloaded, mstrXPSFile);
+                mobjXPSDocumentViewer.OfficeDocument.Preview(mstrLocalNewDownloaded, mstrXPSFile);
 
-                lobjXPSDocumentViewer.mobjXPSDoc = new System.Windows.Xps.Packaging.XpsDocument(mstrXPSFile, System.IO.FileAccess.Read);
-                lobjXPSDocumentViewer.documentViewerPreview.Document = lobjXPSDocumentViewer.mobjXPSDoc.GetFixedDocumentSequence();
-                lobjXPSDocumentViewer.lblPageOf.Content = "of " + lobjXPSDocumentViewer.documentViewerPreview.PageCount;
-                OfficeDoc.mobjXPSDocumentViewer = lobjXPSDocumentViewer;
+                mobjXPSDocumentViewer.mobjXPSDoc = new System.Windows.Xps.Packaging.XpsDocument(mstrXPSFile, System.IO.FileAccess.Read);
+                mobjXPSDocumentViewer.documentViewerPreview.Document = mobjXPSDocumentViewer.mobjXPSDoc.GetFixedDocumentSequence();
+                mobjXPSDocumentViewer.lblPageOf.Content = "of " + mobjXPSDocumentViewer.documentViewerPreview.PageCount;
+                OfficeDoc.mobjXPSDocumentViewer = mobjXPSDocumentViewer;
                 
-                lobjXPSDocumentViewer.Show();
+                mobjXPSDocumentViewer.Show();
             }
             catch (Exception error)
             {
@@ -233,7 +233,7 @@ namespace OfficeConnectUI
         private string DownLoadLatestFile()
         {
             string lstrRes = string.Empty;
-            Connector mobjConnector = null;
+            Connector lobjConnector = null;
             int lintResCode = Convert.ToInt32(mobjOfficeDoc.mobjProperties.VersionNo);
             string lstrMessage = string.Empty;
             string lstrFileURL = string.Empty;
@@ -243,14 +243,14 @@ namespace OfficeConnectUI
             try
             {
                 
-                mobjConnector = new Connector(mobjOfficeDoc.mobjProperties.objSite.URL);
+                lobjConnector = new Connector(mobjOfficeDoc.mobjProperties.objSite.URL);
 
                 lstrFileURL = mobjOfficeDoc.mobjProperties.LocalFileURL.Trim();
                 lstrFileExtn = lstrFileURL.Substring(lstrFileURL.LastIndexOf(".", StringComparison.OrdinalIgnoreCase));
                 lstrFileName = lstrFileURL.Remove(lstrFileURL.LastIndexOf('.'));
                 lstrFileURL = lstrFileName + "_NewDownloaded" + lstrFileExtn;
 
-                lstrRes = mobjConnector.DownloadFile(mobjOfficeDoc.mobjProperties.ShortURL, lstrFileURL, mobjOfficeDoc.mobjProperties.objSite.Cookies, out lintResCode);
+                lstrRes = lobjConnector.DownloadFile(mobjOfficeDoc.mobjProperties.ShortURL, lstrFileURL, mobjOfficeDoc.mobjProperties.objSite.Cookies, out lintResCode);
 
                 return lstrFileURL;
             }

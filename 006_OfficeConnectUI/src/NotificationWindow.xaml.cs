@@ -68,7 +68,7 @@ namespace OfficeConnectUI
             try
             {
                 this.Close();
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OpenPreviewDialog(FetchPreviewDialougeData));
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OpenPreviewDialog(FetchPreviewDialogData));
             }
             catch(Exception ex)
             {
@@ -79,7 +79,7 @@ namespace OfficeConnectUI
         /// <summary>
         /// Method to handle posting the data for preview
         /// </summary>
-        private void FetchPreviewDialougeData()
+        private void FetchPreviewDialogData()
         {
             Co_AuthorPopUp objAuthorPopup = new Co_AuthorPopUp();
             objAuthorPopup.OfficeDoc = mobjOfficeDoc;
@@ -142,8 +142,7 @@ namespace OfficeConnectUI
             strOSName = Helper.GetOperatingSystemName();
             if (strOSName.Trim() != string.Empty)
             {
-                string s1 = strOSName.ToUpper().Trim();
-                switch (s1)
+                switch (strOSName.ToUpper().Trim())
                 {
                     case "WINDOWS 7":
                         _strResourceFile = "/OfficeConnectUI;component/XAMLResources/R_WindowStyle2.xaml";
