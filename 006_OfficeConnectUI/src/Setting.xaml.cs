@@ -26,7 +26,7 @@ namespace OfficeConnectUI
         private AddNewSite mobjAddNewSite;
         private UC_AccountDetails mobjUC_AccountDetails;
 
-        public List<Site> mstrSites;
+        public List<Site> mlstSites;
         private double mdblTimeInterval;
 
         public bool mblnIsHelpClick;
@@ -43,7 +43,7 @@ namespace OfficeConnectUI
 
         public Setting()
         {
-            mstrSites = new List<Site>();
+            mlstSites = new List<Site>();
             mstrUpgradeURL = string.Empty;
             InitializeComponent();
 
@@ -65,7 +65,7 @@ namespace OfficeConnectUI
                     mobjAddNewSite = new AddNewSite();
                     mobjAddNewSite.Owner = this;
                     mobjAddNewSite.ShowInTaskbar = false;
-                    mobjAddNewSite.AccountOperation = "ADDACCOUNT";
+                    mobjAddNewSite.AccountOperation = Constants.ADDACCOUNT;
                     mobjAddNewSite.ShowDialog();
                     FillSiteDetails();
                 }
@@ -116,8 +116,7 @@ namespace OfficeConnectUI
             lstrOSName = Helper.GetOperatingSystemName();
             if (lstrOSName.Trim() != string.Empty)
             {
-                string OS = lstrOSName.ToUpper().Trim();
-                switch (OS)
+                switch (lstrOSName.ToUpper().Trim())
                 {
                     case "WINDOWS 7":
                         {
@@ -181,31 +180,31 @@ namespace OfficeConnectUI
                     {
                         chkSaveLocaly.IsChecked = false;
                     }
-                    mdblTimeInterval = Convert.ToDouble(lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan);
+                    mdblTimeInterval = lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan;
                     int i = -1;
-                    if (Convert.ToDouble(lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan) == 5)
+                    if (lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan == 5)
                     {
                         i = 0;
                     }
-                    else if (Convert.ToDouble(lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan) == 30)
+                    else if (lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan == 30)
                     {
                         i = 1;
                     }
-                    else if (Convert.ToDouble(lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan) == 60)
+                    else if (lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan == 60)
                     {
                         i = 2;
                     }
-                    else if (Convert.ToDouble(lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan) == 300)
+                    else if (lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan == 300)
                     {
                         i = 3;
                     }
-                    else if (Convert.ToDouble(lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan) == 600)
+                    else if (lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan == 600)
                     {
                         i = 4;
                     }
                     cmbCoauthorTimer.SelectedIndex = i;
 
-                    txtBufferSize.Text = Convert.ToString(Convert.ToInt32(lobjMOCSettingsConfig.MOCSettings.BufferSize) / 1024);
+                    txtBufferSize.Text = Convert.ToString(lobjMOCSettingsConfig.MOCSettings.BufferSize / Constants.KILOBYTES);
 
                     txtLocalFilePath.Text = Helper.GetBelveTecApplicationDataPath();    
                 }
@@ -265,31 +264,31 @@ namespace OfficeConnectUI
 
                 if (lstrLocalVersion != string.Empty && lstrServerVersion != string.Empty)
                 {
-                    string[] lstrLocalvesrion = lstrLocalVersion.Split(' ');
-                    string lstrOldVesrion = lstrLocalvesrion[lstrLocalvesrion.Length - 1];
-                    string[] lstrOldvesrion = lstrOldVesrion.Split('.');
+                    string[] lstrLocalVersionParts = lstrLocalVersion.Split(' ');
+                    string lstrOldVersion = lstrLocalVersionParts[lstrLocalVersionParts.Length - 1];
+                    string[] lstrOldVersionNumbers = lstrOldVersion.Split('.');
 
                     string[] lstrServerVersionParts = lstrServerVersion.Split(' ');
-                    string lstrNewVesrion = lstrServerVersionParts[lstrServerVersionParts.Length - 1];
-                    string[] lstrServervesrion = lstrNewVesrion.Split('.');
+                    string lstrNewVersion = lstrServerVersionParts[lstrServerVersionParts.Length - 1];
+                    string[] lstrServerVersionNumbers = lstrNewVersion.Split('.');
 
                     //To find out the upgradation required or not
-                    int lintRowIndex = 0;
-                    while (lintRowIndex < 4)
+                    int lintPartIndex = 0;
+                    while (lintPartIndex < 4)
                     {
-                        if (lintRowIndex < lstrOldvesrion.Length || lintRowIndex < lstrServervesrion.Length)
+                        if (lintPartIndex < lstrOldVersionNumbers.Length || lintPartIndex < lstrServerVersionNumbers.Length)
                         {
-                            if (lintRowIndex < lstrOldvesrion.Length)
+                            if (lintPartIndex < lstrOldVersionNumbers.Length)
                             {
-                                lintOlderVersionNo = ConvertStringToInteger(lstrOldvesrion[lintRowIndex]);
+                                lintOlderVersionNo = ConvertStringToInteger(lstrOldVersionNumbers[lintPartIndex]);
                             }
                             else
                             {
                                 lintOlderVersionNo = 0;
                             }
-                            if (lintRowIndex < lstrServervesrion.Length)
+                            if (lintPartIndex < lstrServerVersionNumbers.Length)
                             {
-                                lintServerVersionNo = ConvertStringToInteger(lstrServervesrion[lintRowIndex]);
+                                lintServerVersionNo = ConvertStringToInteger(lstrServerVersionNumbers[lintPartIndex]);
                             }
                             else
                             {
@@ -305,7 +304,7 @@ namespace OfficeConnectUI
                         {
                             break;
                         }
-                        lintRowIndex = lintRowIndex + 1;
+                        lintPartIndex = lintPartIndex + 1;
                     }
                     if (lblnCheckForNewUpgrade == true)
                     {
@@ -370,9 +369,8 @@ namespace OfficeConnectUI
         {
             try
             {
-                string lint = pstrVersionNo;
                 int lintValue = 0;
-                Int32.TryParse(lint, out lintValue);
+                Int32.TryParse(pstrVersionNo, out lintValue);
                 return lintValue;
             }
             catch (Exception)
@@ -396,22 +394,22 @@ namespace OfficeConnectUI
                 UTF8Encoding lobjUTF8Encoding;
                 StreamReader lobjStreamReader;
 
-                string lobjSendMocUpgradeRequest = string.Empty;
-                lobjSendMocUpgradeRequest = CreateRequestString();
-                if (lobjSendMocUpgradeRequest != string.Empty)
+                string lstrSendMocUpgradeRequest = string.Empty;
+                lstrSendMocUpgradeRequest = CreateRequestString();
+                if (lstrSendMocUpgradeRequest != string.Empty)
                 {
-                    lobjHttpWebRequest.ContentLength = Encoding.UTF8.GetByteCount(lobjSendMocUpgradeRequest);
+                    lobjHttpWebRequest.ContentLength = Encoding.UTF8.GetByteCount(lstrSendMocUpgradeRequest);
                     lobjHttpWebRequest.ContentType = "text/plain";
                     lobjHttpWebRequest.PreAuthenticate = true;
                     lobjHttpWebRequest.Method = "POST";
 
                     lReqStream = lobjHttpWebRequest.GetRequestStream();
                     lobjUTF8Encoding = new UTF8Encoding();
-                    byte[] btPostDate = lobjUTF8Encoding.GetBytes(lobjSendMocUpgradeRequest);
+                    byte[] btPostData = lobjUTF8Encoding.GetBytes(lstrSendMocUpgradeRequest);
                     if (lReqStream != null)
                     {
                         //to post request data
-                        lReqStream.Write(btPostDate, 0, btPostDate.Length);
+                        lReqStream.Write(btPostData, 0, btPostData.Length);
                         lReqStream.Close();
                     }
 
@@ -483,7 +481,7 @@ namespace OfficeConnectUI
             string lstrMACAddress = string.Empty;
             string lstrOSInfo = string.Empty;
             string lstrProductVersion = string.Empty;
-            string lobjSendMocUpgradeRequest = string.Empty;
+            string lstrSendMocUpgradeRequest = string.Empty;
             Serializer lobjSerialize = null;
             SettingsConfig lobjMOCSettingsConfig = null;
             try
@@ -492,11 +490,10 @@ namespace OfficeConnectUI
                 lobjMOCSettingsConfig = lobjSerialize.ReadSettingsConfig(Helper.GetSettingsConfigFile());
                 if (lobjMOCSettingsConfig != null)
                 {
-                    Site lobjMOCSite = new Site();
                     FenroDorSites lobjSite = new FenroDorSites();
-                    if (mstrSites.Count > 0)
+                    if (mlstSites.Count > 0)
                     {
-                        foreach (Site s in mstrSites)
+                        foreach (Site s in mlstSites)
                         {
                             lstrEmailId = s.UserID;
                             lstrServerPath = s.URL;
@@ -508,7 +505,7 @@ namespace OfficeConnectUI
                     lstrProductVersion = Helper.mstrOfficeVersion;
                 }
 
-                lobjSendMocUpgradeRequest = "<?xml version=" + '"' + "1.0" + '"' + " encoding=" + '"' + "utf-8" + '"' + "?>" +
+                lstrSendMocUpgradeRequest = "<?xml version=" + '"' + "1.0" + '"' + " encoding=" + '"' + "utf-8" + '"' + "?>" +
                                 "<soapenv:Envelope xmlns:soapenv=" + '"' + "http://schemas.xmlsoap.org/soap/envelope/" + '"' + " xmlns:soap=" + '"' + "http://schemas.microsoft.com/sharepoint/soap/" + '"' + ">" +
 
                         "<soapenv:Header/>" +
@@ -524,13 +521,13 @@ namespace OfficeConnectUI
                         "</soap:CheckForUpgrades>" +
                         "</soapenv:Body>" +
                         "</soapenv:Envelope>";
-                return lobjSendMocUpgradeRequest.Trim();
+                return lstrSendMocUpgradeRequest.Trim();
             }
 
             catch (Exception ex)
             {
                 Helper.WriteToLogFile("Setting.cs -  CreateRequestString " + ex.Message, LoggingLevel.Mandatory);
-                return lobjSendMocUpgradeRequest.Trim();
+                return lstrSendMocUpgradeRequest.Trim();
             }
 
         }
@@ -561,16 +558,15 @@ namespace OfficeConnectUI
         /// </summary>
         public void FillSiteDetails()
         {
-            Site lobjMOCSite = new Site();
             FenroDorSites objFenroDorSites = new FenroDorSites();
             try
             {
-                mstrSites = objFenroDorSites.SiteDetails();
-                mstrSites = mstrSites.OrderBy(site => site.Rank).ToList();
+                mlstSites = objFenroDorSites.SiteDetails();
+                mlstSites = mlstSites.OrderBy(site => site.Rank).ToList();
                 lstAccountDetails.Items.Clear();
-                if (mstrSites.Count > 0)
+                if (mlstSites.Count > 0)
                 {
-                    foreach (Site lsite in mstrSites)
+                    foreach (Site lsite in mlstSites)
                     {
                         mobjUC_AccountDetails = new UC_AccountDetails();
                         mobjUC_AccountDetails.Setting = this;
@@ -644,7 +640,7 @@ namespace OfficeConnectUI
         private void btnSaveSettings_Click(object sender, RoutedEventArgs e)
         {
             SettingsConfig lobjMOCSettingsConfig = null;
-            double lintCoAuthorTimer = 0;
+            double ldblCoAuthorTimer = 0;
             try
             {
                 lobjMOCSettingsConfig = new Serializer().ReadSettingsConfig(Helper.GetSettingsConfigFile());
@@ -679,25 +675,25 @@ namespace OfficeConnectUI
 
                 if (cmbCoauthorTimer.SelectionBoxItem.ToString() == "5 seconds")
                 {
-                    lintCoAuthorTimer = 5;
+                    ldblCoAuthorTimer = 5;
                 }
                 else if (cmbCoauthorTimer.SelectionBoxItem.ToString() == "30 seconds")
                 {
-                    lintCoAuthorTimer = 30;
+                    ldblCoAuthorTimer = 30;
                 }
                 else if (cmbCoauthorTimer.SelectionBoxItem.ToString() == "1 minute")
                 {
-                    lintCoAuthorTimer = 60;
+                    ldblCoAuthorTimer = 60;
                 }
                 else if (cmbCoauthorTimer.SelectionBoxItem.ToString() == "5 minutes")
                 {
-                    lintCoAuthorTimer = 300;
+                    ldblCoAuthorTimer = 300;
                 }
                 else if (cmbCoauthorTimer.SelectionBoxItem.ToString() == "10 minutes")
                 {
-                    lintCoAuthorTimer = 600;
+                    ldblCoAuthorTimer = 600;
                 }
-                lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan = Convert.ToDouble(lintCoAuthorTimer);
+                lobjMOCSettingsConfig.MOCSettings.CoAuthorCheckTimeSpan = ldblCoAuthorTimer;
 
                 if (txtBufferSize.Text.Trim() != string.Empty)
                 {
@@ -726,7 +722,7 @@ namespace OfficeConnectUI
                 lobjSerialize.SaveSettingsConfig(lobjMOCSettingsConfig, Helper.GetSettingsConfigFile());
 
                 //if timer values changed we have stop the timer and start with latest time interval.
-                if (mdblTimeInterval != Convert.ToDouble(lintCoAuthorTimer) && objOfficeApplication != null && objOfficeApplication.CurrentDocument.mblnIsServerDocument == true)
+                if (mdblTimeInterval != ldblCoAuthorTimer && objOfficeApplication != null && objOfficeApplication.CurrentDocument.mblnIsServerDocument == true)
                 {
                     objOfficeApplication.CurrentDocument.mobjTimer.Stop();
                     objOfficeApplication.CurrentDocument.StartTimerJob();
@@ -758,8 +754,7 @@ namespace OfficeConnectUI
         {
             try
             {
-                int lintConvertValue = pintValue * 1024;
-                return lintConvertValue;
+                return pintValue * Constants.KILOBYTES;
             }
             catch (Exception)
             {
