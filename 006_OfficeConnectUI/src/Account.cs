@@ -29,14 +29,13 @@ namespace OfficeConnectUI
 
         public void RemoveAccount(string pstrURL, string pstrUserId)
         {
-            Site oSite = new Utility.Site();
-            FenroDorSites oMAN = new FenroDorSites();
+            FenroDorSites lobjFenroDorSites = new FenroDorSites();
             try
             {
-                oMAN.RemoveAccount(pstrURL, pstrUserId);
+                lobjFenroDorSites.RemoveAccount(pstrURL, pstrUserId);
 
                 //Rank table value set for delete
-                oMAN.ResetRank();
+                lobjFenroDorSites.ResetRank();
             }
             catch (Exception ex)
             {

@@ -5,10 +5,10 @@ namespace OfficeConnectUI
         public WelleRen.Connector Connector { get; set; }
         public int TimeStamp { get; set; }
 
-        public CoAuthorClass(WelleRen.Connector pobjConnector, int pstrTimeStamp)
+        public CoAuthorClass(WelleRen.Connector pobjConnector, int pintTimeStamp)
         {
             this.Connector = pobjConnector;
-            this.TimeStamp = pstrTimeStamp;
+            this.TimeStamp = pintTimeStamp;
         }
     }
 }

@@ -102,7 +102,7 @@ namespace OfficeConnectUI
                 this.imgInfo.Visibility = Visibility.Collapsed;
                 this.btnOK.Visibility = Visibility.Visible;
                 this.btnOK.Content = "Overwrite Local Version";
-                this.btnOK.Width = Convert.ToDouble(150);
+                this.btnOK.Width = 150;
                 this.btnSendEmail.Visibility = Visibility.Collapsed;
                 this.btnCancel.Visibility = Visibility.Visible;
 

@@ -9,32 +9,32 @@ namespace OfficeConnectUI
 {
     public class FillSiteComboBox
     {
-        public List<Site> mstrSites = new List<Site>();
-        public void FillCombo(ComboBox lobjComboBox)
+        public List<Site> mlstSites = new List<Site>();
+        public void FillCombo(ComboBox pobjComboBox)
         {
-            lobjComboBox.Items.Clear();
+            pobjComboBox.Items.Clear();
             FenroDorSites objFenroDorSites = new FenroDorSites();
             ComboBoxItem objComboBoxItem = null;
             AddNewContentItem objSiteItemCopy = new AddNewContentItem();
 
             try
             {
-                mstrSites = objFenroDorSites.FillSiteCombo();
+                mlstSites = objFenroDorSites.FillSiteCombo();
 
-                mstrSites = mstrSites.OrderBy(site => site.Rank).ToList();
+                mlstSites = mlstSites.OrderBy(site => site.Rank).ToList();
 
-                for (int index = 0; index < mstrSites.Count; index++)
+                for (int index = 0; index < mlstSites.Count; index++)
                 {
                     objComboBoxItem = new ComboBoxItem();
                     objSiteItemCopy = new AddNewContentItem();
-                    objSiteItemCopy.lblContentSiteName.Text = Convert.ToString(mstrSites[index].Name);
-                    if (!(WelleRen.Connector.mSiteDictionary).ContainsKey(mstrSites[index].Name))
+                    objSiteItemCopy.lblContentSiteName.Text = Convert.ToString(mlstSites[index].Name);
+                    if (!(WelleRen.Connector.mSiteDictionary).ContainsKey(mlstSites[index].Name))
                     {
-                        (WelleRen.Connector.mSiteDictionary).Add(Convert.ToString(mstrSites[index].Name), new Dictionary<string, string>());
+                        (WelleRen.Connector.mSiteDictionary).Add(Convert.ToString(mlstSites[index].Name), new Dictionary<string, string>());
                     }
 
                     objComboBoxItem.Content = objSiteItemCopy;
-                    lobjComboBox.Items.Add(objComboBoxItem);
+                    pobjComboBox.Items.Add(objComboBoxItem);
                     objSiteItemCopy = null;
                 }
             }

@@ -98,15 +98,15 @@ namespace OfficeConnectUI
 
         private void GetActualResource()
         {
-            string ostrOSName = string.Empty;
+            string lstrOSName = string.Empty;
             string resourceFilePath = string.Empty;
             Uri uri = null;
             ResourceDictionary resourceDirectoryToMergeWith = null;
 
-            ostrOSName = Utility.Helper.GetOperatingSystemName();
-            if (ostrOSName.Trim() != string.Empty)
+            lstrOSName = Utility.Helper.GetOperatingSystemName();
+            if (lstrOSName.Trim() != string.Empty)
             {
-                switch (ostrOSName.ToUpper().Trim())
+                switch (lstrOSName.ToUpper().Trim())
                 {
                     case "WINDOWS 7":
                         resourceFilePath = "/OfficeConnectUI;component/XAMLResources/R_WindowStyle2.xaml";

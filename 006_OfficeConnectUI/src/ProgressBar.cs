@@ -6,7 +6,7 @@ namespace OfficeConnectUI
     public class ProgressBar
     {
         #region ==========Private Variables==========
-        WelleRen.ProgressBarWindow lobjProgressBarWindow = null;
+        WelleRen.ProgressBarWindow mobjProgressBarWindow = null;
         #endregion
 
         #region ==========Public Methods==========

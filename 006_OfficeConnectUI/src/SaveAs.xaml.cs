@@ -145,7 +145,7 @@ namespace OfficeConnectUI
         internal static void SaveAsHideMinimizeAndMaximizeButtons(this Window window)
         {
             IntPtr hwnd = new WindowInteropHelper(window).Handle;
-            var value = SetWindowLong(hwnd, /* GWL_STYLE */-16, (int)(GetWindowLong(hwnd, -16) & ~131072L & ~65536L)); // WS_MINIMIZEBOX, WS_MAXIMIZEBOX
+            SetWindowLong(hwnd, /* GWL_STYLE */-16, (int)(GetWindowLong(hwnd, -16) & ~131072L & ~65536L)); // WS_MINIMIZEBOX, WS_MAXIMIZEBOX
         }
     }
 }

@@ -84,7 +84,7 @@ namespace OfficeConnectUI
         {
             string strOSName = string.Empty;
             string strStyle = string.Empty;
-            Uri mStyleResource = null;
+            Uri lobjStyleResource = null;
             ResourceDictionary windowResourceDictionary = null;
             
             strOSName = Helper.GetOperatingSystemName();
@@ -94,17 +94,17 @@ namespace OfficeConnectUI
                 {
                     case "WINDOWS 7":
                         strStyle = "/OfficeConnectUI;component/XAMLResources/R_WindowStyle2.xaml";
-                        mStyleResource = new Uri(strStyle, UriKind.Relative);
+                        lobjStyleResource = new Uri(strStyle, UriKind.Relative);
                         windowResourceDictionary =
-                            Application.LoadComponent(mStyleResource) as ResourceDictionary;
+                            Application.LoadComponent(lobjStyleResource) as ResourceDictionary;
                         Resources.MergedDictionaries.Clear();
                         Resources.MergedDictionaries.Add(windowResourceDictionary);
                         break;
                     default:
                         strStyle = "/OfficeConnectUI;component/XAMLResources/R_WindowStyle1.xaml";
-                        mStyleResource = new Uri(strStyle, UriKind.Relative);
+                        lobjStyleResource = new Uri(strStyle, UriKind.Relative);
                         windowResourceDictionary =
-                            Application.LoadComponent(mStyleResource) as ResourceDictionary;
+                            Application.LoadComponent(lobjStyleResource) as ResourceDictionary;
                         Resources.MergedDictionaries.Clear();
                         Resources.MergedDictionaries.Add(windowResourceDictionary);
                         break;

@@ -154,7 +154,6 @@ namespace OfficeConnectUI
         {
           
                 string lstrOsName = string.Empty;
-            string lstrOsFlavour = string.Empty;
             // An empty or whitespace name skips the switch and leaves the inherited font
             // unchanged.
             lstrOsName = Utility.Helper.GetOperatingSystemName();

@@ -14,8 +14,8 @@ namespace OfficeConnectUI
     {
         private delegate void CreateXPSViewer();
         public System.Windows.Xps.Packaging.XpsDocument mobjXPSDoc = null;
-        public object lobjFileToOpen = string.Empty;
-        public string lstrTempXPS = string.Empty;
+        public object mobjFileToOpen = string.Empty;
+        public string mstrTempXPS = string.Empty;
           
         /// <summary>
         /// Constructor
@@ -25,8 +25,8 @@ namespace OfficeConnectUI
         public XPSDocumentViewer(object pobjFileToOpen, string pstrTempXPS)
         {
             this.InitializeComponent();
-            lobjFileToOpen = pobjFileToOpen;
-            lstrTempXPS = pstrTempXPS;
+            mobjFileToOpen = pobjFileToOpen;
+            mstrTempXPS = pstrTempXPS;
         }
 
         public MSOffice.OfficeDocument OfficeDocument { get; set; }
@@ -70,14 +70,14 @@ namespace OfficeConnectUI
             string lstrFileName = string.Empty;
             string lstrExtension = string.Empty;
             
-            lstrFileName = lobjFileToOpen.ToString().Trim().Substring(lobjFileToOpen.ToString().Trim().LastIndexOf('\\') + 1);
+            lstrFileName = mobjFileToOpen.ToString().Trim().Substring(mobjFileToOpen.ToString().Trim().LastIndexOf('\\') + 1);
             lstrExtension = lstrFileName.Substring(lstrFileName.LastIndexOf(".", StringComparison.OrdinalIgnoreCase));
             lstrFileName = lstrFileName.Remove(lstrFileName.LastIndexOf('_'));
             lstrFileName = lstrFileName + lstrExtension;
             this.Title = lstrFileName;
-            this.OfficeDocument.Preview(lobjFileToOpen, lstrTempXPS);
+            this.OfficeDocument.Preview(mobjFileToOpen, mstrTempXPS);
             
-            mobjXPSDoc = new System.Windows.Xps.Packaging.XpsDocument(lstrTempXPS, System.IO.FileAccess.Read);
+            mobjXPSDoc = new System.Windows.Xps.Packaging.XpsDocument(mstrTempXPS, System.IO.FileAccess.Read);
             this.documentViewerPreview.Document = mobjXPSDoc.GetFixedDocumentSequence();
             this.lblPageOf.Content = "of " + documentViewerPreview.PageCount;
         }
@@ -108,9 +108,9 @@ namespace OfficeConnectUI
             {
                 mobjXPSDoc.Close();
             }
-            if (File.Exists(lstrTempXPS))
+            if (File.Exists(mstrTempXPS))
             {
-                File.Delete(lstrTempXPS);
+                File.Delete(mstrTempXPS);
             }
         }
 
