@@ -12,23 +12,23 @@ using OfficeConnectUI.MSOffice;
 namespace OfficeConnectUI
 {
     /// <summary>
-    /// Interaction logic for Test.xaml
+    /// Interaction logic for CoAuthorListWindow.xaml
     /// </summary>
-    public partial class Test : Window
+    public partial class CoAuthorListWindow : Window
     {
         #region Variables
         private OfficeDocument mobjOfficeDoc;
-        public ObservableCollection<MyClass> dataList = new ObservableCollection<MyClass>();
+        public ObservableCollection<CoAuthorItem> dataList = new ObservableCollection<CoAuthorItem>();
         #endregion
 
-        #region MyClass
-        public class  MyClass
+        #region CoAuthorItem
+        public class  CoAuthorItem
 	        {
-                public MyClass(Image pstrPhoto, CoauthorName pstrCoauthorNameControl, string pstrRole, int pintId)
+                public CoAuthorItem(Image pobjPhoto, CoauthorName pobjCoauthorNameControl, string pstrRole, int pintId)
                 { 
 
-                    this.photo = pstrPhoto;
-                    this.CoauthorNameControl = pstrCoauthorNameControl;
+                    this.photo = pobjPhoto;
+                    this.CoauthorNameControl = pobjCoauthorNameControl;
                     this.role = pstrRole;
                     this.ID = pintId;
                 }
@@ -40,7 +40,7 @@ namespace OfficeConnectUI
         #endregion
 
         #region Constructor
-        public Test()
+        public CoAuthorListWindow()
         {
             InitializeComponent();
         }
@@ -67,7 +67,6 @@ namespace OfficeConnectUI
         public void SetCoAuthorDetails()
         {
             Connector objConnector = null;
-            Site objSite = new Site();
             DateTime oldTime = new DateTime();
             DateTime newTime = new DateTime();
             System.Data.DataSet objDataSet = null;
@@ -92,32 +91,32 @@ namespace OfficeConnectUI
 
                     objDataTable = objDataSet.Tables["users"];
 
-                    dataList = new ObservableCollection<MyClass>();
+                    dataList = new ObservableCollection<CoAuthorItem>();
 
                     long lcbDataSize = 0;
                     for (int intRowCount = 0; intRowCount < objDataTable.Rows.Count; intRowCount++)
                     {
-                        string purl = string.Empty;
+                        string lstrPhotoURL = string.Empty;
                         Image lobjImage = new Image();
                         CoauthorName lobjCoauthorName = new CoauthorName();
-                        purl = objDataTable.Rows[intRowCount]["photo"].ToString();
+                        lstrPhotoURL = objDataTable.Rows[intRowCount]["photo"].ToString();
 
                         BitmapImage lImage = new BitmapImage();
                         lImage.BeginInit();
 
-                        MangoRequest lobjMangoRequest = new MangoRequest(OfficeDoc.mobjProperties.objSite.URL, purl);
-                        int tintResCode;
+                        MangoRequest lobjMangoRequest = new MangoRequest(OfficeDoc.mobjProperties.objSite.URL, lstrPhotoURL);
+                        int lintResCode;
                         string lstrmsg = string.Empty;
-                        lImage.StreamSource = lobjMangoRequest.GetResponseStream("GET", "", OfficeDoc.mobjProperties.objSite.Cookies, out tintResCode, ref lstrmsg, out lcbDataSize);
+                        lImage.StreamSource = lobjMangoRequest.GetResponseStream("GET", "", OfficeDoc.mobjProperties.objSite.Cookies, out lintResCode, ref lstrmsg, out lcbDataSize);
                         lImage.EndInit();
                         lobjImage.Source = lImage;
 
                         lobjCoauthorName.lblName.Content = objDataTable.Rows[intRowCount]["name"].ToString();
                         lobjCoauthorName.lblType.Content = objDataTable.Rows[intRowCount]["role"].ToString();
                         
-                        int mintId = Convert.ToInt32(objDataTable.Rows[intRowCount]["id"]);
+                        int lintId = Convert.ToInt32(objDataTable.Rows[intRowCount]["id"]);
 
-                        dataList.Add(new MyClass(lobjImage,lobjCoauthorName, string.Empty, mintId));
+                        dataList.Add(new CoAuthorItem(lobjImage,lobjCoauthorName, string.Empty, lintId));
                     }
                     lstView.ItemsSource = dataList;
                 }
