@@ -32,7 +32,7 @@ namespace OfficeConnectUI
         /// Number of split elements the loop visits: the split length minus one, so the final
         /// element is always skipped and a path ending in "&lt;_/_&gt;" yields no empty crumb.
         /// </summary>
-        public int mintlenlbl = 0;
+        public int mintSegmentCount = 0;
         /// <summary>
         /// Side panel whose BreadcrumbTextBlock_MouseLeftButtonDown handler is attached to every
         /// clickable crumb.
@@ -70,19 +70,16 @@ namespace OfficeConnectUI
         public int CreateBreadCrumb(UserControl poMainFrame, DockPanel poDockPanel, string pstrSiteURL, string pstrFolderURL, int pintItemsCount, int pintChildItemCount)
         {
 
-            string mstrDispalayName = string.Empty;
-            string mstrPattern = string.Empty;
-            string mstrFolderURL = pstrFolderURL;
-            string mstrSiteURL = pstrSiteURL;
-            string mstrBreadCrumbLastFolderPath = string.Empty;
+            string lstrFolderURL = pstrFolderURL;
+            string lstrSiteURL = pstrSiteURL;
 
-            string mstrLastFolderDisplayname = string.Empty;
+            string lstrLastFolderDisplayName = string.Empty;
             UserControls.UC_BreadcrumbActiveLink UCLbl;
             UserControls.UC_BreadcrumbInActiveLink UCLblInActive;
-            string mstrLinkPath = string.Empty;
-            string mstrSelectedLink = string.Empty;
-            UserControls.UC_BreadCrumbArrow mLineHypen = null;
-            string[] mstrArrfoldername = null;
+            string lstrLinkPath = string.Empty;
+            string lstrSelectedLink = string.Empty;
+            UserControls.UC_BreadCrumbArrow lobjBreadCrumbArrow = null;
+            string[] larrFolderNameParts = null;
             try
             {
 
@@ -93,13 +90,12 @@ namespace OfficeConnectUI
 
 
 
-                string mstrBreadCrumbpath = mstrFolderURL;
+                string lstrBreadCrumbPath = lstrFolderURL;
                 
-                TextBlock mtxtLabelBlocke = null;
                 // The pattern has no regex metacharacters, so this splits on the literal "<_/_>".
-                string[] splitParts = Regex.Split(mstrBreadCrumbpath, "<_/_>");
+                string[] splitParts = Regex.Split(lstrBreadCrumbPath, "<_/_>");
 
-                string[] splitParts1 = Regex.Split(mstrSiteURL, "<_/_>");
+                string[] splitParts1 = Regex.Split(lstrSiteURL, "<_/_>");
                 int i = 0;
 
 
@@ -107,24 +103,23 @@ namespace OfficeConnectUI
 
                 //Remove Breadcrump from DockPanel
                 poDockPanel.Children.RemoveRange(1, 100);
-                mintlenlbl = (splitParts.Length - 1);
-                mstrLinkPath = mstrSiteURL;
-                int mintFolderPosition = 0;
+                mintSegmentCount = (splitParts.Length - 1);
+                lstrLinkPath = lstrSiteURL;
+                int lintFolderPosition = 0;
                 // With no "<_/_>" in the input the split has one element, the loop runs zero
                 // times, and only the panel clearing and history reset take effect.
-                for (int j = i; j < mintlenlbl; j++)
+                for (int j = i; j < mintSegmentCount; j++)
                 {
-                    mintFolderPosition = mintFolderPosition + 1;
-                    Convert.ToDouble(splitParts[j].ToString().Length);
+                    lintFolderPosition = lintFolderPosition + 1;
                     Label lbl = new Label();
                     if (j != i)
                     {
                         // Starts from the site URL and gains each segment after the first plus a
                         // trailing separator; it only feeds mstrDataContext.
-                        mstrLinkPath = mstrLinkPath + (splitParts[j]).ToString()+ "<_/_>";
+                        lstrLinkPath = lstrLinkPath + (splitParts[j]).ToString()+ "<_/_>";
                     }
                     //// Setting last breadcrump
-                    if (j == (mintlenlbl - 1))
+                    if (j == (mintSegmentCount - 1))
                     {
                         // The last segment becomes a label with no click handler, and it is always
                         // drawn even when pintItemsCount hides ancestors.
@@ -135,14 +130,14 @@ namespace OfficeConnectUI
                             // Element 0 is the display text and element 1 the second value; a
                             // segment without "<_~_>" makes index 1 throw, which ends the loop
                             // through the catch below.
-                            mstrArrfoldername = Regex.Split((splitParts[j]).ToString(), "<_~_>");
-                            UCLblInActive.txtBreadcrumbInactiveLink.Text = (mstrArrfoldername[0]).ToString();
+                            larrFolderNameParts = Regex.Split(splitParts[j], "<_~_>");
+                            UCLblInActive.txtBreadcrumbInactiveLink.Text = larrFolderNameParts[0];
 
                         }
                         else
                         {
-                            mstrArrfoldername = Regex.Split((splitParts[j]).ToString(), "<_~_>");
-                            UCLblInActive.txtBreadcrumbInactiveLink.Text = (mstrArrfoldername[0]).ToString();
+                            larrFolderNameParts = Regex.Split(splitParts[j], "<_~_>");
+                            UCLblInActive.txtBreadcrumbInactiveLink.Text = larrFolderNameParts[0];
 
                         }
 
@@ -151,12 +146,12 @@ namespace OfficeConnectUI
 
                         UCLblInActive.Margin = new Thickness(0, 10, 0, 5);
 
-                        mstrLastFolderDisplayname = UCLblInActive.txtBreadcrumbInactiveLink.Text;
+                        lstrLastFolderDisplayName = UCLblInActive.txtBreadcrumbInactiveLink.Text;
 
 
                         // The accumulated path ending in the last display name, then "<_~_>", the
                         // last segment's second value and a closing "<_/_>".
-                        mstrLastFolderPath = mstrFolderName + "<_~_>" + mstrArrfoldername[1].ToString() + "<_/_>";
+                        mstrLastFolderPath = mstrFolderName + "<_~_>" + larrFolderNameParts[1] + "<_/_>";
                         OpenFileHelper.mstrrBreadCrumbLastFolderPath = mstrLastFolderPath;
                         
                         
@@ -171,19 +166,19 @@ namespace OfficeConnectUI
 
                         if (j == i)
                         {
-                            mstrArrfoldername = Regex.Split((splitParts[j]).ToString(), "<_~_>");
-                            UCLbl.txtBreadcrumbactiveLink.Text = (mstrArrfoldername[0]).ToString();
+                            larrFolderNameParts = Regex.Split(splitParts[j], "<_~_>");
+                            UCLbl.txtBreadcrumbactiveLink.Text = larrFolderNameParts[0];
 
                         }
                         else
                         {
-                            mstrArrfoldername = Regex.Split((splitParts[j]).ToString(), "<_~_>");
-                            UCLbl.txtBreadcrumbactiveLink.Text = (mstrArrfoldername[0]).ToString();
+                            larrFolderNameParts = Regex.Split(splitParts[j], "<_~_>");
+                            UCLbl.txtBreadcrumbactiveLink.Text = larrFolderNameParts[0];
 
                         }
                         UCLbl.Margin = new Thickness(0, 10, 0, 5);
-                        mLineHypen = new UserControls.UC_BreadCrumbArrow();
-                        mLineHypen.Margin = new Thickness(3, 5, 3, 5);
+                        lobjBreadCrumbArrow = new UserControls.UC_BreadCrumbArrow();
+                        lobjBreadCrumbArrow.Margin = new Thickness(3, 5, 3, 5);
 
                         // Ancestors add their whole raw segment, including the "<_~_>" part,
                         // whereas the last crumb adds only its display name.
@@ -191,17 +186,17 @@ namespace OfficeConnectUI
 
                         // The click handler gets the path up to and including this segment, then
                         // "<_~~_>" and the segment's second value.
-                        UCLbl.DataContext = mstrFolderName+"<_~~_>"+mstrArrfoldername[1].ToString();
-                        mstrDataContext = mstrDataContext + mstrLinkPath + "<_~_>";
+                        UCLbl.DataContext = mstrFolderName+"<_~~_>"+larrFolderNameParts[1];
+                        mstrDataContext = mstrDataContext + lstrLinkPath + "<_~_>";
                         
                         UCLbl.MouseLeftButtonDown += new MouseButtonEventHandler(mobjSidePanelControl.BreadcrumbTextBlock_MouseLeftButtonDown);
 
 
-                        mstrLastFolderDisplayname = UCLbl.txtBreadcrumbactiveLink.Text;
+                        lstrLastFolderDisplayName = UCLbl.txtBreadcrumbactiveLink.Text;
 
 
-                        mstrSelectedLink = mstrFolderName + "<_~~_>" + mstrArrfoldername[0].ToString() + "<_~~_>" + mstrArrfoldername[1].ToString();
-                        mstrLastFolderPath =mstrLastFolderPath+ mstrSelectedLink;
+                        lstrSelectedLink = mstrFolderName + "<_~~_>" + larrFolderNameParts[0] + "<_~~_>" + larrFolderNameParts[1];
+                        mstrLastFolderPath =mstrLastFolderPath+ lstrSelectedLink;
                         // A positive pintItemsCount hides that many leading ancestors and records
                         // them instead. Example: five segments and a count of 2 draw segments 2
                         // and 3 as links and segment 4 as the label. History ends up as segment 1,
@@ -210,19 +205,19 @@ namespace OfficeConnectUI
                         {
                             if (j < pintItemsCount)
                             {
-                                mArrNavigationHistoryFolderPath.Add(mstrSelectedLink);
+                                mArrNavigationHistoryFolderPath.Add(lstrSelectedLink);
                             }
                             else if (j >= pintItemsCount)
                             {
                                 poDockPanel.Children.Add(UCLbl);
-                                poDockPanel.Children.Add(mLineHypen);
+                                poDockPanel.Children.Add(lobjBreadCrumbArrow);
 
                             }
                         }
                         else
                         {
                             poDockPanel.Children.Add(UCLbl);
-                            poDockPanel.Children.Add(mLineHypen);
+                            poDockPanel.Children.Add(lobjBreadCrumbArrow);
                         }
 
 
