@@ -22,38 +22,38 @@ namespace WelleRen
         public delegate void NotifyRefreshEvent(object sender, string pstrFolderID, DataTable pdtList);
         public event NotifyRefreshEvent RefreshEvent;
         Queue<UpdateList> backgroundQueue;
-        BackgroundWorker backroundWorker;
+        BackgroundWorker backgroundWorker;
         FenroDorSites mobjFenroDorSites;
         Connector mobjConnector = null;
         public BackgroundManager()
         {
             backgroundQueue = new Queue<UpdateList>();
-            backroundWorker = new BackgroundWorker();
-            backroundWorker.DoWork += new DoWorkEventHandler(backroundWorker_DoWork);
-            backroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backroundWorker_RunWorkerCompleted);
+            backgroundWorker = new BackgroundWorker();
+            backgroundWorker.DoWork += new DoWorkEventHandler(backgroundWorker_DoWork);
+            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
             // The worker starts right away; while the queue is empty, DoWork finds nothing and
             // returns at once.
-            backroundWorker.RunWorkerAsync();
+            backgroundWorker.RunWorkerAsync();
         }
         public void AddListRequest(string pstrFolderID, string pstrCookie, string pstrFileType, string pstrSiteName, bool pblnIsRefresh)
         {
-            int blnFOLDER = 0;
-            UpdateList mobjUpdateList = new UpdateList();
+            int intFolderCount = 0;
+            UpdateList lobjUpdateList = new UpdateList();
             mobjFenroDorSites = new FenroDorSites();
             // If no site name matches, SiteUrl stays null and is still queued that way.
             foreach (Site s in mobjFenroDorSites.Sites)
             {    
                 if(s.Name.Trim().ToUpper()==pstrSiteName.Trim().ToUpper())
                 { 
-                    mobjUpdateList.SiteUrl = s.URL.Trim();
+                    lobjUpdateList.SiteUrl = s.URL.Trim();
                     break;
                 }
             }
-            mobjUpdateList.FolderID = pstrFolderID;
-            mobjUpdateList.Cookies = pstrCookie;
-            mobjUpdateList.FilType = pstrFileType;
-            mobjUpdateList.SiteName = pstrSiteName;
-            mobjUpdateList.IsRefresh = pblnIsRefresh;
+            lobjUpdateList.FolderID = pstrFolderID;
+            lobjUpdateList.Cookies = pstrCookie;
+            lobjUpdateList.FileType = pstrFileType;
+            lobjUpdateList.SiteName = pstrSiteName;
+            lobjUpdateList.IsRefresh = pblnIsRefresh;
 
             // The duplicate check only sees requests still waiting. A folder already dequeued and
             // being fetched can be queued again.
@@ -63,20 +63,20 @@ namespace WelleRen
                 {
                     foreach (UpdateList item in backgroundQueue)
                     {
-                        if (item.FolderID.Trim() == mobjUpdateList.FolderID.Trim())
-                            blnFOLDER++;
+                        if (item.FolderID.Trim() == lobjUpdateList.FolderID.Trim())
+                            intFolderCount++;
 
                     }
                 }
-                if(blnFOLDER==0)
+                if(intFolderCount==0)
                 {
-                    backgroundQueue.Enqueue(mobjUpdateList);
+                    backgroundQueue.Enqueue(lobjUpdateList);
                     // Enqueue and this IsBusy check share one lock, and the worker takes the same
                     // lock to dequeue. IsBusy stays true until the worker's completion runs, which
                     // then starts it again for a request queued meanwhile.
-                    if (!backroundWorker.IsBusy)
+                    if (!backgroundWorker.IsBusy)
                     {
-                        backroundWorker.RunWorkerAsync();
+                        backgroundWorker.RunWorkerAsync();
                     }
                 }
             }
@@ -84,25 +84,25 @@ namespace WelleRen
 
         public void RunBackgroundWorker()
         {
-            if (!backroundWorker.IsBusy)
+            if (!backgroundWorker.IsBusy)
             {
-                backroundWorker.RunWorkerAsync();
+                backgroundWorker.RunWorkerAsync();
             }
         }
 
-        private void backroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             bool morethanOne = true;
-            // The loop ends the first time it finds the queue empty; on that pass mobjUpdateList
+            // The loop ends the first time it finds the queue empty; on that pass lobjUpdateList
             // is null and the fetch is skipped.
             while (morethanOne)
             {
-                UpdateList mobjUpdateList = null;
+                UpdateList lobjUpdateList = null;
                 lock (this)
                 {
                     if (backgroundQueue.Count > 0)
                     {
-                        mobjUpdateList = backgroundQueue.Dequeue();
+                        lobjUpdateList = backgroundQueue.Dequeue();
                     }
                     else
                     {
@@ -112,22 +112,22 @@ namespace WelleRen
 
                 try
                 {
-                    if (mobjUpdateList != null)
+                    if (lobjUpdateList != null)
                     {
-                        string pstrFolderID = string.Empty;
+                        string lstrFolderID = string.Empty;
                         DataTable dtList = null;
 
                         // A new Connector is built for every request, since each one can target a
                         // different site URL.
-                        mobjConnector = new Connector(mobjUpdateList.SiteUrl);
+                        mobjConnector = new Connector(lobjUpdateList.SiteUrl);
 
-                        dtList = mobjConnector.GetList(mobjUpdateList.FolderID, mobjUpdateList.Cookies, mobjUpdateList.FilType, mobjUpdateList.SiteName, mobjUpdateList.IsRefresh);
-                        pstrFolderID = mobjUpdateList.FolderID;
+                        dtList = mobjConnector.GetList(lobjUpdateList.FolderID, lobjUpdateList.Cookies, lobjUpdateList.FileType, lobjUpdateList.SiteName, lobjUpdateList.IsRefresh);
+                        lstrFolderID = lobjUpdateList.FolderID;
                         // This runs on the worker thread, so subscribers that update Windows Forms
                         // controls must marshal to the UI thread.
                         if (RefreshEvent != null)
                         {
-                            RefreshEvent(this, pstrFolderID, dtList);
+                            RefreshEvent(this, lstrFolderID, dtList);
                         }
                         
                     }
@@ -140,13 +140,13 @@ namespace WelleRen
             }
         }
 
-        private void backroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             lock (this)
             {
-                if (backgroundQueue.Count > 0 && !backroundWorker.IsBusy)
+                if (backgroundQueue.Count > 0 && !backgroundWorker.IsBusy)
                 {
-                    backroundWorker.RunWorkerAsync();
+                    backgroundWorker.RunWorkerAsync();
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace WelleRen
     {
         public string FolderID;
         public string Cookies;
-        public string FilType;
+        public string FileType;
         public string SiteName;
         public string SiteUrl;
         public bool IsRefresh;
