@@ -237,9 +237,9 @@ namespace WelleRen
         /// <param name="pstrRequestText">Query String</param>
         /// <param name="pstrCookie">Authetication cookie</param>
         /// <param name="pstrResponse">Ouput error message</param>
-        /// <param name="plngtContentLength">Content length</param>
+        /// <param name="plngContentLength">Content length</param>
         /// <returns></returns>
-        public Stream GetResponseStream(string pstrRequestMethod, string pstrRequestText, string pstrCookie, out int pintStatus,out int pintCurrentVersion,  ref string pstrResponse, out long plngtContentLength)
+        public Stream GetResponseStream(string pstrRequestMethod, string pstrRequestText, string pstrCookie, out int pintStatus,out int pintCurrentVersion,  ref string pstrResponse, out long plngContentLength)
         {
             string strResponseXML = string.Empty;
             HttpWebRequest objWebRequest;
@@ -278,12 +278,12 @@ namespace WelleRen
                     }
 
                     
-                    plngtContentLength = 0;
+                    plngContentLength = 0;
                     throw;
                 }
                 catch (Exception)
                 {
-                    plngtContentLength = 0;
+                    plngContentLength = 0;
                 }
                 finally
                 {
@@ -314,9 +314,9 @@ namespace WelleRen
                             strParameters = (strURI.Split('&'));
                             for (int i = 0; i < strParameters.Length; i++)
                             {
-                                if (strParameters[i].ToString().Contains("file_version_no="))
+                                if (strParameters[i].Contains("file_version_no="))
                                 {
-                                    pintCurrentVersion = Convert.ToInt32(strParameters[i].ToString().Replace("file_version_no=", ""));
+                                    pintCurrentVersion = Convert.ToInt32(strParameters[i].Replace("file_version_no=", ""));
                                     break;
                                 }
                             }
@@ -326,7 +326,7 @@ namespace WelleRen
                             pintStatus = 1;
                             pintCurrentVersion = 0;
                         }
-                        plngtContentLength = objResponse.ContentLength;
+                        plngContentLength = objResponse.ContentLength;
                         pstrResponse = string.Empty;
                         return objResponse.GetResponseStream();
                     }
@@ -347,7 +347,7 @@ namespace WelleRen
                     pstrResponse = objWEx.ToString();
                 }
 
-                plngtContentLength = 0;
+                plngContentLength = 0;
                 throw;
             }
             catch (Exception objEx)
@@ -355,12 +355,12 @@ namespace WelleRen
                 pintStatus = -1;
                 pintCurrentVersion = -1;
                 pstrResponse = objEx.Message;
-                plngtContentLength = 0;
+                plngContentLength = 0;
                 return null;
             } 
             pintCurrentVersion = -1;
             pintStatus = -1;
-            plngtContentLength = 0;
+            plngContentLength = 0;
             return null;
         }
 
@@ -385,8 +385,7 @@ namespace WelleRen
 
             long Current = 0;
             long lngContentLength = 0;
-            long[] intStatus = new long[2];
-            long PacketSize = Constants.UPLOAD_PACKET_SIZE;
+            long[] lngProgress = new long[2];
 
             HttpWebRequest objRequest = null;
 
@@ -394,32 +393,32 @@ namespace WelleRen
 
             Int64 ContentLength = 0;
 
-            byte[] ln = Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
-            string s;
-            string fmdt;
+            byte[] boundaryLine = Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
+            string formFieldFormat;
+            string formField;
             byte[] data;
-            string a1;
-            string lmdt;
+            string fileHeaderFormat;
+            string fileHeader;
 
            
 
             {
 
 
-                s = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
+                formFieldFormat = "Content-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
 
-                fmdt = string.Format(s, "abc", "abc-val");
+                formField = string.Format(formFieldFormat, "abc", "abc-val");
 
-                data = Encoding.UTF8.GetBytes(fmdt);
+                data = Encoding.UTF8.GetBytes(formField);
 
 
 
-                a1 = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n";
+                fileHeaderFormat = "Content-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: {2}\r\n\r\n";
 
-                lmdt = string.Format(a1, paramName, pstrHeaderFileName, contentType);
+                fileHeader = string.Format(fileHeaderFormat, paramName, pstrHeaderFileName, contentType);
 
             }
-            byte[] header = Encoding.UTF8.GetBytes(lmdt);
+            byte[] header = Encoding.UTF8.GetBytes(fileHeader);
 
 
 
@@ -433,9 +432,9 @@ namespace WelleRen
                             FileMode.Open,
                             FileAccess.Read);
 
-                ContentLength += ln.Length;
+                ContentLength += boundaryLine.Length;
                 ContentLength += data.Length;
-                ContentLength += ln.Length;
+                ContentLength += boundaryLine.Length;
                 ContentLength += header.Length;
                 ContentLength += objInFileStream.Length;
                 ContentLength += trailer.Length;
@@ -456,9 +455,9 @@ namespace WelleRen
                 objRequestStream = objRequest.GetRequestStream();
                 objRequestStream.WriteTimeout = Int32.MaxValue;
                 // Write the values 
-                objRequestStream.Write(ln, 0, ln.Length);
+                objRequestStream.Write(boundaryLine, 0, boundaryLine.Length);
                 objRequestStream.Write(data, 0, data.Length);
-                objRequestStream.Write(ln, 0, ln.Length);
+                objRequestStream.Write(boundaryLine, 0, boundaryLine.Length);
                 objRequestStream.Write(header, 0, header.Length);
 
                 // Write the file 
@@ -466,7 +465,7 @@ namespace WelleRen
                 byte[] buffer = new byte[Constants.UPLOAD_PACKET_SIZE];
                 lngContentLength = objRequest.ContentLength;
 
-                intStatus[0] = lngContentLength;
+                lngProgress[0] = lngContentLength;
                 while ((size = objInFileStream.Read(buffer, 0, buffer.Length)) != 0)
                 {
                     if (!pobjBackgroundWorker.CancellationPending)
@@ -481,10 +480,10 @@ namespace WelleRen
                         objRequestStream.Write(buffer, 0, size);
                         if (Current > lngContentLength)
                             Current = lngContentLength;
-                        intStatus[1] = Current;
+                        lngProgress[1] = Current;
                         // Update the DoWork to notify progress with visual elements on the UI thread
                         if (pobjBackgroundWorker.WorkerReportsProgress)
-                            pobjBackgroundWorker.ReportProgress(Convert.ToInt32((100 * Current) / lngContentLength), intStatus);
+                            pobjBackgroundWorker.ReportProgress(Convert.ToInt32((100 * Current) / lngContentLength), lngProgress);
                     }
                     else
                     {
@@ -521,7 +520,7 @@ namespace WelleRen
             }
             catch (Exception Ex)
             {
-                pstrResponse = Ex.Message.ToString();
+                pstrResponse = Ex.Message;
             }
             finally
             {

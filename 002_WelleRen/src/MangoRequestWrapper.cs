@@ -47,7 +47,7 @@ namespace WelleRen
             }
         }
 
-        public string FromName { get; set; }
+        public string FormName { get; set; }
         /// <summary>
         /// Gets or sets RequestURL.
         /// </summary>
