@@ -42,7 +42,7 @@ namespace WelleRen
             Close();
         }
 
-        private void btnOK_Click_1(object sender, RoutedEventArgs e)
+        private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
