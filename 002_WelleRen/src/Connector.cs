@@ -133,10 +133,10 @@ namespace WelleRen
         /// <summary>
         /// Constructor to intialize the server URL
         /// </summary>
-        public Connector(string pstrServerURL, bool pblnIsTimerrequest)
+        public Connector(string pstrServerURL, bool pblnIsTimerRequest)
         {
             mstrServerURL = pstrServerURL;
-            mblnIsTimerRequest = pblnIsTimerrequest;
+            mblnIsTimerRequest = pblnIsTimerRequest;
         }
 
         #endregion
@@ -168,12 +168,12 @@ namespace WelleRen
         /// Parent folder ID. DownloadLatestVersion passes it together with the site name to
         /// Helper.GetDirectoryPath to find the directory for the merge file.
         /// </summary>
-        private string mstrParentForlderID;
+        private string mstrParentFolderID;
 
         public string strParentFolderID
         {
-            get { return mstrParentForlderID; }
-            set { mstrParentForlderID = value; }
+            get { return mstrParentFolderID; }
+            set { mstrParentFolderID = value; }
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace WelleRen
         {
             // Returns an empty DataTable on success and null on failure. The server's reply is
             // neither parsed nor returned.
-            DataTable lobjDataSet = new DataTable();
+            DataTable lobjDataTable = new DataTable();
             try
             {
                 string result = string.Empty;
@@ -450,9 +450,9 @@ namespace WelleRen
             catch (Exception Ex)
             {
                 Helper.WriteToLogFile("Connector.cs -  EndCoAuthor " + Ex.Message, LoggingLevel.Level3);
-                lobjDataSet = null;
+                lobjDataTable = null;
             }
-            return lobjDataSet;
+            return lobjDataTable;
         }
 
         /// <summary>
@@ -577,15 +577,15 @@ namespace WelleRen
         /// <param name="pstrFileURL">File URL to be downloaded</param>
         /// <param name="pstrLocalPath">Local path where file needs to be downloaded</param>
         /// <param name="pstrCookie">Cookie value used for maintaining session</param>
-        public string DownloadFile(string pstrFileURL, string pstrLocalPath, string pstrCookie, out int pintVersionNo, ref BackgroundWorker lobjBackgroundWorker)
+        public string DownloadFile(string pstrFileURL, string pstrLocalPath, string pstrCookie, out int pintVersionNo, ref BackgroundWorker pobjBackgroundWorker)
         {
             Stream lobjStream = null;
             FileStream lobjFileStream = null;
             MangoRequestWrapper _serviceProxy;
             string lstrResult = string.Empty;
-            string lstrNewVersion = string.Empty;
+            string lstrResponse = string.Empty;
+            int intStatus;
             int intBytesRead;
-            int intBytesRead1;
             // The response is read in chunks of Constants.DOWNLOAD_PACKET_SIZE bytes.
             byte[] lbtBuffer = new byte[Constants.DOWNLOAD_PACKET_SIZE];
             // Defaults to -1, so the version number is defined even when the request fails before
@@ -601,7 +601,7 @@ namespace WelleRen
                 // Every download URL gets the coauthor query flag. GetResponseStream also returns,
                 // through its out values, a status count, the version number and the content size.
                 _serviceProxy = new MangoRequestWrapper(mblnIsTimerRequest, mstrServerURL, pstrFileURL + "?coauthor=office");
-                lobjStream = _serviceProxy.GetResponseStream(GET_METHOD, string.Empty, pstrCookie, out intBytesRead, out pintVersionNo, ref lstrNewVersion, out lngDownloadSize);
+                lobjStream = _serviceProxy.GetResponseStream(GET_METHOD, string.Empty, pstrCookie, out intStatus, out pintVersionNo, ref lstrResponse, out lngDownloadSize);
                 if (lobjStream != null)
                 {
                     // A read timeout of int.MaxValue milliseconds keeps a slow chunk from ending
@@ -610,31 +610,31 @@ namespace WelleRen
                     // A zero status from GetResponseStream means the stream carries the file. Any
                     // other value means it carries a server message, which the else branch returns
                     // as text.
-                    if (intBytesRead == 0)
+                    if (intStatus == 0)
                     {
                         lngBytes[0] = lngDownloadSize;
                         // FileMode.Create replaces any existing file, and FileShare.None keeps
                         // other handles off it until the finally block closes it. A cancelled
                         // download leaves the partial file in place at this path.
                         lobjFileStream = new FileStream(pstrLocalPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
-                        intBytesRead1 = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
-                        while (intBytesRead1 > 0)
+                        intBytesRead = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
+                        while (intBytesRead > 0)
                         {
                             // Cancellation is checked between chunks, so it takes effect only
                             // after the current Read returns.
-                            if (!lobjBackgroundWorker.CancellationPending)
+                            if (!pobjBackgroundWorker.CancellationPending)
                             {
-                                if (intBytesRead1 > 0)
+                                if (intBytesRead > 0)
                                 {
-                                    lobjFileStream.Write(lbtBuffer, 0, intBytesRead1);
-                                    intBytesRead1 = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
-                                    intTotalBytes = intTotalBytes + intBytesRead1;
+                                    lobjFileStream.Write(lbtBuffer, 0, intBytesRead);
+                                    intBytesRead = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
+                                    intTotalBytes = intTotalBytes + intBytesRead;
                                     lngBytes[1] = intTotalBytes;
                                     // The percentage is 100 times the counted bytes divided by the
                                     // expected total, using integer division, and 0 when the reply
                                     // gives no size. With 200000 bytes expected and 50000 counted,
                                     // ReportProgress gets 25 and the array [200000, 50000].
-                                    lobjBackgroundWorker.ReportProgress(Convert.ToInt32(lngDownloadSize > 0 ? (100L * intTotalBytes) / lngDownloadSize : 0), lngBytes);
+                                    pobjBackgroundWorker.ReportProgress(Convert.ToInt32(lngDownloadSize > 0 ? (100L * intTotalBytes) / lngDownloadSize : 0), lngBytes);
                                 }
                             }
                             else
@@ -722,9 +722,9 @@ namespace WelleRen
             FileStream lobjFileStream = null;
             MangoRequestWrapper _serviceProxy;
             string lstrResult = string.Empty;
-            string lstrNewVersion = string.Empty;
+            string lstrResponse = string.Empty;
+            int intStatus;
             int intBytesRead;
-            int intBytesRead1;
             byte[] lbtBuffer = new byte[Constants.DOWNLOAD_PACKET_SIZE];
             pintVersionNo = -1;
             int intTotalBytes = 0;
@@ -732,21 +732,21 @@ namespace WelleRen
             try
             {
                 _serviceProxy = new MangoRequestWrapper(mblnIsTimerRequest, mstrServerURL, pstrFileURL + "?coauthor=office");
-                lobjStream = _serviceProxy.GetResponseStream(GET_METHOD, string.Empty, pstrCookie, out intBytesRead, out pintVersionNo, ref lstrNewVersion, out lngDownloadSize);
+                lobjStream = _serviceProxy.GetResponseStream(GET_METHOD, string.Empty, pstrCookie, out intStatus, out pintVersionNo, ref lstrResponse, out lngDownloadSize);
                 if (lobjStream != null)
                 {
                     lobjStream.ReadTimeout = int.MaxValue;
-                    if (intBytesRead == 0)
+                    if (intStatus == 0)
                     {
                         lobjFileStream = new FileStream(pstrLocalPath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
-                        intBytesRead1 = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
-                        while (intBytesRead1 > 0)
+                        intBytesRead = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
+                        while (intBytesRead > 0)
                         {
-                            if (intBytesRead1 > 0)
+                            if (intBytesRead > 0)
                             {
-                                lobjFileStream.Write(lbtBuffer, 0, intBytesRead1);
-                                intBytesRead1 = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
-                                intTotalBytes = intTotalBytes + intBytesRead1;
+                                lobjFileStream.Write(lbtBuffer, 0, intBytesRead);
+                                intBytesRead = lobjStream.Read(lbtBuffer, 0, lbtBuffer.Length);
+                                intTotalBytes = intTotalBytes + intBytesRead;
                             }
                         }
                         return lstrResult;
@@ -809,21 +809,21 @@ namespace WelleRen
         /// <summary>
         /// To download latest version of file
         /// </summary>
-        public int DownloadLatestVersion(string pstrFileURL, string pstrFileName, string pstrCookie, out string pstrLatesFilePLocalath)
+        public int DownloadLatestVersion(string pstrFileURL, string pstrFileName, string pstrCookie, out string pstrLatestFileLocalPath)
         {
             string lstrFileLocation = string.Empty;
             string lstrDownloadResult = string.Empty;
             // Stays -1 until DownloadFile assigns the server's version. It is returned on every
             // path, including failed downloads.
-            int pintVersionNo = -1;
+            int lintVersionNo = -1;
             try
             {
                 //Get the Merge file name
                 lstrFileLocation = Path.GetFileNameWithoutExtension(pstrFileName) + "_MergeFile" + Path.GetExtension(pstrFileName);
                 //Get the merge file path
-                lstrFileLocation = Path.Combine(Helper.GetDirectoryPath(this.mobjSite.Name, this.mstrParentForlderID), lstrFileLocation);
+                lstrFileLocation = Path.Combine(Helper.GetDirectoryPath(this.mobjSite.Name, this.mstrParentFolderID), lstrFileLocation);
                 //Downalod the merge file
-                lstrDownloadResult = DownloadFile(pstrFileURL, lstrFileLocation, pstrCookie, out pintVersionNo);
+                lstrDownloadResult = DownloadFile(pstrFileURL, lstrFileLocation, pstrCookie, out lintVersionNo);
                 //Check for result
                 if (lstrDownloadResult == string.Empty)
                 {
@@ -831,23 +831,23 @@ namespace WelleRen
                     // back. For a file named Budget.xlsx the path ends in Budget_MergeFile.xlsx,
                     // inside the directory that Helper.GetDirectoryPath returns for the site name
                     // and parent folder ID.
-                    pstrLatesFilePLocalath = lstrFileLocation;
-                    return pintVersionNo;
+                    pstrLatestFileLocalPath = lstrFileLocation;
+                    return lintVersionNo;
                 }
                 else
                 {
                     // Any non-empty result, such as a server message or "Operation Cancelled",
                     // counts as failure and clears the path, but the version number is still
                     // returned.
-                    pstrLatesFilePLocalath = string.Empty;
-                    return pintVersionNo;
+                    pstrLatestFileLocalPath = string.Empty;
+                    return lintVersionNo;
                 }
             }
             catch (Exception Ex)
             {
                 Helper.WriteToLogFile("Connector -  DownloadLatestVersion " + Ex.Message, LoggingLevel.Level3);
-                pstrLatesFilePLocalath = string.Empty;
-                return pintVersionNo;
+                pstrLatestFileLocalPath = string.Empty;
+                return lintVersionNo;
             }
         }
 
