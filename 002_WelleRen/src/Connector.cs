@@ -1265,8 +1265,8 @@ namespace WelleRen
             }
             MangoRequestWrapper _serviceProxy;
             string lstrRequestURL;
-            string lstrFolderPath = string.Empty;
-            string lstrFilePath = string.Empty;
+            string lstrFoldersJSON = string.Empty;
+            string lstrFilesJSON = string.Empty;
             string lstrFileType = string.Empty;
             // Stored on the instance because GetFinalDataTable and AddColumnsToDtifNull read it to
             // decide whether to add a ".." row and which parent ID that row gets.
@@ -1304,44 +1304,44 @@ namespace WelleRen
                 // site. Otherwise no request is sent and the folder JSON stays empty.
                 if (mSiteDictionary.ContainsKey(pstrSiteName))
                 {
-                    Dictionary<string, string> mNoSiteDict;
-                    mSiteDictionary.TryGetValue(pstrSiteName, out mNoSiteDict);
+                    Dictionary<string, string> lobjSiteCache;
+                    mSiteDictionary.TryGetValue(pstrSiteName, out lobjSiteCache);
                     if (pblnIsRefresh == false)
                     {
                         // A cache hit returns the stored JSON immediately and queues a background
                         // list request for the same folder, so the display does not wait on the
                         // network.
-                        if (mNoSiteDict.ContainsKey(pstrRelativeFolderPath))
+                        if (lobjSiteCache.ContainsKey(pstrRelativeFolderPath))
                         {
-                            mNoSiteDict.TryGetValue(pstrRelativeFolderPath, out lstrFolderPath);
+                            lobjSiteCache.TryGetValue(pstrRelativeFolderPath, out lstrFoldersJSON);
                             mobjBackgroundManager.AddListRequest(pstrRelativeFolderPath, pstrCookie, pstrFileType, pstrSiteName, true);
                         }
                         else
                         {
                             // A cache miss fetches from the server and stores the reply under the
                             // folder path, replacing any entry with the same key.
-                            lstrFolderPath = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
-                            if (!mNoSiteDict.ContainsKey(pstrRelativeFolderPath))
+                            lstrFoldersJSON = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
+                            if (!lobjSiteCache.ContainsKey(pstrRelativeFolderPath))
                             {
-                                mNoSiteDict.Add(pstrRelativeFolderPath, lstrFolderPath);
+                                lobjSiteCache.Add(pstrRelativeFolderPath, lstrFoldersJSON);
                             }
                             else
                             {
-                                mNoSiteDict[pstrRelativeFolderPath] = lstrFolderPath;
+                                lobjSiteCache[pstrRelativeFolderPath] = lstrFoldersJSON;
                             }
                         }
                     }
                     else
                     {
                         // A refresh always goes to the server and overwrites the cached JSON.
-                        lstrFolderPath = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
-                        if (!mNoSiteDict.ContainsKey(pstrRelativeFolderPath))
+                        lstrFoldersJSON = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
+                        if (!lobjSiteCache.ContainsKey(pstrRelativeFolderPath))
                         {
-                            mNoSiteDict.Add(pstrRelativeFolderPath, lstrFolderPath);
+                            lobjSiteCache.Add(pstrRelativeFolderPath, lstrFoldersJSON);
                         }
                         else
                         {
-                            mNoSiteDict[pstrRelativeFolderPath] = lstrFolderPath;
+                            lobjSiteCache[pstrRelativeFolderPath] = lstrFoldersJSON;
                         }
                     }
                 }
@@ -1351,7 +1351,7 @@ namespace WelleRen
                 Helper.WriteToLogFile("====================================================================================", LoggingLevel.Level4);
                 //Get the files
                 lstrRequestURL = mstrServerURL + "/api/folders/files.json?limit=1000";
-                lstrFilePath = string.Empty;
+                lstrFilesJSON = string.Empty;
             }
             else
             {
@@ -1379,40 +1379,40 @@ namespace WelleRen
                 Helper.WriteToLogFile("Start Time for Sending the Request and getting the Response for Files  Time : " + Connector.mdtStart.ToString(), LoggingLevel.Level4);
                 if (mSiteDictionary.ContainsKey(pstrSiteName))
                 {
-                    Dictionary<string, string> mNoSiteDict;
-                    mSiteDictionary.TryGetValue(pstrSiteName, out mNoSiteDict);
+                    Dictionary<string, string> lobjSiteCache;
+                    mSiteDictionary.TryGetValue(pstrSiteName, out lobjSiteCache);
                     if (pblnIsRefresh == false)
                     {
                         // Same cache rules as in the root branch, keyed by this folder's path,
                         // with a background request queued on a hit.
-                        if (mNoSiteDict.ContainsKey(pstrRelativeFolderPath))
+                        if (lobjSiteCache.ContainsKey(pstrRelativeFolderPath))
                         {
-                            mNoSiteDict.TryGetValue(pstrRelativeFolderPath, out lstrFilePath);
+                            lobjSiteCache.TryGetValue(pstrRelativeFolderPath, out lstrFilesJSON);
                             mobjBackgroundManager.AddListRequest(pstrRelativeFolderPath, pstrCookie, pstrFileType, pstrSiteName, true);
                         }
                         else
                         {
-                            lstrFilePath = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
-                            if (!mNoSiteDict.ContainsKey(pstrRelativeFolderPath))
+                            lstrFilesJSON = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
+                            if (!lobjSiteCache.ContainsKey(pstrRelativeFolderPath))
                             {
-                                mNoSiteDict.Add(pstrRelativeFolderPath, lstrFilePath);
+                                lobjSiteCache.Add(pstrRelativeFolderPath, lstrFilesJSON);
                             }
                             else
                             {
-                                mNoSiteDict[pstrRelativeFolderPath] = lstrFilePath;
+                                lobjSiteCache[pstrRelativeFolderPath] = lstrFilesJSON;
                             }
                         }
                     }
                     else
                     {
-                        lstrFilePath = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
-                        if (!mNoSiteDict.ContainsKey(pstrRelativeFolderPath))
+                        lstrFilesJSON = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
+                        if (!lobjSiteCache.ContainsKey(pstrRelativeFolderPath))
                         {
-                            mNoSiteDict.Add(pstrRelativeFolderPath, lstrFilePath);
+                            lobjSiteCache.Add(pstrRelativeFolderPath, lstrFilesJSON);
                         }
                         else
                         {
-                            mNoSiteDict[pstrRelativeFolderPath] = lstrFilePath;
+                            lobjSiteCache[pstrRelativeFolderPath] = lstrFilesJSON;
                         }
                     }
                 }
@@ -1427,7 +1427,7 @@ namespace WelleRen
             Connector.mdtStart = DateTime.Now;
             // Builds the display table from whichever JSON was obtained and keeps it in
             // mdtFinalList before returning it.
-            mdtFinalList = GetFinalList(lstrFolderPath, lstrFilePath, pstrFileType, false, pblnIsRefresh);
+            mdtFinalList = GetFinalList(lstrFoldersJSON, lstrFilesJSON, pstrFileType, false, pblnIsRefresh);
             this.mdtEnd = DateTime.Now;
             Helper.WriteToLogFile("Difference To Get Final list To Display in ListView  Time-Difference : " + (this.mdtEnd - Connector.mdtStart).ToString(), LoggingLevel.Level4);
             Helper.WriteToLogFile("====================================================================================", LoggingLevel.Level4);
