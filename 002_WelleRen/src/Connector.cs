@@ -357,7 +357,7 @@ namespace WelleRen
                 }
                 // The out value defaults to the incoming timestamp, so a null reply leaves the
                 // poll position unchanged.
-                pstrUpdatedTimeStamp = Convert.ToString(pstrTimestamp);
+                pstrUpdatedTimeStamp = pstrTimestamp;
                 MangoRequestWrapper _serviceProxy = new MangoRequestWrapper(mblnIsTimerRequest, mstrServerURL, lstrRequestURL);
                 result = _serviceProxy.GetResponse(GET_METHOD, string.Empty, ref pstrCookie);
                 Helper.WriteToLogFile("Connector.cs -  CoAuthorCheckStatus $$$JSON Reponse : " + result, LoggingLevel.Level4);
@@ -1150,7 +1150,7 @@ namespace WelleRen
                 Helper.WriteToLogFile("Connector.cs - GetSearchedFiles $$$JSON Response : " + lstrResult, LoggingLevel.Level4);
                 // Parses the reply directly rather than through GetXMLFromJSON, so a zero-count
                 // reply still becomes a DataSet and its total_count can be read.
-                lxmlDoc = (XmlDocument)JsonConvert.DeserializeXmlNode(lstrResult, string.Empty);
+                lxmlDoc = JsonConvert.DeserializeXmlNode(lstrResult, string.Empty);
                 lobjFileDS.ReadXml(GetXmlString(lxmlDoc));
                 if (lobjFileDS != null && lobjFileDS.Tables.Count >= 1)
                 {
@@ -1486,23 +1486,20 @@ namespace WelleRen
         /// <returns>DataTable converted from JSON</returns>
         public DataTable GetDataFromJSON(string pstrJSON, string pstrRootElement)
         {
-            DataTable lobjTable;
             DataSet lobjDs = new DataSet();
             XmlDocument lxmlDoc = GetXMLFromJSON(pstrJSON, pstrRootElement);
             // A null from GetXMLFromJSON is passed straight through. That happens for an
             // empty-folder reply, a zero total_count or text that cannot be parsed.
             if (lxmlDoc == null)
             {
-                lobjTable = null;
-                return lobjTable;
+                return null;
             }
             lobjDs.ReadXml(GetXmlString(lxmlDoc));
             // DataSet inference makes the ms_response object table 0 and the first nested list
             // table 1, linked by an ms_response_Id column.
             // {"ms_response":{"folders":[{...},{...}]}} gives a two-row folders table here. A
             // reply that infers only one table throws.
-            lobjTable = lobjDs.Tables[1];
-            return lobjTable;
+            return lobjDs.Tables[1];
         }
 
         /// <summary>
@@ -1560,7 +1557,7 @@ namespace WelleRen
                 // With an empty root name, Json.NET needs the JSON to have a single top-level
                 // property, which becomes the document element. Any other shape throws and ends in
                 // the catch.
-                lxmlDoc = (XmlDocument)JsonConvert.DeserializeXmlNode(pstrJSON, pstrRootElement);
+                lxmlDoc = JsonConvert.DeserializeXmlNode(pstrJSON, pstrRootElement);
                 // The DataSet built here is used only for the count check. The XML document itself
                 // is what gets returned.
                 lobjDs.ReadXml(GetXmlString(lxmlDoc));
@@ -2464,8 +2461,7 @@ namespace WelleRen
             XmlTextWriter xwriter = new XmlTextWriter(lswriter);
             xwriter.Formatting = System.Xml.Formatting.Indented;
             xmlDoc.WriteTo(xwriter);
-            StringReader lsrXML = new StringReader(lswriter.ToString());
-            return lsrXML;
+            return new StringReader(lswriter.ToString());
         }
 
         /// <summary>
@@ -2481,25 +2477,25 @@ namespace WelleRen
                 // Divides by powers of 1024 and rounds to two decimal places: 1536 gives "1.5 KB",
                 // 5242880 gives "5 MB", and 1023 gives "1023 bytes". The decimal separator follows
                 // the current culture.
-                if (FSize >= 1024 * 1024 * 1024)
+                if (FSize >= Constants.GIGABYTES)
                 {
-                    double size = Convert.ToDouble(FSize) / Math.Pow(1024, 3);
-                    return Math.Round(Convert.ToDouble(size), 2) + " GB";
+                    double size = Convert.ToDouble(FSize) / Constants.GIGABYTES;
+                    return Math.Round(size, 2) + " GB";
                 }
-                else if (FSize >= 1024 * 1024)
+                else if (FSize >= Constants.MEGABYTES)
                 {
-                    double size = Convert.ToDouble(FSize) / Math.Pow(1024, 2);
-                    return Math.Round(Convert.ToDouble(size), 2) + " MB";
+                    double size = Convert.ToDouble(FSize) / Constants.MEGABYTES;
+                    return Math.Round(size, 2) + " MB";
                 }
-                else if (FSize >= 1024)
+                else if (FSize >= Constants.KILOBYTES)
                 {
-                    double size = Convert.ToDouble(FSize) / Math.Pow(1024, 1);
-                    return Math.Round(Convert.ToDouble(size), 2) + " KB";
+                    double size = Convert.ToDouble(FSize) / Constants.KILOBYTES;
+                    return Math.Round(size, 2) + " KB";
                 }
             }
             catch (Exception Ex)
             {
-                Helper.WriteToLogFile("Connector.GetFileSize_" + Ex.Message.ToString(), LoggingLevel.Level3);
+                Helper.WriteToLogFile("Connector.GetFileSize_" + Ex.Message, LoggingLevel.Level3);
             }
             // Values under 1 KB, negative sizes and any failure all end here with the raw byte
             // count.
@@ -2553,7 +2549,7 @@ namespace WelleRen
             }
             catch (Exception Ex)
             {
-                Helper.WriteToLogFile("ListViewUI.GetBinarydataFromImage_" + Ex.Message.ToString(), LoggingLevel.Level3);
+                Helper.WriteToLogFile("ListViewUI.GetBinarydataFromImage_" + Ex.Message, LoggingLevel.Level3);
                 return null;
             }
         }
