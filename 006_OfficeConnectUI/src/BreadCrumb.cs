@@ -152,7 +152,7 @@ namespace OfficeConnectUI
                         // The accumulated path ending in the last display name, then "<_~_>", the
                         // last segment's second value and a closing "<_/_>".
                         mstrLastFolderPath = mstrFolderName + "<_~_>" + larrFolderNameParts[1] + "<_/_>";
-                        OpenFileHelper.mstrrBreadCrumbLastFolderPath = mstrLastFolderPath;
+                        OpenFileHelper.mstrBreadCrumbLastFolderPath = mstrLastFolderPath;
                         
                         
 

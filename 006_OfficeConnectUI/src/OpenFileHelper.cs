@@ -22,7 +22,7 @@ namespace OfficeConnectUI
     public class OpenFileHelper
     {
         #region Variables
-        public static string mstrrBreadCrumbLastFolderPath = string.Empty;
+        public static string mstrBreadCrumbLastFolderPath = string.Empty;
         public static string mstrFolderID = string.Empty;
         private Connector mobjConnector;
         private DocumentProperties mobjProperties;
@@ -472,7 +472,7 @@ namespace OfficeConnectUI
                 DataTable ldtFenroDorDocLib = pdtFenroDorDocLib;
                 lstrFileName = ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString();
                 string lstrLocalPath = GetLocalFilePath(lstrFileName);
-                mobjProperties = new DocumentProperties(ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString(), lstrLocalPath, ldtFenroDorDocLib.Rows[lintIndex]["short_url"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["version_no"].ToString(), mstrFolderID, mobjSite, mstrrBreadCrumbLastFolderPath, ldtFenroDorDocLib.Rows[lintIndex]["uploader_name"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["ModifiedDate"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["description"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["updated_at"].ToString());
+                mobjProperties = new DocumentProperties(ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString(), lstrLocalPath, ldtFenroDorDocLib.Rows[lintIndex]["short_url"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["version_no"].ToString(), mstrFolderID, mobjSite, mstrBreadCrumbLastFolderPath, ldtFenroDorDocLib.Rows[lintIndex]["uploader_name"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["ModifiedDate"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["description"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["updated_at"].ToString());
                 DownloadFile(ldtFenroDorDocLib.Rows[lintIndex]["short_url"].ToString(), lstrLocalPath, mobjSite.Cookies, ref lobjBackgroundWorker);
             }
             catch (Exception ex)

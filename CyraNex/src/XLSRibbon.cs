@@ -1107,7 +1107,7 @@ namespace CyraNex
             System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
             // Marks the document as being saved; CloseProgressbar clears it when the worker
             // completes.
-            mobjCurrentDocument.mblnIsSaveingDocument = true;
+            mobjCurrentDocument.mblnIsSavingDocument = true;
             mobjProgressBarWindow = new ProgressBarWindow();
             mobjProgressBarWindow.BtnCancel.Click += new RoutedEventHandler(BtnCancel_Click);
             mobjBackgroundWorker = new BackgroundWorker();
@@ -1199,7 +1199,7 @@ namespace CyraNex
         private void CloseProgressbar()
         {
             mobjProgressBarWindow.Close();
-            mobjCurrentDocument.mblnIsSaveingDocument = false;
+            mobjCurrentDocument.mblnIsSavingDocument = false;
             // The status comes from row 0 of the "UploadError" table of the current document's
             // error set; an error set without such a row counts as a failure too.
             DataSet lobjError = thisAddIn.mobjOfficeApplication.CurrentDocument.dsError;

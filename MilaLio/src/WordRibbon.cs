@@ -1148,7 +1148,7 @@ namespace MilaLio
         private void SaveFileToCloud()
         {
             System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
-            this.mobjCurrentDocument.mblnIsSaveingDocument = true;
+            this.mobjCurrentDocument.mblnIsSavingDocument = true;
             this.mobjProgressBarWindow = new ProgressBarWindow();
             // Cancel is wired before the window is shown so it works from the first frame.
             this.mobjProgressBarWindow.BtnCancel.Click += new System.Windows.RoutedEventHandler(BtnCancel_Click);

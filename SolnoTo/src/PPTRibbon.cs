@@ -1253,7 +1253,7 @@ namespace SolnoTo
             System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
             // Marks the document as saving. CloseProgressbar clears the mark when the worker
             // completes.
-            mobjCurrentDocument.mblnIsSaveingDocument = true;
+            mobjCurrentDocument.mblnIsSavingDocument = true;
             mobjProgressBarWindow = new ProgressBarWindow();
             mobjProgressBarWindow.BtnCancel.Click += new RoutedEventHandler(BtnCancel_Click);
             
@@ -1370,7 +1370,7 @@ namespace SolnoTo
             // mobjCurrentDocument. An error set whose first UploadError row has a status other
             // than "200", or that has no UploadError row, counts as a failure.
             mobjProgressBarWindow.Close();
-            mobjCurrentDocument.mblnIsSaveingDocument = false;
+            mobjCurrentDocument.mblnIsSavingDocument = false;
             DataSet lobjError = thisAddIn.mobjOfficeApplication.CurrentDocument.dsError;
             string lstrStatus = lobjError != null && lobjError.Tables["UploadError"] != null && lobjError.Tables["UploadError"].Rows.Count > 0 ? Convert.ToString(lobjError.Tables["UploadError"].Rows[0]["status"]) : string.Empty;
             if (lobjError != null && lstrStatus != "200")

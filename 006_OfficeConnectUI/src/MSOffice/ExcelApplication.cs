@@ -258,7 +258,7 @@ namespace OfficeConnectUI.MSOffice
         {
             SynchronizationContext.SetSynchronizationContext(new
                 WindowsFormsSynchronizationContext());
-            loDocument.mblnIsSaveingDocument = true;
+            loDocument.mblnIsSavingDocument = true;
 
 
             mobjProgressBarWindow = new ProgressBarWindow();
@@ -303,7 +303,7 @@ namespace OfficeConnectUI.MSOffice
         void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
-            loDocument.mblnIsSaveingDocument = false;
+            loDocument.mblnIsSavingDocument = false;
         }
 
         void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -317,7 +317,7 @@ namespace OfficeConnectUI.MSOffice
         private void SaveFile(string pstrFolderID, string pstrFilename, Utility.Site pobjSite, Dispatcher pobjDispacher)
         {
 
-            loDocument.mblnIsSaveingDocument = true;
+            loDocument.mblnIsSavingDocument = true;
             mstrFolderID = pstrFolderID;
             mstrFilename = pstrFilename;
             mobjSite = pobjSite;
@@ -342,7 +342,7 @@ namespace OfficeConnectUI.MSOffice
                 {
                     if ((mblnIsNetworkAvailable) && (mblnIsOnlineMode))
                     {
-                        if (loDocument.mblnIsSaveRibbonClicked == false && loDocument.mblnIsSaveingDocument == false && objSettingsConfig.MOCSettings.SaveToCloud)
+                        if (loDocument.mblnIsSaveRibbonClicked == false && loDocument.mblnIsSavingDocument == false && objSettingsConfig.MOCSettings.SaveToCloud)
                         {
                             if (loDocument.mobjProperties != null)
                             {
@@ -351,14 +351,14 @@ namespace OfficeConnectUI.MSOffice
                                     mobjBackgroundWorker = new BackgroundWorker();
                                     mobjBackgroundWorker.WorkerReportsProgress = false;
                                     mblnIsSaveClick = false;
-                                    loDocument.mblnIsSaveingDocument = true;
+                                    loDocument.mblnIsSavingDocument = true;
                                     loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
-                                    loDocument.mblnIsSaveingDocument = false;
+                                    loDocument.mblnIsSavingDocument = false;
                                 }
                                 else
                                 {
                                     mblnIsSaveClick = false;
-                                    loDocument.mblnIsSaveingDocument = true;
+                                    loDocument.mblnIsSavingDocument = true;
                                     mstrFolderID = string.Empty;
                                     mstrFilename = loDocument.mobjProperties.FileName;
                                     mobjSite = loDocument.mobjProperties.objSite;

@@ -31,7 +31,7 @@ namespace OfficeConnectUI.MSOffice
         public bool mblnIsServerDocument;
         public bool mblnIsFileFromRecentList;
         public bool mblnIsSaveRibbonClicked;
-        public bool mblnIsSaveingDocument;
+        public bool mblnIsSavingDocument;
         public bool mblnExcelOpenMerge;
         public bool mblnIsMerged;
         public bool mblnTaskPaneOpenOnMerge;

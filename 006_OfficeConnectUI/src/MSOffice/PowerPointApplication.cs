@@ -297,7 +297,7 @@ namespace OfficeConnectUI.MSOffice
             SynchronizationContext.SetSynchronizationContext(new
                 System.Windows.Forms.WindowsFormsSynchronizationContext());
 
-            loDocument.mblnIsSaveingDocument = true;
+            loDocument.mblnIsSavingDocument = true;
             mobjProgressBarWindow = new WelleRen.ProgressBarWindow();
             mobjProgressBarWindow.BtnCancel.Click += BtnCancel_Click;
 
@@ -333,7 +333,7 @@ namespace OfficeConnectUI.MSOffice
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
-            loDocument.mblnIsSaveingDocument = false;
+            loDocument.mblnIsSavingDocument = false;
         }
         private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -353,7 +353,7 @@ namespace OfficeConnectUI.MSOffice
                     if (OfficeApplication.mblnIsNetworkAvailable && OfficeApplication.mblnIsOnlineMode)
                     {
 
-                        if (!loDocument.mblnIsSaveRibbonClicked && !loDocument.mblnIsSaveingDocument)
+                        if (!loDocument.mblnIsSaveRibbonClicked && !loDocument.mblnIsSavingDocument)
                         {
                             if (loSettings.MOCSettings.SaveToCloud)
                             {
@@ -364,13 +364,13 @@ namespace OfficeConnectUI.MSOffice
                                         mobjBackgroundWorker = new BackgroundWorker();
                                         mobjBackgroundWorker.WorkerReportsProgress = false;
                                         mblnIsSaveClick = false;
-                                        loDocument.mblnIsSaveingDocument = true;
+                                        loDocument.mblnIsSavingDocument = true;
                                         loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
                                     }
                                     else
                                     {
                                         mblnIsSaveClick = false;
-                                        loDocument.mblnIsSaveingDocument = true;
+                                        loDocument.mblnIsSavingDocument = true;
 
                                         mstrFolderID = string.Empty;
                                         mstrFilename = loDocument.mobjProperties.FileName;

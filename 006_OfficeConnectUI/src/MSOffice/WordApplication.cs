@@ -106,7 +106,7 @@ namespace OfficeConnectUI.MSOffice
                 CurrentRibbon.InvalidateControl("btnSaveAs");
             }
         }
-        public void mobjWordApplication_DocumentBeforeClose([In] Microsoft.Office.Interop.Word.Document pobjWordDocumnet, ref bool pblnCancel)
+        public void mobjWordApplication_DocumentBeforeClose([In] Microsoft.Office.Interop.Word.Document pobjWordDocument, ref bool pblnCancel)
         {
             string lstrFilePath = string.Empty;
             string lstrFileExt = string.Empty;
@@ -114,26 +114,26 @@ namespace OfficeConnectUI.MSOffice
 
             try
             {
-                if (mobjDocuments[pobjWordDocumnet].mblnIsServerDocument)
+                if (mobjDocuments[pobjWordDocument].mblnIsServerDocument)
                 {
-                    mobjDocuments[pobjWordDocumnet].mobjCustomTaskPane.Visible = false;
-                    if (!pobjWordDocumnet.Saved)
+                    mobjDocuments[pobjWordDocument].mobjCustomTaskPane.Visible = false;
+                    if (!pobjWordDocument.Saved)
                     {
                         OnCloseMessageWindow lobjOnCloseMessageWindow = new OnCloseMessageWindow();
-                        pobjWordDocumnet.Saved = true;
+                        pobjWordDocument.Saved = true;
                         bool lblnSaveAsUI = false;
                         bool lCancel = false;
-                        lobjOnCloseMessageWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + mobjDocuments[pobjWordDocumnet].mobjProperties.FileName + "'?";
+                        lobjOnCloseMessageWindow.txtErrorMessage.Text = "Do you want to save the changes you made to '" + mobjDocuments[pobjWordDocument].mobjProperties.FileName + "'?";
                         lobjOnCloseMessageWindow.ShowDialog();
                         if (lobjOnCloseMessageWindow.mstrStatus == "Save")
                         {
                             mblnIsSaveClick = true;
-                            mobjDocuments[pobjWordDocumnet].dsError = null;
-                            mobjWordApplicationObject_DocumentBeforeSave(pobjWordDocumnet, ref lblnSaveAsUI, ref lCancel);
+                            mobjDocuments[pobjWordDocument].dsError = null;
+                            mobjWordApplicationObject_DocumentBeforeSave(pobjWordDocument, ref lblnSaveAsUI, ref lCancel);
                             // The upload failed: the document stays open with its changes.
-                            if (mobjDocuments[pobjWordDocumnet].dsError != null && Convert.ToString(mobjDocuments[pobjWordDocumnet].dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                            if (mobjDocuments[pobjWordDocument].dsError != null && Convert.ToString(mobjDocuments[pobjWordDocument].dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
                             {
-                                pobjWordDocumnet.Saved = false;
+                                pobjWordDocument.Saved = false;
                                 pblnCancel = true;
                             }
                         }
@@ -142,7 +142,7 @@ namespace OfficeConnectUI.MSOffice
                         }
                         else
                         {
-                            pobjWordDocumnet.Saved = false;
+                            pobjWordDocument.Saved = false;
                             pblnCancel = true;
                         }
 
@@ -166,7 +166,7 @@ namespace OfficeConnectUI.MSOffice
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 
-            loDocument.mblnIsSaveingDocument = true;
+            loDocument.mblnIsSavingDocument = true;
 
             mobjProgressBarWindow = new WelleRen.ProgressBarWindow();
             mobjProgressBarWindow.BtnCancel.Click += new RoutedEventHandler(BtnCancel_Click);
@@ -203,7 +203,7 @@ namespace OfficeConnectUI.MSOffice
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
-            loDocument.mblnIsSaveingDocument = false;
+            loDocument.mblnIsSavingDocument = false;
         }
         void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -211,7 +211,7 @@ namespace OfficeConnectUI.MSOffice
         }
         private void SaveFile(string pstrFolderID, string pstrFilename, Utility.Site pobjSite, System.Windows.Threading.Dispatcher pobjDispacher)
         {
-            loDocument.mblnIsSaveingDocument = true;
+            loDocument.mblnIsSavingDocument = true;
             mstrFolderID = pstrFolderID;
             mstrFilename = pstrFilename;
             mobjSite = pobjSite;
@@ -241,7 +241,7 @@ namespace OfficeConnectUI.MSOffice
                                 {
                                     mobjBackgroundWorker = new BackgroundWorker();
                                     mblnIsSaveClick = false;
-                                    loDocument.mblnIsSaveingDocument = true;
+                                    loDocument.mblnIsSavingDocument = true;
                                     loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
                                     if (loDocument.dsError != null)
                                     {
