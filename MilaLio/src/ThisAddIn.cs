@@ -126,7 +126,7 @@ namespace MilaLio
                             // The office application is pointed at the newest pane, so from then
                             // on it works with this one and not with earlier panes.
                             mobjOfficeApplication.mobjOfficeTaskPane = loOfficeCT;
-                            mobjOfficeApplication.mobjCTPFactory = moCustomTaskPane;
+                            mobjOfficeApplication.mobjCustomTaskPane = moCustomTaskPane;
                         }
                     }
                 }
@@ -215,7 +215,7 @@ namespace MilaLio
             moCustomTaskPane = this.CustomTaskPanes.Add(loOfficeCT, " ", doc.ActiveWindow);
             moCustomTaskPane.Visible = false;
             mobjOfficeApplication.mobjOfficeTaskPane = loOfficeCT;
-            mobjOfficeApplication.mobjCTPFactory = moCustomTaskPane;
+            mobjOfficeApplication.mobjCustomTaskPane = moCustomTaskPane;
         }
 
         public void RemoveAllCRMTaskPanes()

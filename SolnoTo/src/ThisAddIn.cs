@@ -77,7 +77,7 @@ namespace SolnoTo
                 Microsoft.Office.Tools.CustomTaskPane loCustomTaskPane = this.CustomTaskPanes.Add(loOfficeCT, " ");
                 loCustomTaskPane.Visible = false;
                 mobjOfficeApplication.mobjOfficeTaskPane = loOfficeCT;
-                mobjOfficeApplication.mobjCTPFactory = loCustomTaskPane;
+                mobjOfficeApplication.mobjCustomTaskPane = loCustomTaskPane;
             }
             catch (Exception loEx)
             {

@@ -25,7 +25,7 @@ namespace OfficeConnectUI.MSOffice
         #endregion DataMembers
 
         #region Public Routines
-        public Microsoft.Office.Tools.CustomTaskPane mobjCTPFactory;
+        public Microsoft.Office.Tools.CustomTaskPane mobjCustomTaskPane;
         public bool mblnISAlldocClose = false;
         public abstract OfficeApplication Application
         {
@@ -133,7 +133,7 @@ namespace OfficeConnectUI.MSOffice
             FenroDorSites lobjFenroDorSites = null;
             List<Site> llstSites = new List<Site>();
             Connector lobjConnector;
-            string lintResponseCode = string.Empty;
+            string lstrCookie = string.Empty;
             try
             {
                 lobjFenroDorSites = new FenroDorSites();
@@ -142,12 +142,12 @@ namespace OfficeConnectUI.MSOffice
                 {
                     lobjConnector = new Connector(llstSites[0].URL.Trim());
                     DateTime StartDt1 = DateTime.Now;
-                    lobjConnector.Authenticate(llstSites[0].URL.Trim() + "/api/login.json", llstSites[0].UserID, llstSites[0].Password, out lintResponseCode);
+                    lobjConnector.Authenticate(llstSites[0].URL.Trim() + "/api/login.json", llstSites[0].UserID, llstSites[0].Password, out lstrCookie);
                     DateTime EndDt1 = DateTime.Now;
                     Helper.WriteToLogFile("Difference for getting the Response From Authenticate API  Time-Difference : " + (EndDt1 - StartDt1).ToString(), LoggingLevel.Debug);
-                    if (lintResponseCode != string.Empty)
+                    if (lstrCookie != string.Empty)
                     {
-                        lobjFenroDorSites.AddCookies(llstSites[0], lintResponseCode);
+                        lobjFenroDorSites.AddCookies(llstSites[0], lstrCookie);
                     }
                 }
             }

@@ -41,7 +41,7 @@ namespace OfficeConnectUI.MSOffice
         /// </summary>
         public void InitializeDocument()
         {
-            mobjCustomTaskPane = mobjApplication.mobjCTPFactory;
+            mobjCustomTaskPane = mobjApplication.mobjCustomTaskPane;
             mobjOfficeTaskPaneControl = mobjApplication.mobjOfficeTaskPane;
            
 

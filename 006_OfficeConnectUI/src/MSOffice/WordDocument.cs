@@ -32,7 +32,7 @@ namespace OfficeConnectUI.MSOffice
 
             public void InitializeDocument()
             {
-                mobjCustomTaskPane = mobjApplication.mobjCTPFactory;
+                mobjCustomTaskPane = mobjApplication.mobjCustomTaskPane;
                 mobjOfficeTaskPaneControl = mobjApplication.mobjOfficeTaskPane;
 
                 InitializeCustomTaskPane();
