@@ -602,7 +602,7 @@ namespace OfficeConnectUI
                     lobjConnector.UploadFileNewVersion(llocalPath, mobjProperties.ID, mobjProperties.VersionNo, mobjProperties.FileName, mobjProperties.objSite.Cookies, ref pobjBackgroundWorker);
                     System.IO.File.Delete(llocalPath);
                     lobjConnector.DownloadFile(mobjProperties.ShortURL, pstrLocalPath, mobjProperties.objSite.Cookies, out lintVersionNo, ref pobjBackgroundWorker);
-                    mobjProperties.VersionNo = mobjProperties.VersionNo = lintVersionNo.ToString();
+                    mobjProperties.VersionNo = lintVersionNo.ToString();
                 }
             }
             catch (Exception ex)
@@ -637,7 +637,7 @@ namespace OfficeConnectUI
                 if (pdtForSave.Rows[llintCount]["id"].ToString().Trim().ToUpper() == "CLOUD" || pdtForSave.Rows[llintCount]["id"].ToString().Trim().ToUpper() == "PROJECT" || pdtForSave.Rows[llintCount]["id"].ToString().Trim().ToUpper() == "GROUP")
                 {
 
-                    System.Data.DataRow myRow = (System.Data.DataRow)pdtForSave.Rows[llintCount];
+                    System.Data.DataRow myRow = pdtForSave.Rows[llintCount];
                     System.Data.DataRow myIndividualRow = ldtReturnDT.NewRow();
                     myIndividualRow.ItemArray = myRow.ItemArray;
                     ldtReturnDT.Rows.Add(myIndividualRow);

@@ -95,11 +95,11 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjDocuments.Count > 0)
             {
-                if (mobjDocuments.Keys.Contains((Microsoft.Office.Interop.Excel.Workbook)pobjWorkBook) == true)
+                if (mobjDocuments.Keys.Contains(pobjWorkBook) == true)
                 {
-                    if (mobjDocuments[(Microsoft.Office.Interop.Excel.Workbook)pobjWorkBook].mblnIsServerDocument == false)
+                    if (mobjDocuments[pobjWorkBook].mblnIsServerDocument == false)
                     {
-                        SetCustomTaskPaneVisibility(mobjDocuments[(Microsoft.Office.Interop.Excel.Workbook)pobjWorkBook].mobjCustomTaskPane, false);
+                        SetCustomTaskPaneVisibility(mobjDocuments[pobjWorkBook].mobjCustomTaskPane, false);
                         CurrentRibbon.InvalidateControl("tglbtnSocial");
                         CurrentRibbon.InvalidateControl("btnCoAuther");
                         CurrentRibbon.InvalidateControl("menuUpdate");
@@ -108,10 +108,10 @@ namespace OfficeConnectUI.MSOffice
                     }
                     else
                     {
-                        mobjDocuments[(Microsoft.Office.Interop.Excel.Workbook)pobjWorkBook].mblnIsClosedFromDeactivate = true;
-                        SetCustomTaskPaneVisibility(mobjDocuments[(Microsoft.Office.Interop.Excel.Workbook)pobjWorkBook].mobjCustomTaskPane, false);
+                        mobjDocuments[pobjWorkBook].mblnIsClosedFromDeactivate = true;
+                        SetCustomTaskPaneVisibility(mobjDocuments[pobjWorkBook].mobjCustomTaskPane, false);
                     }
-                    mobjDocuments[(Microsoft.Office.Interop.Excel.Workbook)pobjWorkBook].mblnIsClosedFromDeactivate = false;
+                    mobjDocuments[pobjWorkBook].mblnIsClosedFromDeactivate = false;
                 }
             }
 
@@ -567,7 +567,7 @@ namespace OfficeConnectUI.MSOffice
             {
                 if (mobjDocuments != null)
                 {
-                    string fileName = pstrFileURL.ToString().Trim().Substring(pstrFileURL.ToString().Trim().LastIndexOf('\\') + 1);
+                    string fileName = pstrFileURL.Trim().Substring(pstrFileURL.Trim().LastIndexOf('\\') + 1);
 
                     if ((CurrentDocument != null && CurrentDocument.mblnExcelOpenMerge) || mblnIsFileFromRecentList == true)
                     {
@@ -695,9 +695,9 @@ namespace OfficeConnectUI.MSOffice
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToString().Trim().Contains("because the file format or file extension is not valid."))
+                if (ex.Message.Trim().Contains("because the file format or file extension is not valid."))
                 {
-                    System.Windows.MessageBox.Show(ex.Message.ToString(), "Microsoft Excel", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show(ex.Message, "Microsoft Excel", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 Utility.Helper.WriteToLogFile("OfficeApplication.cs -ExcelApplication - Open() -" + ex.Message, Utility.LoggingLevel.Critical);
             }

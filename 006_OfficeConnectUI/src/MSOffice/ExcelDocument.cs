@@ -50,13 +50,13 @@ namespace OfficeConnectUI.MSOffice
                     new Microsoft.Office.Interop.Excel.Application();
 
                 myExcelApplication.Visible = false;
-                OnlyForPreview = mobjProperties.LocalFileURL.ToString().Trim().Remove(mobjProperties.LocalFileURL.ToString().Trim().LastIndexOf('\\') + 1);
+                OnlyForPreview = mobjProperties.LocalFileURL.Trim().Remove(mobjProperties.LocalFileURL.Trim().LastIndexOf('\\') + 1);
                 OnlyForPreview = OnlyForPreview + Path.GetFileNameWithoutExtension(mobjProperties.FileName) + "_OnlyPreviewFile" + Path.GetExtension(mobjProperties.FileName);
 
                 File.Copy(mobjProperties.LocalFileURL, OnlyForPreview, true);
 
                 Microsoft.Office.Interop.Excel.Workbook objSectorDocument =
-                    myExcelApplication.Workbooks.Open(OnlyForPreview.ToString(), Nothing, oFalse, Nothing, Nothing, Nothing, true, Nothing, Nothing, true,
+                    myExcelApplication.Workbooks.Open(OnlyForPreview, Nothing, oFalse, Nothing, Nothing, Nothing, true, Nothing, Nothing, true,
                     Nothing, Nothing, Nothing, Nothing, Nothing);
 
                 objSectorDocument.MergeWorkbook(pobjFileToOpen);           

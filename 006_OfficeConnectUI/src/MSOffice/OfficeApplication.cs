@@ -238,7 +238,7 @@ namespace OfficeConnectUI.MSOffice
 
         public void InitializeRibbonTab(string pstrRibbonName)
         {
-            IAccessible lobjDialogBox = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle((IntPtr)RibbonAccessibility.MSAAHelper.GetForegroundWindow());
+            IAccessible lobjDialogBox = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle(RibbonAccessibility.MSAAHelper.GetForegroundWindow());
             IAccessible lobjPanelDialog = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjDialogBox, new Regex("Ribbon"), "property page", false);
             IAccessible[] laaoWindow = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjPanelDialog, new Regex("Ribbon Tabs"), "page tab list", true));
             foreach (IAccessible list in laaoWindow)

@@ -225,9 +225,9 @@ namespace OfficeConnectUI.MSOffice
             {
                 SettingsConfig settingsconfig = null;
                 Serializer objSerializer = new Serializer();
-                settingsconfig = (SettingsConfig)objSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
+                settingsconfig = objSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
 
-                loDocument = (WordDocument)mobjDocuments[pobjWordDocument];
+                loDocument = mobjDocuments[pobjWordDocument];
 
                 if (loDocument.mblnIsServerDocument)
                 {
@@ -411,7 +411,7 @@ namespace OfficeConnectUI.MSOffice
                 }
                 catch (Exception ex)
                 {
-                    if (ex.Message.ToString().Trim().ToUpper() == "THIS COMMAND IS NOT AVAILABLE BECAUSE NO DOCUMENT IS OPEN.")
+                    if (ex.Message.Trim().ToUpper() == "THIS COMMAND IS NOT AVAILABLE BECAUSE NO DOCUMENT IS OPEN.")
                     {
                         return null;
                     }
@@ -525,13 +525,13 @@ namespace OfficeConnectUI.MSOffice
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToString().Trim().Contains("Word cannot open the file because the file format does not match the file extension."))
+                if (ex.Message.Trim().Contains("Word cannot open the file because the file format does not match the file extension."))
                 {
-                    System.Windows.MessageBox.Show(ex.Message.ToString(), "Microsoft Word", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show(ex.Message, "Microsoft Word", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
-                else if (ex.Message.ToString().Trim().Contains("Word experienced an error trying to open the file."))
+                else if (ex.Message.Trim().Contains("Word experienced an error trying to open the file."))
                 {
-                    System.Windows.MessageBox.Show(ex.Message.ToString(), "Microsoft Word", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show(ex.Message, "Microsoft Word", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 Helper.WriteToLogFile("OfficeApplication.cs -  Open " + ex.Message, LoggingLevel.Error);
             }

@@ -57,12 +57,12 @@ namespace OfficeConnectUI.MSOffice
 
                     if (((WordApplication)this.mobjApplication).mobjDocuments.Count <= 1)
                     {
-                        ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("tglbtnSocial");
-                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnCoAuther");
-                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("menuUpdate");
-                      ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnSaveandPublish");
-                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnSaveAs");
-                       ((WordApplication)this.mobjApplication).CurrentRibbon.InvalidateControl("btnSaveLocal"); 
+                        this.mobjApplication.CurrentRibbon.InvalidateControl("tglbtnSocial");
+                       this.mobjApplication.CurrentRibbon.InvalidateControl("btnCoAuther");
+                       this.mobjApplication.CurrentRibbon.InvalidateControl("menuUpdate");
+                      this.mobjApplication.CurrentRibbon.InvalidateControl("btnSaveandPublish");
+                       this.mobjApplication.CurrentRibbon.InvalidateControl("btnSaveAs");
+                       this.mobjApplication.CurrentRibbon.InvalidateControl("btnSaveLocal"); 
                     }
                 }
                 catch (Exception ex)
