@@ -24,7 +24,7 @@ namespace OfficeConnectUI.MSOffice
         private Dictionary<Microsoft.Office.Interop.Excel.Workbook, ExcelDocument> mobjDocuments;
 
         ErrorMessageWindow mobjErrorMessageWindow;
-        ExcelDocument loDocument;
+        ExcelDocument mobjDocument;
 
         ProgressBarWindow mobjProgressBarWindow;
         BackgroundWorker mobjBackgroundWorker;
@@ -258,7 +258,7 @@ namespace OfficeConnectUI.MSOffice
         {
             SynchronizationContext.SetSynchronizationContext(new
                 WindowsFormsSynchronizationContext());
-            loDocument.mblnIsSavingDocument = true;
+            mobjDocument.mblnIsSavingDocument = true;
 
 
             mobjProgressBarWindow = new ProgressBarWindow();
@@ -303,12 +303,12 @@ namespace OfficeConnectUI.MSOffice
         void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
-            loDocument.mblnIsSavingDocument = false;
+            mobjDocument.mblnIsSavingDocument = false;
         }
 
         void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            loDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
+            mobjDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace OfficeConnectUI.MSOffice
         private void SaveFile(string pstrFolderID, string pstrFilename, Utility.Site pobjSite, Dispatcher pobjDispacher)
         {
 
-            loDocument.mblnIsSavingDocument = true;
+            mobjDocument.mblnIsSavingDocument = true;
             mstrFolderID = pstrFolderID;
             mstrFilename = pstrFilename;
             mobjSite = pobjSite;
@@ -337,41 +337,41 @@ namespace OfficeConnectUI.MSOffice
                 Utility.SettingsConfig objSettingsConfig = null;
                 objSettingsConfig = objSerializer.ReadSettingsConfig(Utility.Helper.GetSettingsConfigFile());
 
-                loDocument = (mobjDocuments[pobjWorkBook]);
-                if (loDocument.mblnIsServerDocument && !loDocument.mblnIsMerged)
+                mobjDocument = mobjDocuments[pobjWorkBook];
+                if (mobjDocument.mblnIsServerDocument && !mobjDocument.mblnIsMerged)
                 {
                     if ((mblnIsNetworkAvailable) && (mblnIsOnlineMode))
                     {
-                        if (loDocument.mblnIsSaveRibbonClicked == false && loDocument.mblnIsSavingDocument == false && objSettingsConfig.MOCSettings.SaveToCloud)
+                        if (mobjDocument.mblnIsSaveRibbonClicked == false && mobjDocument.mblnIsSavingDocument == false && objSettingsConfig.MOCSettings.SaveToCloud)
                         {
-                            if (loDocument.mobjProperties != null)
+                            if (mobjDocument.mobjProperties != null)
                             {
                                 if (mblnIsSaveClick)
                                 {
                                     mobjBackgroundWorker = new BackgroundWorker();
                                     mobjBackgroundWorker.WorkerReportsProgress = false;
                                     mblnIsSaveClick = false;
-                                    loDocument.mblnIsSavingDocument = true;
-                                    loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
-                                    loDocument.mblnIsSavingDocument = false;
+                                    mobjDocument.mblnIsSavingDocument = true;
+                                    mobjDocument.Save(string.Empty, mobjDocument.mobjProperties.FileName, mobjDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
+                                    mobjDocument.mblnIsSavingDocument = false;
                                 }
                                 else
                                 {
                                     mblnIsSaveClick = false;
-                                    loDocument.mblnIsSavingDocument = true;
+                                    mobjDocument.mblnIsSavingDocument = true;
                                     mstrFolderID = string.Empty;
-                                    mstrFilename = loDocument.mobjProperties.FileName;
-                                    mobjSite = loDocument.mobjProperties.objSite;
+                                    mstrFilename = mobjDocument.mobjProperties.FileName;
+                                    mobjSite = mobjDocument.mobjProperties.objSite;
                                     SaveFileToCloud();
                                 }
                             }
-                            if (loDocument.dsError != null && Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200" && loDocument.mblnIsSaveRibbonClicked == false)
+                            if (mobjDocument.dsError != null && Convert.ToString(mobjDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200" && mobjDocument.mblnIsSaveRibbonClicked == false)
                             {
                                 mobjErrorMessageWindow = new ErrorMessageWindow();
                                 Utility.Helper.CreateModalDialog(mobjErrorMessageWindow);
                                 mobjErrorMessageWindow.ShowInTaskbar = false;
 
-                                if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                                if (Convert.ToString(mobjDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
                                 {
                                     mobjErrorMessageWindow.SetImageProperty("ERROR-MERGE");
                                     mobjErrorMessageWindow.MergeButton.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(MergeButton_PreviewMouseLeftButtonDown);
@@ -381,9 +381,9 @@ namespace OfficeConnectUI.MSOffice
                                     mobjErrorMessageWindow.SetImageProperty("ERROR");
                                 }
 
-                                if (loDocument.dsError.Tables.Count > 0 && loDocument.dsError.Tables["UploadError"] != null && loDocument.dsError.Tables["UploadError"].Rows.Count > 0)
+                                if (mobjDocument.dsError.Tables.Count > 0 && mobjDocument.dsError.Tables["UploadError"] != null && mobjDocument.dsError.Tables["UploadError"].Rows.Count > 0)
                                 {
-                                    mobjErrorMessageWindow.ErrorMessage = loDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
+                                    mobjErrorMessageWindow.ErrorMessage = mobjDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
                                 }
                                 else
                                 {
@@ -413,11 +413,11 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjErrorMessageWindow != null)
             {
-                loDocument.dsError = null;
+                mobjDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
 
-            loDocument.DownloadAndMerge(false, true);
+            mobjDocument.DownloadAndMerge(false, true);
         }
 
         private void mobjExcelAppEvent_NewWorkbook(Microsoft.Office.Interop.Excel.Workbook pobjWorkbook)

@@ -26,7 +26,7 @@ namespace OfficeConnectUI.MSOffice
         public bool mblnOpenedServerDoc;
         private DocumentProperties mobjPPTProperties;
         bool lblnIsServerDocSave = false;
-        private PowerPointDocument loDocument;
+        private PowerPointDocument mobjDocument;
 
         //For save online
         private WelleRen.ProgressBarWindow mobjProgressBarWindow;
@@ -297,7 +297,7 @@ namespace OfficeConnectUI.MSOffice
             SynchronizationContext.SetSynchronizationContext(new
                 System.Windows.Forms.WindowsFormsSynchronizationContext());
 
-            loDocument.mblnIsSavingDocument = true;
+            mobjDocument.mblnIsSavingDocument = true;
             mobjProgressBarWindow = new WelleRen.ProgressBarWindow();
             mobjProgressBarWindow.BtnCancel.Click += BtnCancel_Click;
 
@@ -333,11 +333,11 @@ namespace OfficeConnectUI.MSOffice
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
-            loDocument.mblnIsSavingDocument = false;
+            mobjDocument.mblnIsSavingDocument = false;
         }
         private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            loDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
+            mobjDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }
 
         public void mobjPowerPointApplication_PresentationSave(Presentation pobjPresentation)
@@ -347,47 +347,47 @@ namespace OfficeConnectUI.MSOffice
                 Serializer loSerializer = new Serializer();
                 SettingsConfig loSettings = null;
                 loSettings = loSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
-                loDocument = mobjDocuments[pobjPresentation];
-                if (loDocument.mblnIsServerDocument)
+                mobjDocument = mobjDocuments[pobjPresentation];
+                if (mobjDocument.mblnIsServerDocument)
                 {
                     if (OfficeApplication.mblnIsNetworkAvailable && OfficeApplication.mblnIsOnlineMode)
                     {
 
-                        if (!loDocument.mblnIsSaveRibbonClicked && !loDocument.mblnIsSavingDocument)
+                        if (!mobjDocument.mblnIsSaveRibbonClicked && !mobjDocument.mblnIsSavingDocument)
                         {
                             if (loSettings.MOCSettings.SaveToCloud)
                             {
-                                if (loDocument.mobjProperties != null)
+                                if (mobjDocument.mobjProperties != null)
                                 {
                                     if (mblnIsSaveClick)
                                     {
                                         mobjBackgroundWorker = new BackgroundWorker();
                                         mobjBackgroundWorker.WorkerReportsProgress = false;
                                         mblnIsSaveClick = false;
-                                        loDocument.mblnIsSavingDocument = true;
-                                        loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
+                                        mobjDocument.mblnIsSavingDocument = true;
+                                        mobjDocument.Save(string.Empty, mobjDocument.mobjProperties.FileName, mobjDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
                                     }
                                     else
                                     {
                                         mblnIsSaveClick = false;
-                                        loDocument.mblnIsSavingDocument = true;
+                                        mobjDocument.mblnIsSavingDocument = true;
 
                                         mstrFolderID = string.Empty;
-                                        mstrFilename = loDocument.mobjProperties.FileName;
-                                        mobjSite = loDocument.mobjProperties.objSite;
+                                        mstrFilename = mobjDocument.mobjProperties.FileName;
+                                        mobjSite = mobjDocument.mobjProperties.objSite;
                                         SaveFileToCloud();
                                     }
 
                                 }
 
-                                if (loDocument.dsError != null && Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                                if (mobjDocument.dsError != null && Convert.ToString(mobjDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
                                 {
-                                    if (!loDocument.mblnIsSaveRibbonClicked)
+                                    if (!mobjDocument.mblnIsSaveRibbonClicked)
                                     {
                                         mobjErrorMessageWindow = new ErrorMessageWindow();
                                         Helper.CreateModalDialog(mobjErrorMessageWindow);
                                         mobjErrorMessageWindow.ShowInTaskbar = false;
-                                        if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                                        if (Convert.ToString(mobjDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
                                         {
                                             if (Helper.mblnIsPowerpoint2007)
                                             {
@@ -404,9 +404,9 @@ namespace OfficeConnectUI.MSOffice
                                         {
                                             mobjErrorMessageWindow.SetImageProperty("ERROR");
                                         }
-                                        if (loDocument.dsError.Tables.Count > 0 && loDocument.dsError.Tables["UploadError"] != null && loDocument.dsError.Tables["UploadError"].Rows.Count > 0)
+                                        if (mobjDocument.dsError.Tables.Count > 0 && mobjDocument.dsError.Tables["UploadError"] != null && mobjDocument.dsError.Tables["UploadError"].Rows.Count > 0)
                                         {
-                                            mobjErrorMessageWindow.ErrorMessage = loDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
+                                            mobjErrorMessageWindow.ErrorMessage = mobjDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
                                         }
                                         else
                                         {
@@ -440,19 +440,19 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjErrorMessageWindow != null)
             {
-                loDocument.dsError = null;
+                mobjDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
-            loDocument.OverwriteLocal(true);
+            mobjDocument.OverwriteLocal(true);
         }
         public void MergeButton_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             if (mobjErrorMessageWindow != null)
             {
-                loDocument.dsError = null;
+                mobjDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
-            loDocument.DownloadAndMerge(false, true);
+            mobjDocument.DownloadAndMerge(false, true);
         }
 
         private void mobjPowerPointApplication_AfterNewPresentation(Presentation pobjPresentation)

@@ -161,12 +161,12 @@ namespace OfficeConnectUI.MSOffice
         private string mstrFolderID;
         private string mstrFilename;
         private Site mobjSite;
-        WordDocument loDocument;
+        WordDocument mobjDocument;
         private void SaveFileToCloud()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 
-            loDocument.mblnIsSavingDocument = true;
+            mobjDocument.mblnIsSavingDocument = true;
 
             mobjProgressBarWindow = new WelleRen.ProgressBarWindow();
             mobjProgressBarWindow.BtnCancel.Click += new RoutedEventHandler(BtnCancel_Click);
@@ -203,15 +203,15 @@ namespace OfficeConnectUI.MSOffice
         private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
-            loDocument.mblnIsSavingDocument = false;
+            mobjDocument.mblnIsSavingDocument = false;
         }
         void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            loDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
+            mobjDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }
         private void SaveFile(string pstrFolderID, string pstrFilename, Utility.Site pobjSite, System.Windows.Threading.Dispatcher pobjDispacher)
         {
-            loDocument.mblnIsSavingDocument = true;
+            mobjDocument.mblnIsSavingDocument = true;
             mstrFolderID = pstrFolderID;
             mstrFilename = pstrFilename;
             mobjSite = pobjSite;
@@ -227,30 +227,30 @@ namespace OfficeConnectUI.MSOffice
                 Serializer objSerializer = new Serializer();
                 settingsconfig = objSerializer.ReadSettingsConfig(Helper.GetSettingsConfigFile());
 
-                loDocument = mobjDocuments[pobjWordDocument];
+                mobjDocument = mobjDocuments[pobjWordDocument];
 
-                if (loDocument.mblnIsServerDocument)
+                if (mobjDocument.mblnIsServerDocument)
                 {
                     if (mblnIsNetworkAvailable && mblnIsOnlineMode)
                     {
-                        if (loDocument.mblnIsSaveRibbonClicked == false)
+                        if (mobjDocument.mblnIsSaveRibbonClicked == false)
                         {
                             if (settingsconfig.MOCSettings.SaveToCloud)
                             {
-                                if (loDocument.mobjProperties != null)
+                                if (mobjDocument.mobjProperties != null)
                                 {
                                     mobjBackgroundWorker = new BackgroundWorker();
                                     mblnIsSaveClick = false;
-                                    loDocument.mblnIsSavingDocument = true;
-                                    loDocument.Save(string.Empty, loDocument.mobjProperties.FileName, loDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
-                                    if (loDocument.dsError != null)
+                                    mobjDocument.mblnIsSavingDocument = true;
+                                    mobjDocument.Save(string.Empty, mobjDocument.mobjProperties.FileName, mobjDocument.mobjProperties.objSite, ref mobjBackgroundWorker);
+                                    if (mobjDocument.dsError != null)
                                     {
-                                        if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
+                                        if (Convert.ToString(mobjDocument.dsError.Tables["UploadError"].Rows[0]["status"]) != "200")
                                         {
                                             mobjErrorMessageWindow = new ErrorMessageWindow();
                                             Helper.CreateModalDialog(mobjErrorMessageWindow);
                                             mobjErrorMessageWindow.ShowInTaskbar = false;
-                                            if (Convert.ToString(loDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
+                                            if (Convert.ToString(mobjDocument.dsError.Tables["UploadError"].Rows[0]["status"]) == "409")
                                             {
                                                 mobjErrorMessageWindow.SetImageProperty("ERROR-MERGE");
                                                 mobjErrorMessageWindow.MergeButton.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(MergeButton_PreviewMouseLeftButtonDown);
@@ -259,9 +259,9 @@ namespace OfficeConnectUI.MSOffice
                                             {
                                                 mobjErrorMessageWindow.SetImageProperty("ERROR");
                                             }
-                                            if (loDocument.dsError.Tables.Count > 0 && loDocument.dsError.Tables["UploadError"] != null && loDocument.dsError.Tables["UploadError"].Rows.Count > 0)
+                                            if (mobjDocument.dsError.Tables.Count > 0 && mobjDocument.dsError.Tables["UploadError"] != null && mobjDocument.dsError.Tables["UploadError"].Rows.Count > 0)
                                             {
-                                                mobjErrorMessageWindow.ErrorMessage = loDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
+                                                mobjErrorMessageWindow.ErrorMessage = mobjDocument.dsError.Tables["UploadError"].Rows[0]["info"].ToString();
                                             }
                                             else
                                             {
@@ -278,9 +278,9 @@ namespace OfficeConnectUI.MSOffice
                             // course not saved to cloud then add in recently opened
                             else
                             {
-                                RecentFileList objRecentcourselist = new RecentFileList(loDocument.GetDocumentType());
+                                RecentFileList objRecentcourselist = new RecentFileList(mobjDocument.GetDocumentType());
 
-                                objRecentcourselist.AddRecentFiles(loDocument.mobjProperties.ID, loDocument.mobjProperties.FileName, loDocument.mobjProperties.LocalFileURL, loDocument.mobjProperties.ShortURL, loDocument.mobjProperties.VersionNo, loDocument.mobjProperties.LastFolderID, loDocument.mobjProperties.objSite.Name, loDocument.mobjProperties.LastFolderPath, loDocument.mobjProperties.LastModifiedBy, loDocument.mobjProperties.LastModifiedOn, loDocument.mobjProperties.Description, loDocument.mobjProperties.FileName, loDocument.mobjProperties.UpdatedAt);
+                                objRecentcourselist.AddRecentFiles(mobjDocument.mobjProperties.ID, mobjDocument.mobjProperties.FileName, mobjDocument.mobjProperties.LocalFileURL, mobjDocument.mobjProperties.ShortURL, mobjDocument.mobjProperties.VersionNo, mobjDocument.mobjProperties.LastFolderID, mobjDocument.mobjProperties.objSite.Name, mobjDocument.mobjProperties.LastFolderPath, mobjDocument.mobjProperties.LastModifiedBy, mobjDocument.mobjProperties.LastModifiedOn, mobjDocument.mobjProperties.Description, mobjDocument.mobjProperties.FileName, mobjDocument.mobjProperties.UpdatedAt);
                             }
 
 
@@ -304,10 +304,10 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mobjErrorMessageWindow != null)
             {
-                loDocument.dsError = null;
+                mobjDocument.dsError = null;
                 mobjErrorMessageWindow.Close();
             }
-            loDocument.DownloadAndMerge(false, true);
+            mobjDocument.DownloadAndMerge(false, true);
         }
         
         private void mobjAppEvents_NewDocument(Microsoft.Office.Interop.Word.Document pobjWordDoc)
