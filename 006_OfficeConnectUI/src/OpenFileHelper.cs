@@ -43,10 +43,10 @@ namespace OfficeConnectUI
         private Site mobjSite;
         private OfficeApplication mOfficeApplication;
         private ProgressBarWindow mobjProgressBarWindow;
-        private string lstrFileName = string.Empty;
+        private string mstrFileName = string.Empty;
         public UC_SidePanel SidePanelControl;
-        private BackgroundWorker lobjBackgroundWorker;
-        private int lintIndex;
+        private BackgroundWorker mobjBackgroundWorker;
+        private int mintSelectedIndex;
         private string strSelectedFileSize;
         private DataSet mdsDownloadError;
         public string strCurrentFolderURL
@@ -106,7 +106,6 @@ namespace OfficeConnectUI
             string lstrDocType = string.Empty; 
             
             DataTable ldtDocLib = null;
-            DataTable ldtBackTodt = null;
             mobjConnector = new Connector(objSite.URL);
             try
             {
@@ -115,8 +114,7 @@ namespace OfficeConnectUI
                 
                 if (pstrFolderName.ToUpper() != "COMBOBOX_SELECTIONCHANGED")
                 {
-                    ldtBackTodt = SetListViewHeaderProperty(ldtDocLib, pstrFolderURL);
-                    ldtDocLib = ldtBackTodt;
+                    ldtDocLib = SetListViewHeaderProperty(ldtDocLib, pstrFolderURL);
                 }
                 return ldtDocLib;
             }
@@ -329,7 +327,7 @@ namespace OfficeConnectUI
             {
                 if (mblnIsDownloadCancelled == false)
                 {
-                    SidePanelControl.objOfficeApplication.Application.Open(Helper.GetDirectoryPath(mobjSite.Name, mstrFolderID) + "\\" + lstrFileName, mobjProperties);
+                    SidePanelControl.objOfficeApplication.Application.Open(Helper.GetDirectoryPath(mobjSite.Name, mstrFolderID) + "\\" + mstrFileName, mobjProperties);
                 }
             }
         }
@@ -340,33 +338,33 @@ namespace OfficeConnectUI
         {
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
             DateTime ldtStart = DateTime.Now;
-            lstrFileName = string.Empty;
+            mstrFileName = string.Empty;
 
             try
             {
                 SidePanelControl = pobjSidePanelControl;
-                lintIndex = SidePanelControl.lstFenroDorSiteDocLib.SelectedIndex;
+                mintSelectedIndex = SidePanelControl.lstFenroDorSiteDocLib.SelectedIndex;
                 DataTable ldtFenroDorDocLib = SidePanelControl.lstFenroDorSiteDocLib.DataContext as DataTable;
-                if (lintIndex != -1)
+                if (mintSelectedIndex != -1)
                 {
-                    if (ldtFenroDorDocLib.Rows[lintIndex]["is_virtual_folder"].ToString() == "")
+                    if (ldtFenroDorDocLib.Rows[mintSelectedIndex]["is_virtual_folder"].ToString() == "")
                     {
-                        lstrFileName = ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString();
-                        strSelectedFileSize = ldtFenroDorDocLib.Rows[lintIndex]["filesize"].ToString();
+                        mstrFileName = ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString();
+                        strSelectedFileSize = ldtFenroDorDocLib.Rows[mintSelectedIndex]["filesize"].ToString();
                         mobjProgressBarWindow = new ProgressBarWindow();
                         mobjProgressBarWindow.BtnCancel.Click += new RoutedEventHandler(BtnCancel_Click);
                         mobjProgressBarWindow.ProgressBar.Maximum = 100;
-                        lobjBackgroundWorker = new BackgroundWorker();
-                        lobjBackgroundWorker.WorkerReportsProgress = true;
-                        lobjBackgroundWorker.WorkerSupportsCancellation = true;
-                        lobjBackgroundWorker.DoWork +=new DoWorkEventHandler(lobjBackgroundWorker_DoWork);
-                        lobjBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(lobjBackgroundWorker_RunWorkerCompleted);
-                        lobjBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(lobjBackgroundWorker_ProgressChanged);
-                        lobjBackgroundWorker.RunWorkerAsync(ldtFenroDorDocLib);
+                        mobjBackgroundWorker = new BackgroundWorker();
+                        mobjBackgroundWorker.WorkerReportsProgress = true;
+                        mobjBackgroundWorker.WorkerSupportsCancellation = true;
+                        mobjBackgroundWorker.DoWork +=new DoWorkEventHandler(mobjBackgroundWorker_DoWork);
+                        mobjBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(mobjBackgroundWorker_RunWorkerCompleted);
+                        mobjBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(mobjBackgroundWorker_ProgressChanged);
+                        mobjBackgroundWorker.RunWorkerAsync(ldtFenroDorDocLib);
                         Helper.CreateModalDialog(mobjProgressBarWindow);
                         mobjProgressBarWindow.Title = "Downloading";
                         mobjProgressBarWindow.ShowInTaskbar = false;
-                        mobjProgressBarWindow.ProgressBarFileName.Text = "Downloading " + @"""" + lstrFileName + @"""";
+                        mobjProgressBarWindow.ProgressBarFileName.Text = "Downloading " + @"""" + mstrFileName + @"""";
                         mobjProgressBarWindow.ProgressStatus.Text = "Waiting for server response...";
                         CloseParentWindowDialog();
                         mobjProgressBarWindow.ShowDialog();
@@ -382,27 +380,27 @@ namespace OfficeConnectUI
 
                             if (mobjUCOpenFile != null)
                             {
-                                mobjUCOpenFile.mstrLastFolderID = ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString().Trim();
+                                mobjUCOpenFile.mstrLastFolderID = ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString().Trim();
                             }
                             else if (mobjUCSavePublish != null)
                             {
-                                mobjUCSavePublish.mstrLastFolderID = ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString().Trim();
+                                mobjUCSavePublish.mstrLastFolderID = ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString().Trim();
                             }
                             else if (mobjUCSaveAs != null)
                             {
-                                mobjUCSaveAs.mstrLastFolderID = ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString().Trim();
+                                mobjUCSaveAs.mstrLastFolderID = ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString().Trim();
                             }
 
                             DataTable ldtFenroDorDocLibData = new DataTable();
                             DateTime ldtListViewStart = DateTime.Now;
-                            ldtFenroDorDocLibData = GetListViewData(ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), "", false);
+                            ldtFenroDorDocLibData = GetListViewData(ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString(), "", false);
                             DateTime ldtListViewEnd = DateTime.Now;
                             Helper.WriteToLogFile("OpenFileHelper_OpenFile_GetListViewItem On Double Click And Open Button Time-Difference : " + (ldtListViewEnd - ldtListViewStart), LoggingLevel.EndUser);
                             if (ldtFenroDorDocLibData.Rows.Count > 0)
                             {
-                                lstrFileName = ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString();
-                                mstrCurrentFolderID = ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString();
-                                mstrFolderID = ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString();
+                                mstrFileName = ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString();
+                                mstrCurrentFolderID = ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString();
+                                mstrFolderID = ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString();
 
                                 if (mstrFolderID.Trim() != string.Empty)
                                 {
@@ -421,23 +419,23 @@ namespace OfficeConnectUI
 
                                 string lstrFolderUpPath = string.Empty;
 
-                                if (ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString() == "..")
+                                if (ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString() == "..")
                                 {
                                     lstrFolderUpPath = "FOLDERUP";
                                 }
 
                                 if (mobjUCOpenFile!=null)
                                 {
-                                    mobjUCOpenFile.CreateBreadCrumb(ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), lstrFolderUpPath);
+                                    mobjUCOpenFile.CreateBreadCrumb(ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString(), lstrFolderUpPath);
                                 }
                                 else if (mobjUCSavePublish != null)
                                 {
-                                    mobjUCSavePublish.CreateBreadCrumb(ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), lstrFolderUpPath);
+                                    mobjUCSavePublish.CreateBreadCrumb(ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString(), lstrFolderUpPath);
                                 }
                                 
                                 else if (mobjUCSaveAs != null)
                                 {
-                                    mobjUCSaveAs.CreateBreadCrumb(ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), lstrFolderUpPath);
+                                    mobjUCSaveAs.CreateBreadCrumb(ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString(), lstrFolderUpPath);
                                 }
                               
                                 SidePanelControl.lstFenroDorSiteDocLib.UnselectAll();
@@ -461,7 +459,7 @@ namespace OfficeConnectUI
 
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
-            lobjBackgroundWorker.CancelAsync();
+            mobjBackgroundWorker.CancelAsync();
             mobjProgressBarWindow.Close();
         }
 
@@ -470,10 +468,10 @@ namespace OfficeConnectUI
             try
             {
                 DataTable ldtFenroDorDocLib = pdtFenroDorDocLib;
-                lstrFileName = ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString();
-                string lstrLocalPath = GetLocalFilePath(lstrFileName);
-                mobjProperties = new DocumentProperties(ldtFenroDorDocLib.Rows[lintIndex]["id"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["filename"].ToString(), lstrLocalPath, ldtFenroDorDocLib.Rows[lintIndex]["short_url"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["version_no"].ToString(), mstrFolderID, mobjSite, mstrBreadCrumbLastFolderPath, ldtFenroDorDocLib.Rows[lintIndex]["uploader_name"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["ModifiedDate"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["description"].ToString(), ldtFenroDorDocLib.Rows[lintIndex]["updated_at"].ToString());
-                DownloadFile(ldtFenroDorDocLib.Rows[lintIndex]["short_url"].ToString(), lstrLocalPath, mobjSite.Cookies, ref lobjBackgroundWorker);
+                mstrFileName = ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString();
+                string lstrLocalPath = GetLocalFilePath(mstrFileName);
+                mobjProperties = new DocumentProperties(ldtFenroDorDocLib.Rows[mintSelectedIndex]["id"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["filename"].ToString(), lstrLocalPath, ldtFenroDorDocLib.Rows[mintSelectedIndex]["short_url"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["version_no"].ToString(), mstrFolderID, mobjSite, mstrBreadCrumbLastFolderPath, ldtFenroDorDocLib.Rows[mintSelectedIndex]["uploader_name"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["ModifiedDate"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["description"].ToString(), ldtFenroDorDocLib.Rows[mintSelectedIndex]["updated_at"].ToString());
+                DownloadFile(ldtFenroDorDocLib.Rows[mintSelectedIndex]["short_url"].ToString(), lstrLocalPath, mobjSite.Cookies, ref mobjBackgroundWorker);
             }
             catch (Exception ex)
             {
@@ -494,7 +492,7 @@ namespace OfficeConnectUI
             return lstrDirectory + "\\" + pstrFileName;
         }
 
-        private void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void mobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             int progressPercentage;
             long[] lobjBytes = e.UserState as long[];
@@ -502,12 +500,12 @@ namespace OfficeConnectUI
             OfficeApplication.SetProgressBarStatus("Downloaded ", mobjProgressBarWindow, progressPercentage, lobjBytes);
         }
 
-        private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void mobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             CloseProgressBarWindow();
         }
 
-        private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void mobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             DownloadFileToBeOpened(e.Argument as DataTable);
         }
@@ -592,15 +590,15 @@ namespace OfficeConnectUI
                 if (!lobjWorkbook.MultiUserEditing)
                 {
                     lobjWorkbook.RemovePersonalInformation = false;
-                    string llocalPath = System.IO.Path.Combine(Helper.GetBelveTecApplicationDataPath(), System.IO.Path.GetFileNameWithoutExtension(pstrLocalPath) + "_Shared" + System.IO.Path.GetExtension(pstrLocalPath));
-                    lobjWorkbook.SaveAs(llocalPath, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjFalseValue, lobjMissingValue, ExcelInterop.XlSaveAsAccessMode.xlShared, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+                    string lstrSharedPath = System.IO.Path.Combine(Helper.GetBelveTecApplicationDataPath(), System.IO.Path.GetFileNameWithoutExtension(pstrLocalPath) + "_Shared" + System.IO.Path.GetExtension(pstrLocalPath));
+                    lobjWorkbook.SaveAs(lstrSharedPath, lobjMissingValue, lobjMissingValue, lobjMissingValue, lobjFalseValue, lobjMissingValue, ExcelInterop.XlSaveAsAccessMode.xlShared, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                     // The open workbook is the shared copy now: close it so that it can be uploaded and deleted.
                     lobjWorkbook.Close(lobjFalseValue);
                     lobjWorkbook = null;
 
                     Connector lobjConnector = new Connector(mobjProperties.objSite.URL);
-                    lobjConnector.UploadFileNewVersion(llocalPath, mobjProperties.ID, mobjProperties.VersionNo, mobjProperties.FileName, mobjProperties.objSite.Cookies, ref pobjBackgroundWorker);
-                    System.IO.File.Delete(llocalPath);
+                    lobjConnector.UploadFileNewVersion(lstrSharedPath, mobjProperties.ID, mobjProperties.VersionNo, mobjProperties.FileName, mobjProperties.objSite.Cookies, ref pobjBackgroundWorker);
+                    System.IO.File.Delete(lstrSharedPath);
                     lobjConnector.DownloadFile(mobjProperties.ShortURL, pstrLocalPath, mobjProperties.objSite.Cookies, out lintVersionNo, ref pobjBackgroundWorker);
                     mobjProperties.VersionNo = lintVersionNo.ToString();
                 }
@@ -632,12 +630,12 @@ namespace OfficeConnectUI
             DataTable ldtReturnDT = null;
             ldtReturnDT = pdtForSave.Clone();
 
-            for (int llintCount = 0; llintCount < pdtForSave.Rows.Count; llintCount++)
+            for (int lintCount = 0; lintCount < pdtForSave.Rows.Count; lintCount++)
             {
-                if (pdtForSave.Rows[llintCount]["id"].ToString().Trim().ToUpper() == "CLOUD" || pdtForSave.Rows[llintCount]["id"].ToString().Trim().ToUpper() == "PROJECT" || pdtForSave.Rows[llintCount]["id"].ToString().Trim().ToUpper() == "GROUP")
+                if (pdtForSave.Rows[lintCount]["id"].ToString().Trim().ToUpper() == "CLOUD" || pdtForSave.Rows[lintCount]["id"].ToString().Trim().ToUpper() == "PROJECT" || pdtForSave.Rows[lintCount]["id"].ToString().Trim().ToUpper() == "GROUP")
                 {
 
-                    System.Data.DataRow myRow = pdtForSave.Rows[llintCount];
+                    System.Data.DataRow myRow = pdtForSave.Rows[lintCount];
                     System.Data.DataRow myIndividualRow = ldtReturnDT.NewRow();
                     myIndividualRow.ItemArray = myRow.ItemArray;
                     ldtReturnDT.Rows.Add(myIndividualRow);

@@ -42,8 +42,8 @@ namespace OfficeConnectUI.MSOffice
         public bool mblnIsFileFromRecentList = false;
         public static bool mblnIsNetworkAvailable;
         public static bool mblnIsOnlineMode;
-        private Serializer lobjSerializer;
-        private SettingsConfig lobjSettingsConfig;
+        private Serializer mobjSerializer;
+        private SettingsConfig mobjSettingsConfig;
         public IAccessible mobjDocumentTab = null;
 
         public OfficeApplication()
@@ -62,36 +62,36 @@ namespace OfficeConnectUI.MSOffice
             WelleRen.Connector.mblnIsNetWorkConnected = e.IsAvailable;
             WelleRen.MangoRequestWrapper.mblnIsNetWorkConnected = e.IsAvailable;
 
-            lobjSerializer = new Utility.Serializer();
-            lobjSettingsConfig = lobjSerializer.ReadSettingsConfig(Utility.Helper.GetSettingsConfigFile());
+            mobjSerializer = new Utility.Serializer();
+            mobjSettingsConfig = mobjSerializer.ReadSettingsConfig(Utility.Helper.GetSettingsConfigFile());
             if (this.mobjApplicationType == ApplicationType.Excel)
             {
-                if (lobjSettingsConfig.MOCSettings.ExcelNoNetWorkState == "OnLine")
+                if (mobjSettingsConfig.MOCSettings.ExcelNoNetWorkState == "OnLine")
                 {
                     OfficeApplication.mblnIsOnlineMode = true;
                     WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
                 }
-                lobjSettingsConfig.MOCSettings.ExcelNoNetWorkState = string.Empty;
+                mobjSettingsConfig.MOCSettings.ExcelNoNetWorkState = string.Empty;
             }
             else if (this.mobjApplicationType == ApplicationType.Word)
             {
-                if (lobjSettingsConfig.MOCSettings.WordNoNetWorkState == "OnLine")
+                if (mobjSettingsConfig.MOCSettings.WordNoNetWorkState == "OnLine")
                 {
                     OfficeApplication.mblnIsOnlineMode = true;
                     WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
                 }
-                lobjSettingsConfig.MOCSettings.WordNoNetWorkState = string.Empty;
+                mobjSettingsConfig.MOCSettings.WordNoNetWorkState = string.Empty;
             }
             else
             {
-                if (lobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState == "OnLine")
+                if (mobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState == "OnLine")
                 {
                     OfficeApplication.mblnIsOnlineMode = true;
                     WelleRen.MangoRequestWrapper.mblnIsOnlineMode = true;
                 }
-                lobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState = string.Empty;
+                mobjSettingsConfig.MOCSettings.PowerPointNoNetWorkState = string.Empty;
             }
-            lobjSerializer.SaveSettingsConfig(lobjSettingsConfig, Utility.Helper.GetSettingsConfigFile());
+            mobjSerializer.SaveSettingsConfig(mobjSettingsConfig, Utility.Helper.GetSettingsConfigFile());
 
             //set network image in all ribbons application
             UpdateOnNetworkAvailability(e.IsAvailable);
