@@ -55,18 +55,18 @@ namespace OfficeConnectUI.MSOffice
 
                 File.Copy(mobjProperties.LocalFileURL, OnlyForPreview, true);
 
-                Microsoft.Office.Interop.Excel.Workbook objSectorDocument =
+                Microsoft.Office.Interop.Excel.Workbook objPreviewDocument =
                     myExcelApplication.Workbooks.Open(OnlyForPreview, Nothing, oFalse, Nothing, Nothing, Nothing, true, Nothing, Nothing, true,
                     Nothing, Nothing, Nothing, Nothing, Nothing);
 
-                objSectorDocument.MergeWorkbook(pobjFileToOpen);           
+                objPreviewDocument.MergeWorkbook(pobjFileToOpen);           
 
-                objSectorDocument.ExportAsFixedFormat(Microsoft.Office.Interop.Excel.XlFixedFormatType.xlTypeXPS,
+                objPreviewDocument.ExportAsFixedFormat(Microsoft.Office.Interop.Excel.XlFixedFormatType.xlTypeXPS,
                                               pstrTempXPS, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
                                               System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value,
                                               System.Reflection.Missing.Value, System.Reflection.Missing.Value);
 
-                objSectorDocument.Close(System.Reflection.Missing.Value,
+                objPreviewDocument.Close(System.Reflection.Missing.Value,
                                                   System.Reflection.Missing.Value,
                                                   System.Reflection.Missing.Value);
                 File.Delete(pobjFileToOpen.ToString());
@@ -294,7 +294,7 @@ namespace OfficeConnectUI.MSOffice
                             System.Reflection.Missing.Value).Column;
         }
 
-        private bool MergeLocalFile(string pobjFileToOpen)
+        private bool MergeLocalFile(string pstrFileToOpen)
         {
             string strPath = string.Empty;
             bool retval = false;
@@ -310,7 +310,7 @@ namespace OfficeConnectUI.MSOffice
 
                 strPath = mstrTempPathSaveLocalCopy;
                 myExcelWorkbook = myExcelApplication.Workbooks.Open(
-                    pobjFileToOpen,
+                    pstrFileToOpen,
                     nullObject, falseObject,
                     nullObject, nullObject, nullObject,
                     true, nullObject, nullObject,
@@ -324,7 +324,7 @@ namespace OfficeConnectUI.MSOffice
                     System.IO.File.Delete(mobjProperties.LocalFileURL);
                 }
 
-                System.IO.File.Copy(pobjFileToOpen, mobjProperties.LocalFileURL);
+                System.IO.File.Copy(pstrFileToOpen, mobjProperties.LocalFileURL);
 
                 myExcelWorkbook.Close(System.Reflection.Missing.Value,
                                                   System.Reflection.Missing.Value,
@@ -352,17 +352,17 @@ namespace OfficeConnectUI.MSOffice
             return retval;
         }
 
-        private void OpenMergedAndlocalSavedFile(string pstrFilePath, DocumentProperties pobjOfficeDocument, System.Windows.Threading.Dispatcher pobjDispatcher)
+        private void OpenMergedAndlocalSavedFile(string pstrFilePath, DocumentProperties pobjProperties, System.Windows.Threading.Dispatcher pobjDispatcher)
         {
             OpenNewFileDelegate d = new OpenNewFileDelegate(OpenLocalCopy);
-            d.BeginInvoke(pstrFilePath, pobjOfficeDocument, null, null);
+            d.BeginInvoke(pstrFilePath, pobjProperties, null, null);
         }
        
-        private void OpenLocalCopy(string pstrPath, DocumentProperties pobjOfficeDocument)
+        private void OpenLocalCopy(string pstrPath, DocumentProperties pobjProperties)
         {
             mblnIsServerDocument = true;
             mblnExcelOpenMerge = true;
-            mobjApplication.Open(pstrPath, pobjOfficeDocument);
+            mobjApplication.Open(pstrPath, pobjProperties);
             mblnExcelOpenMerge = false;
         }
 
@@ -439,10 +439,10 @@ namespace OfficeConnectUI.MSOffice
             base.Reload(pintVersionNo);
         }
 
-        private delegate void OpenMergedFilekDelegate(string pstrFileLocPath,
-                       DocumentProperties pobjOfficeDocument, Dispatcher pobjDispatcher);
+        private delegate void OpenMergedFileDelegate(string pstrFileLocPath,
+                       DocumentProperties pobjProperties, Dispatcher pobjDispatcher);
 
         private delegate void OpenNewFileDelegate(string pstrPath,
-                        DocumentProperties pobjOfficeDocument);
+                        DocumentProperties pobjProperties);
     }
 }

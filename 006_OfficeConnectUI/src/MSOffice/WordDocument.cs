@@ -87,7 +87,7 @@ namespace OfficeConnectUI.MSOffice
 
                     myWordApplication.Visible = false;
 
-                    Microsoft.Office.Interop.Word.Document objSectorDocument =
+                    Microsoft.Office.Interop.Word.Document objLocalDocument =
                         myWordApplication.Documents.Open(ref objPath, ref Nothing, ref oTrue,
                                                            ref oFalse, ref Nothing, ref Nothing,
                                                            ref Nothing, ref Nothing, ref Nothing,
@@ -95,7 +95,7 @@ namespace OfficeConnectUI.MSOffice
                                                            ref Nothing, ref Nothing, ref Nothing,
                                                            ref Nothing);
 
-                    Microsoft.Office.Interop.Word.Document objXPSDocument =
+                    Microsoft.Office.Interop.Word.Document objServerDocument =
                       myWordApplication.Documents.Open(ref pobjFileToOpen, ref Nothing, ref oFalse,
                                                          ref oFalse, ref Nothing, ref Nothing,
                                                          ref Nothing, ref Nothing, ref Nothing,
@@ -104,7 +104,7 @@ namespace OfficeConnectUI.MSOffice
                                                          ref Nothing);
 
                     Microsoft.Office.Interop.Word.Document objMergedDocument =
-                        myWordApplication.MergeDocuments(objSectorDocument, objXPSDocument,
+                        myWordApplication.MergeDocuments(objLocalDocument, objServerDocument,
                         WdCompareDestination.wdCompareDestinationNew,
                         WdGranularity.wdGranularityWordLevel, true,
                                            true, true, true,
@@ -124,13 +124,13 @@ namespace OfficeConnectUI.MSOffice
                     object objSaveChanges = System.Reflection.Missing.Value;
                     object objOriginalFormat = System.Reflection.Missing.Value;
                     object objRouteDocument = System.Reflection.Missing.Value;
-                    objXPSDocument.Close(ref objSaveChanges, ref objOriginalFormat, ref objRouteDocument);
+                    objServerDocument.Close(ref objSaveChanges, ref objOriginalFormat, ref objRouteDocument);
 
 
                     object objSaveChanges1 = System.Reflection.Missing.Value;
                     object objOriginalFormat1 = System.Reflection.Missing.Value;
                     object objRouteDocument1 = System.Reflection.Missing.Value;
-                    objSectorDocument.Close(ref objSaveChanges1, ref objOriginalFormat1, ref objRouteDocument1);
+                    objLocalDocument.Close(ref objSaveChanges1, ref objOriginalFormat1, ref objRouteDocument1);
 
                     objMergedDocument.Close(ref oFalse, ref Nothing, ref Nothing);
 
@@ -185,22 +185,22 @@ namespace OfficeConnectUI.MSOffice
                     object filename = Helper.GetDirectoryPath(pobjSite.Name, strFolderID) + "\\" + pstrFileName;
                     pathName = Helper.GetDirectoryPath(pobjSite.Name, strFolderID) + "\\_" + DateTime.Now.ToString("dd-MMM-yyyy") + "_" + pstrFileName;
 
-                    object objTargetPath = System.Reflection.Missing.Value;
-                    object str = false;
+                    object objMissing = System.Reflection.Missing.Value;
+                    object objFalse = false;
 
                     if (File.Exists(pathName.ToString()))
                     {
                         File.Delete(pathName.ToString());
                     }
 
-                    mobjDocument.SaveAs(ref pathName, ref objTargetPath, ref objTargetPath,
-                                                                          ref objTargetPath, ref objTargetPath,
-                                                                          ref objTargetPath, ref str,
-                                                                          ref objTargetPath, ref objTargetPath,
-                                                                          ref objTargetPath, ref objTargetPath,
-                                                                          ref objTargetPath, ref objTargetPath,
-                                                                          ref objTargetPath, ref objTargetPath,
-                                                                          ref objTargetPath);
+                    mobjDocument.SaveAs(ref pathName, ref objMissing, ref objMissing,
+                                                                          ref objMissing, ref objMissing,
+                                                                          ref objMissing, ref objFalse,
+                                                                          ref objMissing, ref objMissing,
+                                                                          ref objMissing, ref objMissing,
+                                                                          ref objMissing, ref objMissing,
+                                                                          ref objMissing, ref objMissing,
+                                                                          ref objMissing);
 
 
                     if (File.Exists(filename.ToString()))
@@ -208,14 +208,14 @@ namespace OfficeConnectUI.MSOffice
                         File.Delete(filename.ToString());
                     }
 
-                    mobjDocument.SaveAs(ref filename, ref objTargetPath, ref objTargetPath,
-                                                            ref objTargetPath, ref objTargetPath,
-                                                            ref objTargetPath, ref str,
-                                                            ref objTargetPath, ref objTargetPath,
-                                                            ref objTargetPath, ref objTargetPath,
-                                                            ref objTargetPath, ref objTargetPath,
-                                                            ref objTargetPath, ref objTargetPath,
-                                                            ref objTargetPath);
+                    mobjDocument.SaveAs(ref filename, ref objMissing, ref objMissing,
+                                                            ref objMissing, ref objMissing,
+                                                            ref objMissing, ref objFalse,
+                                                            ref objMissing, ref objMissing,
+                                                            ref objMissing, ref objMissing,
+                                                            ref objMissing, ref objMissing,
+                                                            ref objMissing, ref objMissing,
+                                                            ref objMissing);
 
                     strResponse = UploadFile(pstrFolderID, pathName.ToString(), filename.ToString(), pstrFileName, pobjSite,
                                                                                    ref pobjBackgroundWorker);
@@ -253,18 +253,18 @@ namespace OfficeConnectUI.MSOffice
             {
                 object nullObject = System.Reflection.Missing.Value;
 
-                object pathToOpen = true, readOnly = false;
+                object trueObject = true, falseObject = false;
                 object pathToMergewith = pstrFileToMerge;
                 try
                 {
-                    Microsoft.Office.Interop.Word.Application sourceDoc = mobjDocument.Application;
+                    Microsoft.Office.Interop.Word.Application wordApplication = mobjDocument.Application;
 
 
                     Microsoft.Office.Interop.Word.Document targetDoc =
-                        sourceDoc.Documents.Open(ref pathToMergewith, ref nullObject, ref pathToOpen,
-                                                  ref readOnly, ref nullObject, ref nullObject,
+                        wordApplication.Documents.Open(ref pathToMergewith, ref nullObject, ref trueObject,
+                                                  ref falseObject, ref nullObject, ref nullObject,
                                                    ref nullObject, ref nullObject, ref nullObject,
-                                                   ref nullObject, ref nullObject, ref readOnly,
+                                                   ref nullObject, ref nullObject, ref falseObject,
                                                    ref nullObject, ref nullObject, ref nullObject,
                                                    ref nullObject);
                     if (pblnIsReview)
@@ -273,7 +273,7 @@ namespace OfficeConnectUI.MSOffice
                     }
 
                     Microsoft.Office.Interop.Word.Document mergedDoc =
-                        sourceDoc.MergeDocuments(mobjDocument, targetDoc, Microsoft.Office.Interop.Word.WdCompareDestination.wdCompareDestinationOriginal,
+                        wordApplication.MergeDocuments(mobjDocument, targetDoc, Microsoft.Office.Interop.Word.WdCompareDestination.wdCompareDestinationOriginal,
                                                  WdGranularity.wdGranularityWordLevel, true, true,
                                                  true, true, true, true, true, true,
                                                  true, true, string.Empty, string.Empty,
