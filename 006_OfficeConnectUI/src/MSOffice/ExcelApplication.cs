@@ -293,11 +293,11 @@ namespace OfficeConnectUI.MSOffice
         void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             int lintPercentage;
-            long[] percentages;
-            percentages = e.UserState as long[];
+            long[] llngProgressData;
+            llngProgressData = e.UserState as long[];
             lintPercentage = Convert.ToInt32(e.ProgressPercentage.ToString());
 
-            SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintPercentage, percentages);
+            SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintPercentage, llngProgressData);
         }
 
         void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)

@@ -493,11 +493,11 @@ namespace OfficeConnectUI.MSOffice
                         {
                             FenroDorSites loSites = new FenroDorSites();
                             Site loSite = null;
-                            foreach (Site pobjSite in loSites.Sites)
+                            foreach (Site loSiteItem in loSites.Sites)
                             {
-                                if (pobjSite.Name.Trim().ToUpper() == loRecentFile.SiteName.Trim().ToUpper())
+                                if (loSiteItem.Name.Trim().ToUpper() == loRecentFile.SiteName.Trim().ToUpper())
                                 {
-                                    loSite = pobjSite;
+                                    loSite = loSiteItem;
                                     break;
                                 }
                             }
@@ -505,10 +505,10 @@ namespace OfficeConnectUI.MSOffice
                             if (loSite != null)
                             {
                                 ResetDocumentCollectionForFilesFromRecent(pobjPresentation.FullName.Trim());
-                                DocumentProperties pobjProperties = new DocumentProperties(loRecentFile.ID, loRecentFile.FileName, loRecentFile.LocalFileURL, loRecentFile.ShortURL, loRecentFile.VersionNo, loRecentFile.LastFolderID, loSite, loRecentFile.LastFolderPath, loRecentFile.LastModifiedBy, loRecentFile.LastModifiedOn, loRecentFile.Description, loRecentFile.UpdatedAt);
+                                DocumentProperties loProperties = new DocumentProperties(loRecentFile.ID, loRecentFile.FileName, loRecentFile.LocalFileURL, loRecentFile.ShortURL, loRecentFile.VersionNo, loRecentFile.LastFolderID, loSite, loRecentFile.LastFolderPath, loRecentFile.LastModifiedBy, loRecentFile.LastModifiedOn, loRecentFile.Description, loRecentFile.UpdatedAt);
                                 mblnIsFileFromRecentList = true;
                                 mblnIsServerDocument = true;
-                                AddDocument(pobjPresentation, true, true, pobjPresentation.FullName, pobjProperties);
+                                AddDocument(pobjPresentation, true, true, pobjPresentation.FullName, loProperties);
                             }
                         }
                     }
@@ -594,23 +594,23 @@ namespace OfficeConnectUI.MSOffice
         {
             if (mblnIsFileFromRecentList)
             {
-                Presentation loPreviousWorkbook = null;
-                foreach (Presentation lobjWorkbook in mobjDocuments.Keys)
+                Presentation loPreviousPresentation = null;
+                foreach (Presentation lobjPresentation in mobjDocuments.Keys)
                 {
                     try
                     {
-                        string lstrUrl = lobjWorkbook.FullName;
+                        string lstrUrl = lobjPresentation.FullName;
                         if (pstrFileURL.Trim().ToUpper() == lstrUrl.Trim().ToUpper())
                         {
-                            loPreviousWorkbook = lobjWorkbook;
+                            loPreviousPresentation = lobjPresentation;
                         }
                     }
                     catch (Exception ex)
                     { }
                 }
-                if (loPreviousWorkbook != null)
+                if (loPreviousPresentation != null)
                 {
-                    mobjDocuments.Remove(loPreviousWorkbook);
+                    mobjDocuments.Remove(loPreviousPresentation);
                 }
             }
         }
@@ -678,7 +678,7 @@ namespace OfficeConnectUI.MSOffice
                 }
                 if (mobjDocuments.Count > 0)
                 {
-                    Presentation lobjPreviousWorkbook = null;
+                    Presentation lobjPreviousPresentation = null;
                     foreach (Presentation lobjPPT in mobjDocuments.Keys)
                     {
                         try
@@ -691,12 +691,12 @@ namespace OfficeConnectUI.MSOffice
                         }
                         catch (Exception ex)
                         {
-                            lobjPreviousWorkbook = lobjPPT;
+                            lobjPreviousPresentation = lobjPPT;
                         }
                     }
-                    if (lobjPreviousWorkbook != null)
+                    if (lobjPreviousPresentation != null)
                     {
-                        mobjDocuments.Remove(lobjPreviousWorkbook);
+                        mobjDocuments.Remove(lobjPreviousPresentation);
                     }
                 }
 

@@ -20,7 +20,6 @@ namespace OfficeConnectUI.MSOffice
 {
     public class WordApplication : OfficeApplication
     {
-        #region ConnectorInit
         #region ======================= PRIVATE VARIABLES =======================
 
         private Microsoft.Office.Interop.Word.Application mobjWordApplication = null;
@@ -385,7 +384,7 @@ namespace OfficeConnectUI.MSOffice
             }
         }
         #endregion
-        #region ======================= PROPETIES  =======================
+        #region ======================= PROPERTIES  =======================
         public override OfficeApplication Application
         {
             get
@@ -578,7 +577,6 @@ namespace OfficeConnectUI.MSOffice
         {
             mobjDocuments.Remove(pobjDocument);
         }
-        #endregion
         #endregion
     }
 }
