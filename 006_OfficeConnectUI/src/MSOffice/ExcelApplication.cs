@@ -268,9 +268,9 @@ namespace OfficeConnectUI.MSOffice
             mobjBackgroundWorker.WorkerReportsProgress = true;
             mobjBackgroundWorker.WorkerSupportsCancellation = true;
 
-            mobjBackgroundWorker.DoWork += new DoWorkEventHandler(lobjBackgroundWorker_DoWork);
-            mobjBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(lobjBackgroundWorker_RunWorkerCompleted);
-            mobjBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(lobjBackgroundWorker_ProgressChanged);
+            mobjBackgroundWorker.DoWork += new DoWorkEventHandler(mobjBackgroundWorker_DoWork);
+            mobjBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(mobjBackgroundWorker_RunWorkerCompleted);
+            mobjBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(mobjBackgroundWorker_ProgressChanged);
             mobjBackgroundWorker.RunWorkerAsync();
 
             Utility.Helper.CreateModalDialog(mobjProgressBarWindow);
@@ -290,7 +290,7 @@ namespace OfficeConnectUI.MSOffice
             mobjProgressBarWindow.Close();
         }
 
-        void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        void mobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             int lintPercentage;
             long[] llngProgressData;
@@ -300,13 +300,13 @@ namespace OfficeConnectUI.MSOffice
             SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintPercentage, llngProgressData);
         }
 
-        void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        void mobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
             mobjDocument.mblnIsSavingDocument = false;
         }
 
-        void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        void mobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             mobjDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }

@@ -122,10 +122,10 @@ namespace OfficeConnectUI.MSOffice
             pobjOfficeDocument.FillTaskpaneData();
         }
 
-        public void SetCustomTaskPaneVisibility(Microsoft.Office.Tools.CustomTaskPane pobjCustomTaskPane, bool pblIsVisible)
+        public void SetCustomTaskPaneVisibility(Microsoft.Office.Tools.CustomTaskPane pobjCustomTaskPane, bool pblnIsVisible)
         {
             pobjCustomTaskPane.Width = 300;
-            pobjCustomTaskPane.Visible = pblIsVisible;
+            pobjCustomTaskPane.Visible = pblnIsVisible;
         }
 
         public void GetNewCookies()
@@ -240,20 +240,20 @@ namespace OfficeConnectUI.MSOffice
         {
             IAccessible lobjDialogBox = RibbonAccessibility.MSAAHelper.GetAccessibleObjectFromHandle(RibbonAccessibility.MSAAHelper.GetForegroundWindow());
             IAccessible lobjPanelDialog = RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjDialogBox, new Regex("Ribbon"), "property page", false);
-            IAccessible[] laaoWindow = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjPanelDialog, new Regex("Ribbon Tabs"), "page tab list", true));
-            foreach (IAccessible list in laaoWindow)
+            IAccessible[] laobjTabListChildren = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(RibbonAccessibility.MSAAHelper.GetAccessibleObjectByNameAndRole(lobjPanelDialog, new Regex("Ribbon Tabs"), "page tab list", true));
+            foreach (IAccessible lobjTabListChild in laobjTabListChildren)
             {
-                if (list.accChildCount > 0)
+                if (lobjTabListChild.accChildCount > 0)
                 {
-                    IAccessible[] ilst = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(list);
-                    foreach (IAccessible il in ilst)
+                    IAccessible[] laobjTabs = RibbonAccessibility.MSAAHelper.GetAccessibleChildren(lobjTabListChild);
+                    foreach (IAccessible lobjTab in laobjTabs)
                     {
-                        string lstrState = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)il.get_accState(RibbonAccessibility.MSAAHelper.GetCurrentChildID(il)));
+                        string lstrState = RibbonAccessibility.MSAAHelper.GetStateText((RibbonAccessibility.MSAAStateConstants)lobjTab.get_accState(RibbonAccessibility.MSAAHelper.GetCurrentChildID(lobjTab)));
                         if (lstrState.Contains("invisible") == false)
                         {
-                            if (il.get_accName(0) == pstrRibbonName)
+                            if (lobjTab.get_accName(0) == pstrRibbonName)
                             {
-                                mobjDocumentTab = il;
+                                mobjDocumentTab = lobjTab;
                             }
                         }
                     }

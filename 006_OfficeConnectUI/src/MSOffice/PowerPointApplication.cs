@@ -304,9 +304,9 @@ namespace OfficeConnectUI.MSOffice
             mobjBackgroundWorker = new BackgroundWorker();
             mobjBackgroundWorker.WorkerReportsProgress = true;
             mobjBackgroundWorker.WorkerSupportsCancellation = true;
-            mobjBackgroundWorker.DoWork += lobjBackgroundWorker_DoWork;
-            mobjBackgroundWorker.RunWorkerCompleted += lobjBackgroundWorker_RunWorkerCompleted;
-            mobjBackgroundWorker.ProgressChanged += lobjBackgroundWorker_ProgressChanged;
+            mobjBackgroundWorker.DoWork += mobjBackgroundWorker_DoWork;
+            mobjBackgroundWorker.RunWorkerCompleted += mobjBackgroundWorker_RunWorkerCompleted;
+            mobjBackgroundWorker.ProgressChanged += mobjBackgroundWorker_ProgressChanged;
             mobjBackgroundWorker.RunWorkerAsync();
 
             Helper.CreateModalDialog(mobjProgressBarWindow);
@@ -322,7 +322,7 @@ namespace OfficeConnectUI.MSOffice
             mobjProgressBarWindow.Close();
         }
 
-        private void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void mobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             int lintProgress;
             long[] llngTransferredSize = e.UserState as long[];
@@ -330,12 +330,12 @@ namespace OfficeConnectUI.MSOffice
 
             SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintProgress, llngTransferredSize);
         }
-        private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void mobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
             mobjDocument.mblnIsSavingDocument = false;
         }
-        private void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void mobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             mobjDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }

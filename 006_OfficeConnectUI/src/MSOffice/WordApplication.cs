@@ -173,9 +173,9 @@ namespace OfficeConnectUI.MSOffice
             mobjBackgroundWorker.WorkerReportsProgress = true;
             mobjBackgroundWorker.WorkerSupportsCancellation = true;
 
-            mobjBackgroundWorker.DoWork += new DoWorkEventHandler(lobjBackgroundWorker_DoWork);
-            mobjBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(lobjBackgroundWorker_RunWorkerCompleted);
-            mobjBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(lobjBackgroundWorker_ProgressChanged);
+            mobjBackgroundWorker.DoWork += new DoWorkEventHandler(mobjBackgroundWorker_DoWork);
+            mobjBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(mobjBackgroundWorker_RunWorkerCompleted);
+            mobjBackgroundWorker.ProgressChanged += new ProgressChangedEventHandler(mobjBackgroundWorker_ProgressChanged);
             mobjBackgroundWorker.RunWorkerAsync();
 
             Helper.CreateModalDialog(mobjProgressBarWindow);
@@ -190,7 +190,7 @@ namespace OfficeConnectUI.MSOffice
             mobjBackgroundWorker.CancelAsync();
             mobjProgressBarWindow.Close();
         }
-        private void lobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        private void mobjBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             int lintProgressValue;
             long[] llngProgressValue = e.UserState as long[];
@@ -199,12 +199,12 @@ namespace OfficeConnectUI.MSOffice
             SetProgressBarStatus("Uploaded ", mobjProgressBarWindow, lintProgressValue, llngProgressValue);
 
         }
-        private void lobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void mobjBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             mobjProgressBarWindow.Close();
             mobjDocument.mblnIsSavingDocument = false;
         }
-        void lobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        void mobjBackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             mobjDocument.Save(mstrFolderID, mstrFilename, mobjSite, ref mobjBackgroundWorker);
         }
