@@ -169,52 +169,52 @@ namespace OfficeConnectUI.MSOffice
             string lstrDecimalValue2 = string.Empty;
 
             pobjProgressBarWindow.ProgressBar.Value = pintProgressPercentage;
-            if (plngarrProgressdata[1] < 1024)
+            if (plngarrProgressdata[1] < Constants.KILOBYTES)
             {
                 lstrValue = " Bytes of ";
                 ldbValue = plngarrProgressdata[1];
             }
-            else if (plngarrProgressdata[1] >= 1024 && plngarrProgressdata[1] < 1048576)
+            else if (plngarrProgressdata[1] >= Constants.KILOBYTES && plngarrProgressdata[1] < Constants.MEGABYTES)
             {
                 lstrValue = " KB of ";
-                ldbValue = plngarrProgressdata[1] / 1024;
-                ldbDecimalValue1 = plngarrProgressdata[1] % 1024 * 10 / 1024;
+                ldbValue = plngarrProgressdata[1] / Constants.KILOBYTES;
+                ldbDecimalValue1 = plngarrProgressdata[1] % Constants.KILOBYTES * 10 / Constants.KILOBYTES;
             }
-            else if (plngarrProgressdata[1] >= 1048576 && plngarrProgressdata[1] < 1073741824)
+            else if (plngarrProgressdata[1] >= Constants.MEGABYTES && plngarrProgressdata[1] < Constants.GIGABYTES)
             {
                 lstrValue = " MB of ";
-                ldbValue = plngarrProgressdata[1] / 1048576;
-                ldbDecimalValue1 = plngarrProgressdata[1] % 1048576 * 10 / 1048576;
+                ldbValue = plngarrProgressdata[1] / Constants.MEGABYTES;
+                ldbDecimalValue1 = plngarrProgressdata[1] % Constants.MEGABYTES * 10 / Constants.MEGABYTES;
             }
             else
             {
                 lstrValue = " GB of ";
-                ldbValue = plngarrProgressdata[1] / 1073741824;
-                ldbDecimalValue1 = plngarrProgressdata[1] % 1073741824 * 10 / 1073741824;
+                ldbValue = plngarrProgressdata[1] / Constants.GIGABYTES;
+                ldbDecimalValue1 = plngarrProgressdata[1] % Constants.GIGABYTES * 10 / Constants.GIGABYTES;
             }
 
-            if (plngarrProgressdata[0] < 1024)
+            if (plngarrProgressdata[0] < Constants.KILOBYTES)
             {
                 lstrTotalBytes = " Bytes";
                 ldbTotalBytes = plngarrProgressdata[0];
             }
-            else if (plngarrProgressdata[0] >= 1024 && plngarrProgressdata[0] < 1048576)
+            else if (plngarrProgressdata[0] >= Constants.KILOBYTES && plngarrProgressdata[0] < Constants.MEGABYTES)
             {
                 lstrTotalBytes = " KB";
-                ldbTotalBytes = plngarrProgressdata[0] / 1024;
-                ldbDecimalValue2 = plngarrProgressdata[0] % 1024 * 10 / 1024;
+                ldbTotalBytes = plngarrProgressdata[0] / Constants.KILOBYTES;
+                ldbDecimalValue2 = plngarrProgressdata[0] % Constants.KILOBYTES * 10 / Constants.KILOBYTES;
             }
-            else if (plngarrProgressdata[0] >= 1048576 && plngarrProgressdata[0] < 1073741824)
+            else if (plngarrProgressdata[0] >= Constants.MEGABYTES && plngarrProgressdata[0] < Constants.GIGABYTES)
             {
                 lstrTotalBytes = " MB";
-                ldbTotalBytes = plngarrProgressdata[0] / 1048576;
-                ldbDecimalValue2 = plngarrProgressdata[0] % 1048576 * 10 / 1048576;
+                ldbTotalBytes = plngarrProgressdata[0] / Constants.MEGABYTES;
+                ldbDecimalValue2 = plngarrProgressdata[0] % Constants.MEGABYTES * 10 / Constants.MEGABYTES;
             }
             else
             {
                 lstrTotalBytes = " GB";
-                ldbTotalBytes = plngarrProgressdata[0] / 1073741824;
-                ldbDecimalValue2 = plngarrProgressdata[0] % 1073741824 * 10 / 1073741824;
+                ldbTotalBytes = plngarrProgressdata[0] / Constants.GIGABYTES;
+                ldbDecimalValue2 = plngarrProgressdata[0] % Constants.GIGABYTES * 10 / Constants.GIGABYTES;
             }
 
             if (ldbDecimalValue1.ToString().Length >= 2)
