@@ -340,7 +340,7 @@ namespace OfficeConnectUI.UserControls
                         {
                             oSortList = dtgrdSort.Clone();
 
-                            #region Sort trial                            
+                            #region Folder up, folders, then files
                             //From dtgrdsort , remove FolderUp Rows, and insert it in sortlist (insert at pos 0)
 
                             for (int row = 0; row < dtgrdSort.Rows.Count; row++)
